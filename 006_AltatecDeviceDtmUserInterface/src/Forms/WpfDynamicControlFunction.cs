@@ -1,0 +1,19 @@
+/*
+ * Registers a WPF user-interface function under identifier 202, whose CreateControl gives the
+ * framework a new WpfDynamicControl each time it is called.
+ */
+using Altatec.Device.Dtm.UserInterface.Forms;
+using Fdt.Dtm.CommonComponent.Contract.Configuration;
+
+namespace Altatec.Device.Dtm.UserInterface.Forms
+{
+    [DtmUserInterfaceFunction(202)]
+    [DtmUserInterfaceFunctionControl(Fdt.Deployment.UiControlType.WPF)]
+    public class WpfDynamicControlFunction : GuiFunction
+    {
+        protected override Fdt.Dtm.CommonComponent.Contract.UserInterface.IDtmFunctionControl CreateControl()
+        {
+            return new WpfDynamicControl();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+/*
+ * Registers the filters function as a non-modal WPF screen and creates its control on request.
+ */
+using Fdt.Dtm.CommonComponent.Contract.Configuration;
+using Fdt.Deployment;
+
+namespace Altatec.Device.Dtm.UserInterface.Forms
+{
+    [DtmUserInterfaceFunctionControl(UiControlType.WpfControl)]
+    [DtmUserInterfaceFunction((int)FunctionType.Filters)]    
+    public class WpfFiltersFunction: GuiFunction
+    {
+        protected override IDtmFunctionControl CreateControl()
+        {
+            // Each call builds a new control; nothing is cached.
+            return new WpfFiltersControl();
+        }
+    }
+}

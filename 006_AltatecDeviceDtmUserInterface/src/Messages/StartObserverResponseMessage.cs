@@ -1,0 +1,13 @@
+/*
+ * Adds no data members; the type alone is the start reply.
+ */
+using System.Runtime.Serialization;
+using Fdt.Dtm;
+
+namespace Altatec.Device.Dtm.UserInterface.Messages
+{
+    [DataContract]
+    public sealed class StartObserverResponseMessage : DtmResponseMessage
+    {
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Adds no data members; the type itself is the whole request.
+ */
+using System.Runtime.Serialization;
+using Fdt.Dtm;
+
+namespace Altatec.Device.Dtm.UserInterface.Messages
+{
+    [DataContract]
+    public sealed class TelralorReviewRequestMessage : DtmRequestMessage
+    {
+        
+    }
+}

@@ -1,0 +1,16 @@
+using Fdt.Dtm.Network;
+
+namespace Fdt.Dtm.CommonComponent.Contract
+{
+    public interface IDeviceModelRoleAccess
+    {
+        Fdt.Dtm.DataAccess.IDeviceData DeviceData { get; }
+        Fdt.Dtm.DataAccess.IInstanceData InstanceData { get; }
+        Fdt.Dtm.Functions.ICommandFunction CommandFunction { get; }
+        Fdt.Dtm.Network.INetworkData NetworkData { get; }
+        Fdt.Dtm.IO.IProcessData ProcessData { get; }
+
+        Fdt.Dtm.CommonComponent.Contract.IComparison Comparison { get; }
+        Fdt.Dtm.CommonComponent.Contract.IReporting Reporting { get; }
+    }
+}

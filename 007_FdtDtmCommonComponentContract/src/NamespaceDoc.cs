@@ -1,0 +1,13 @@
+using System.Runtime.CompilerServices;
+namespace Fdt.Dtm.CommonComponent.Contract
+{
+	/// <summary>
+	/// This is a type that serves as a documentation for the root namespace <c>Fdt.Dtm.CommonComponent.Contract</c>.<br />
+	/// <para />
+	/// Fdt.Dtm.CommonComponent.Contract is a subsystem of Common Component. It realizes shared data types which are used by
+	/// API subsystem, Common Component Runtime, UI subsystem, Infrastructure subsystem and Common Component Runtime clients.
+	/// </summary>
+	internal class NamespaceDoc
+	{
+	}
+}

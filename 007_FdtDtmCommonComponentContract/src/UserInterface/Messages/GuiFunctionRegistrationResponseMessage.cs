@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+
+namespace Fdt.Dtm.CommonComponent.Contract.UserInterface.Messages
+{
+	/// <summary>
+	/// Represents an event, used to confirm the registration request.
+	/// </summary>
+	[DataContract]
+	public class GuiFunctionRegistrationResponseMessage : GuiFunctionIdentificationResponseMessage
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace Fdt.Dtm.CommonComponent.Core.Managers
+{
+    internal enum InteractionControllerState
+    {
+        Operative,
+        Released
+    }
+}

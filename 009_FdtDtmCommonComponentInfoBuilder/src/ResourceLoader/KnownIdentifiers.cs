@@ -1,0 +1,10 @@
+namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
+{
+	internal enum KnownIdentifiers
+	{
+		DeviceTypeReference,
+		ResourceReference,
+		FileLocation,
+		SemanticInfo
+	}
+}

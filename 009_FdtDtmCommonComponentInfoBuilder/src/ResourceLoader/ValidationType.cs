@@ -1,0 +1,8 @@
+namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
+{
+	internal enum ValidationType
+	{
+		Icon,
+		Bitmap
+	}
+}
