@@ -92,7 +92,7 @@ namespace Fdt.Dtm.CommonComponent.Contract
             /// <summary>
             /// Gets the network information validation.
             /// </summary>
-            Fdt.Dtm.CommonComponent.Contract.INetworkInfoValidation NetworkInfoValidation { get; }
+            Fdt.Dtm.INetworkInfoValidation NetworkInfoValidation { get; }
 
             /// <summary>
             /// Gets the device custom configuration.
@@ -107,12 +107,12 @@ namespace Fdt.Dtm.CommonComponent.Contract
             /// <summary>
             ///  Gets the reporting.
             /// </summary>
-            Fdt.Dtm.CommonComponent.Contract.IReporting Reporting { get; }
+            Fdt.Dtm.IReporting Reporting { get; }
 
             /// <summary>
             /// Gets the hardware information
             /// </summary>
-            Fdt.Dtm.CommonComponent.Contract.IHardwareInformation HardwareInformation { get; }
+            Fdt.Dtm.IHardwareInformation HardwareInformation { get; }
 
             /// <summary>
             /// Gets the device data.
@@ -122,7 +122,7 @@ namespace Fdt.Dtm.CommonComponent.Contract
             /// <summary>
             /// Gets the comparison.
             /// </summary>
-            Fdt.Dtm.CommonComponent.Contract.IComparison Comparison { get; }
+            Fdt.Dtm.IComparison Comparison { get; }
 
             /// <summary>
             /// Gets the ports.

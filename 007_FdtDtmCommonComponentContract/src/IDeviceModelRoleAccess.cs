@@ -10,7 +10,7 @@ namespace Fdt.Dtm.CommonComponent.Contract
         Fdt.Dtm.Network.INetworkData NetworkData { get; }
         Fdt.Dtm.IO.IProcessData ProcessData { get; }
 
-        Fdt.Dtm.CommonComponent.Contract.IComparison Comparison { get; }
-        Fdt.Dtm.CommonComponent.Contract.IReporting Reporting { get; }
+        Fdt.Dtm.IComparison Comparison { get; }
+        Fdt.Dtm.IReporting Reporting { get; }
     }
 }

@@ -1,0 +1,50 @@
+// Stand-in for the FDT standard types of the namespace Fdt.Dtm.Channels, written from their callers in this repository.
+using System;
+using System.Collections.Generic;
+using Fdt.Communication;
+
+namespace Fdt.Dtm.Channels
+{
+    public interface IChannels
+    {
+        CommunicationChannelInfo CommunicationChannelInfos { get; }
+
+        IEnumerable<KeyValuePair<string, ICommunicationChannel>> CommunicationChannels { get; }
+
+        event ChannelsChangedEventHandler ChannelsChanged;
+    }
+
+    public class CommunicationChannelInfo
+    {
+        public FdtList<ChannelItem> ChannelItems { get; set; }
+
+        public CommunicationChannelInfo Clone()
+        {
+            var copy = (CommunicationChannelInfo)MemberwiseClone();
+            if (ChannelItems != null)
+            {
+                copy.ChannelItems = ChannelItems.Clone();
+            }
+            return copy;
+        }
+
+        public void Verify()
+        {
+        }
+    }
+
+    public class ChannelItem
+    {
+    }
+
+    public class CommunicationChannelItem : ChannelItem
+    {
+        public string Id { get; set; }
+
+        public string Label { get; set; }
+
+        public string Descriptor { get; set; }
+    }
+
+    public delegate void ChannelsChangedEventHandler(Guid dtmSystemTag, CommunicationChannelInfo communicationChannelInfo);
+}
