@@ -4,7 +4,7 @@ using System;
 using System.Globalization;
 using System.Threading;
 
-namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
+namespace Fdt.Dtm.CommonComponent.Infrastructure.Runtime
 {
     internal class OperationProgress
     {

@@ -1,4 +1,4 @@
-namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
+namespace Fdt.Dtm.CommonComponent.Infrastructure.Runtime
 {
     /// <summary>
     /// Helper class that defines the range of the progress percentage values.

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 
-namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
+namespace Fdt.Dtm.CommonComponent.Infrastructure.Runtime
 {
     /// <summary>
     ///     Uniquely identifies an object in the DTM application.

@@ -16,9 +16,9 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.Logging
 {
     public enum DtmLoggerInstanceType
     {
-        Dtm,
-        DtmInfoBuilder,
-        UIFunction,
+        DTM,
+        InfoBuilder,
+        FunctionUiComponent,
         StaticFunctionProvider
     }
 
@@ -70,7 +70,7 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.Logging
         }
 
         /// <summary>
-        /// Produces Type[guid], for example Dtm[&lt;guid&gt;]. Until this method is called,
+        /// Produces Type[guid], for example DTM[&lt;guid&gt;]. Until this method is called,
         /// InstanceId is null.
         /// </summary>
         public void SetInstanceId(Guid instanceId, DtmLoggerInstanceType instanceType)
