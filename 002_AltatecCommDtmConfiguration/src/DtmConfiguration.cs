@@ -86,13 +86,13 @@ namespace Altatec.Comm.Dtm.Configuration
                 DeviceTypeId,
                 DeviceTypeName,
                 DeviceTypeVendor);
-            // The TELRALOR FSK bus is registered as a protocol category; together with the
+            // The TELRALOR FSK bus is offered as a supported category; together with the
             // classification below it defines the one communication device type.
-            var bc = Bus.TelralorFskInfo.CreateBusCategory(BusCategory.CategoryType.PROTOCOL);
+            var bc = Bus.TelralorFskInfo.CreateBusCategory(BusCategory.CategoryType.Supported);
             var dc = new DeviceClassification(DeviceClassification.ClassificationId.PLC);
             var tc = new DeviceTypeConfiguration(
-                DeviceTypeCategory.CommunicationDevice, identity, new DatasetFormatId(DatasetId),
-                bc, CommunicationCapability.Generic, dc);
+                DeviceTypeCategory.Communication, identity, new DatasetFormatId(DatasetId),
+                bc, CommunicationCapability.ActiveDevice, dc);
 
             var typeConfigurations = new List<TypeConfiguration> { tc };
             return typeConfigurations;

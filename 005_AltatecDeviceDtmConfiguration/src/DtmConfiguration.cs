@@ -99,16 +99,16 @@ namespace Altatec.Device.Dtm.Configuration
 		private static List<TypeConfiguration> CreateDeviceTypeList()
 		{
 			var identity = new IdentityInfo(DeviceTypeId, DeviceTypeName, DeviceTypeVendor);
-			// One-way TELRALOR FSK bus category; together with CommunicationCapability.None below it
-			// describes a simple sensor type.
-			BusCategory busCategory = TelralorFskInfo.CreateBusCategory(BusCategory.CategoryType.OneWay);
+			// Required TELRALOR FSK bus category; together with CommunicationCapability.ActiveDevice below
+			// it describes a sensor type that talks over the TELRALOR bus.
+			BusCategory busCategory = TelralorFskInfo.CreateBusCategory(BusCategory.CategoryType.Required);
 			DeviceClassification classification = new DeviceClassification(DeviceClassification.ClassificationId.Sensor);
 
-			var deviceType = new DeviceTypeConfiguration(DeviceTypeCategory.Simple,
+			var deviceType = new DeviceTypeConfiguration(DeviceTypeCategory.Device,
 				identity,
 				new DatasetFormatId(DeviceTypeDatasetFormatId),
 				busCategory,
-				CommunicationCapability.None,
+				CommunicationCapability.ActiveDevice,
 				classification);
 			
 			return new List<TypeConfiguration>() { deviceType };

@@ -7,7 +7,7 @@ namespace Fdt.Dtm.CommonComponent.Contract
       /// <summary>
       /// A static function is implemented by the DTM and executed on the device.
       /// </summary>
-      [Obsolete("IDtmStaticFunction is deprecated. Use IDtmStaticFunction2 instead.", true)]
+      [Obsolete("IDtmStaticFunction is deprecated. Use IDtmStaticFunction2 instead.")]
       public interface IDtmStaticFunction
       {
             /// <summary>

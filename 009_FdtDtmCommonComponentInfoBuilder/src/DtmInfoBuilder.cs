@@ -317,11 +317,11 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder
                             // ProgressCallback.
                             OperationProgress t = new OperationProgress(
                                 logger: _Logger,
-                                operationOwner: RuntimeIdentifierFactory.CreateIdentifier(),
+                                operationIdentifier: RuntimeIdentifierFactory.CreateIdentifier(),
                                 operationName: "DtmInfoBuilder.IDtmInformation.BeginGetSupportedTypes",
-                                signalProgress: SendProgress,
-                                progressCallback: progress,
-                                progressState: asyncState);
+                                processProgressAction: SendProgress,
+                                fdtProgressCallback: progress,
+                                fdtAsyncState: asyncState);
 
                             try
                             {

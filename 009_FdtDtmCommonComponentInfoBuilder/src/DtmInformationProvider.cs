@@ -7,7 +7,6 @@ using Fdt;
 using Fdt.Datatypes;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
-using Fdt.Dtm.CommonComponent.Contract.Configuration.Checker;
 using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
@@ -483,14 +482,14 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder {
       private static DtmCategory ConvertToDtmCategory(DeviceTypeCategory deviceTypeCategory) {
 
          switch (deviceTypeCategory) {
-            case DeviceTypeCategory.OperationalMachine:
-               return DtmCategory.OperationalMachine;
-            case DeviceTypeCategory.ProtocolMachine:
-               return DtmCategory.ProtocolMachine;
-            case DeviceTypeCategory.ComInterface:
-               return DtmCategory.ComInterface;
-            case DeviceTypeCategory.GatewayDevice:
-               return DtmCategory.GatewayDevice;
+            case DeviceTypeCategory.Device:
+               return DtmCategory.Device;
+            case DeviceTypeCategory.CompositeDevice:
+               return DtmCategory.DeviceAndShadowCompositeDTM;
+            case DeviceTypeCategory.Communication:
+               return DtmCategory.Communication;
+            case DeviceTypeCategory.Gateway:
+               return DtmCategory.Gateway;
             default:
                throw new ArgumentOutOfRangeException("deviceTypeCategory");
          }

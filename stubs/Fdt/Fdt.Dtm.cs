@@ -318,8 +318,6 @@ namespace Fdt.Dtm
 
     public enum CommunicationCapability
     {
-        None,
-        Generic,
         ActiveDevice,
         PassiveDevice
     }

@@ -132,8 +132,6 @@ namespace Fdt
             Initiator,
             Responder,
             Parent,
-            OneWay,
-            PROTOCOL,
             ElectronicBusCommunication
         }
 
@@ -319,5 +317,12 @@ namespace Fdt
     {
         public FdtNoWriteAccessException(string message) : base(message) { }
         public FdtNoWriteAccessException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
+    // Raised by a data object's Verify(); callers catch it and re-raise it as an FDT exception.
+    public class VerifyException : Exception
+    {
+        public VerifyException(string message) : base(message) { }
+        public VerifyException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

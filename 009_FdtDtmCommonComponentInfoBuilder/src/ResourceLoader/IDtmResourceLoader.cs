@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Resources;
 using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Infrastructure.Utilities;
 
 
 namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
