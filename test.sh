@@ -3,8 +3,10 @@
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build DtmCommonComponents.slnx -nologo -v q || exit 1
+# The pty shim (stubs/PtyShim) that lets Mono's SerialPort open the pty pairs of the serial-line tests.
+mkdir -p stubs/PtyShim/bin && gcc -shared -fPIC -O2 -o stubs/PtyShim/bin/libptyshim.so stubs/PtyShim/ptyshim.c -ldl || exit 1
 rm -rf tests/TestResults
-xvfb-run -a dotnet test tests/Fdt.Dtm.CommonComponent.Tests.csproj --no-build -nologo --logger "trx;LogFileName=results.trx"
+LD_PRELOAD="$PWD/stubs/PtyShim/bin/libptyshim.so" xvfb-run -a dotnet test tests/Fdt.Dtm.CommonComponent.Tests.csproj --no-build -nologo --logger "trx;LogFileName=results.trx"
 rc=$?
 trx=tests/TestResults/results.trx
 if [ -f "$trx" ]; then

@@ -46,7 +46,7 @@ namespace Altatec.Comm.Dtm.UserInterface
             // through the framework's operation queue.
             DtmOperation dtmOperation = new DtmOperation("SimpleUserInterfaceFunction.BeginInitialize", delegate (DtmOperationContext op)
             { }, callback, asyncState);
-            GuiComponent.DtmOperation.Start(dtmOperation);
+            GuiComponent.DtmOperation.Start(dtmOperation, Fdt.Dtm.CommonComponent.Contract.DtmOperations.DtmOperationExecutionType.Sequentially);
 
             return dtmOperation;
         }
@@ -89,7 +89,7 @@ namespace Altatec.Comm.Dtm.UserInterface
                 },
                 callback,
                 asyncState);
-            GuiComponent.DtmOperation.Start(dtmOperation);
+            GuiComponent.DtmOperation.Start(dtmOperation, Fdt.Dtm.CommonComponent.Contract.DtmOperations.DtmOperationExecutionType.Sequentially);
 
             return dtmOperation;
         }

@@ -6,7 +6,6 @@ using System.Threading;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
 using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters;
 using Fdt.Dtm.CommonComponent.Core.Managers;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;

@@ -248,38 +248,22 @@ namespace Fdt.Dtm
         Undefined,
         Generic,
         Device,
-        DeviceDtm,
-        DeviceShadow,
         DeviceAndShadowCompositeDTM,
         Communication,
-        CommunicationDtm,
-        CommDtm,
         Gateway,
-        GatewayDtm,
-        GatewayDevice,
         StandaloneGateway,
         StandaloneGatewayChild,
         StandaloneGatewayParent,
         RemoteIOGateway,
         Remote,
-        Module,
-        ModuleDtm,
         ModuleDevice,
-        Block,
-        BlockDtm,
         BlockDevice,
-        FunctionBlock,
         Host,
         HostComponent,
         Display,
-        Executive,
-        Telralor,
         TechnologyDtm,
         PrimaryToNetworkLink,
-        PrimaryToSecondaryLink,
-        OperationalMachine,
-        ProtocolMachine,
-        ComInterface
+        PrimaryToSecondaryLink
     }
 
     public enum OnlineState
@@ -296,12 +280,7 @@ namespace Fdt.Dtm
     public enum DeviceTypeCheckResult
     {
         OkWithCurrentCommunication,
-        DeviceMatch,
-        Success,
-        Pass,
-        DeviceTypeCheckFailed,
-        DeviceTypeCheckRejected,
-        Failed
+        DeviceTypeCheckRejected
     }
 
     public enum DeviceTypeCheckMode

@@ -1,30 +1,22 @@
 using System;
 using System.Linq;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
 using Fdt.Dtm.CommonComponent.Infrastructure;
-using Fdt.Dtm.CommonComponent.Core.Infrastructure;
-using Fdt.Dtm.CommonComponent.Core.Interfaces;
 using Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
-using Fdt.Dtm.CommonComponent.InfoBuilder.Models.Dtm;
-using Fdt.Dtm.CommonComponent.InfoBuilder.Models.Geo;
+using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Infrastructure.StateMachines;
 using Fdt.Communication;
-using Fdt.Dtm.CommonComponent.Infrastructure.ThreadExtensions;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.IHardwareInformation;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ICommunicationChannel.IOnlineOperationChannel;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ICommunicationChannel.ICommunicationChannel;
 using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ParentChannel;
-using Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
-using IDtm = Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.IDtm;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ParentChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
 using ISubscription = Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel.ISubscription;
 
 namespace Fdt.Dtm.CommonComponent.Core.Managers
@@ -97,7 +89,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
         private void OnOnlineStateChanged(DtmOnlineState currentState)
         {
             //delegate the event to the outside world
-            OnlineState onlineState = ConvertOnlineState(currentState, _ParentConnection.GetDeviceTypeCheckResult() == DeviceTypeCheckResult.DeviceMatch);
+            OnlineState onlineState = ConvertOnlineState(currentState, _ParentConnection.GetDeviceTypeCheckResult() == DeviceTypeCheckResult.DeviceTypeCheckRejected);
 
             InternalSignal.CommonComponent.CommunicationManager.RaiseOnlineStateChangedEventParameters p = new InternalSignal.CommonComponent.CommunicationManager.RaiseOnlineStateChangedEventParameters(currentState, onlineState, null);
 
@@ -313,7 +305,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
         public OnlineState FdtOnlineState
         {
-            get { return ConvertOnlineState(_OnlineStateMachine.CurrentState, _ParentConnection.GetDeviceTypeCheckResult() == DeviceTypeCheckResult.DeviceMatch); }
+            get { return ConvertOnlineState(_OnlineStateMachine.CurrentState, _ParentConnection.GetDeviceTypeCheckResult() == DeviceTypeCheckResult.DeviceTypeCheckRejected); }
         }
 
         #endregion

@@ -12,8 +12,8 @@ using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
+using ICommunicationController = Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ICommunicationController;
+using IChildCommunication = Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel.IChildCommunication;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using DtmSignal = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.IDtm;
 using ParentChannelSignal = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ParentChannel;
@@ -103,7 +103,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 						() => enableCommunicationSignal.Parameters.CommunicationChannelProxy.SupportedProtocols,
 						_Logger,
 						_LifetimeManager.ExecutionEngine.OutgoingSignalConnector,
-						call: true);
+						logCallScope: true);
 
 					// Check whether we support any of the provided protocols.
 					CheckSupportedProtocols(parentChannelSupportedProtocols);
@@ -202,7 +202,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 					},
 					_Logger,
 					_InteractionController.OutgoingSignalConnector,
-					call: true);
+					logCallScope: true);
 			}
 			catch (FdtInvalidStateException)
 			{
@@ -284,7 +284,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 				},
 				_Logger,
 				_InteractionController.OutgoingSignalConnector,
-				call: true);
+				logCallScope: true);
 
 			// Clean up, release the settings, abort everything ala disturb.
 			SignalExecutionExtension.Execute(CommonComponentSignal.CommunicationManager.Finalize,
@@ -293,7 +293,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 				},
 				_Logger,
 				_InteractionController.IncomingSignalConnector,
-				call: true);
+				logCallScope: true);
 
 			disableCommunicationSignal.SetExecutionResult(VoidSignalResult.Value);
 		}
@@ -355,7 +355,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 				() => { },
 				_Logger,
 				_InteractionController.OutgoingSignalConnector,
-				call: true);
+				logCallScope: true);
 
 			endStopCommunicationSignal.SetExecutionResult(VoidSignalResult.Value);
 		}
@@ -530,7 +530,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 						() => _LifetimeManager.DeviceModel.ChildCommunicationChannel.Communication.CancelConnect(asyncResult),
 						_Logger,
 						_InteractionController.OutgoingSignalConnector,
-						call: true);
+						logCallScope: true);
 				}
 				);
 

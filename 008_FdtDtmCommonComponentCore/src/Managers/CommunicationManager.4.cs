@@ -2,17 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fdt.Communication;
-using Fdt.Dtm.CommonComponent.Contract.Capabilities;
 using Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ParentCommunicationChannel;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
-using Fdt.Dtm.CommonComponent.Core.SignalExecution.Exceptions;
-using Fdt.Dtm.CommonComponent.Core.ValidationTools.ConditionVerifier;
-using Fdt.Dtm.CommonComponent.InfoBuilder.DataObjects;
 using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 
@@ -32,16 +27,16 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 beginDisconnectSignal,
                 _Logger,
                 _InteractionController,
-                InitNestedAsyncSignalAction: () =>
+                initNestedAsyncSignalAction: () =>
                 {
                     if (connection.IsAborted)
                     {
                         throw ExceptionFactory.FdtConnectionAbortedException(this, _Logger, "The Connection {0} on channel '{1}' is aborted.", connection.CommunicationReference, connection.ChannelId);
                     }
                 },
-                BeginNestedAsyncSignalAction: (ProgressCallback progressCallback, AsyncCallback asyncCallback) => _LifetimeManager.DeviceModel.ChildCommunicationChannel.Communication.BeginDisconnect(connection.ChannelId, beginDisconnectSignal.Parameters.Request, progressCallback, asyncCallback),
-                NestedSignalCallbackAction: (asyncResult) => connection.SetPendingDisconnectCallback(asyncResult, beginDisconnectSignal, ExecuteChildBeginDisconnectCallback),
-                FinishNestedAsyncSignalAction: (unhandledException) =>
+                beginNestedAsyncSignalAction: (ProgressCallback progressCallback, AsyncCallback asyncCallback) => _LifetimeManager.DeviceModel.ChildCommunicationChannel.Communication.BeginDisconnect(connection.ChannelId, beginDisconnectSignal.Parameters.Request, progressCallback, asyncCallback, null),
+                nestedSignalCallbackAction: (asyncResult) => connection.SetPendingDisconnectCallback(asyncResult, beginDisconnectSignal, ExecuteChildBeginDisconnectCallback),
+                finishNestedAsyncSignalAction: (unhandledException) =>
                 {
                     if (unhandledException != null)
                     {
@@ -53,7 +48,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                         beginDisconnectSignal.SetExecutionResult(unhandledException);
                     }
                 },
-                AfterNestedAsyncSignalAction: null,
+                afterNestedAsyncSignalAction: null,
                 true);
         }
 
@@ -194,9 +189,9 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 beginCommunicationRequestSignal,
                 _Logger,
                 _InteractionController,
-                InitNestedAsyncSignalAction: () => CheckChildCommunicationRequest(beginCommunicationRequestSignal, connection),
-                BeginNestedAsyncSignalAction: (ProgressCallback<FdtList<TransactionResponse>> progressCallback, AsyncCallback asyncCallback) => _LifetimeManager.DeviceModel.ChildCommunicationChannel.Communication.BeginCommunicationRequest(connection.ChannelId, requestList, communicationReference, progressCallback, asyncCallback),
-                NestedSignalCallbackAction: (asyncResult) =>
+                initNestedAsyncSignalAction: () => CheckChildCommunicationRequest(beginCommunicationRequestSignal, connection),
+                beginNestedAsyncSignalAction: (ProgressCallback<FdtList<TransactionResponse>> progressCallback, AsyncCallback asyncCallback) => _LifetimeManager.DeviceModel.ChildCommunicationChannel.Communication.BeginCommunicationRequest(connection.ChannelId, requestList, communicationReference, progressCallback, asyncCallback, null),
+                nestedSignalCallbackAction: (asyncResult) =>
                 {
                     try
                     {
@@ -251,8 +246,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                         throw;
                     }
                 },
-                FinishNestedAsyncSignalAction: null,
-                AfterNestedAsyncSignalAction: () => FinishAndStartNextChildCommunicationRequest(connection, beginCommunicationRequestSignal));
+                finishNestedAsyncSignalAction: null,
+                afterNestedAsyncSignalAction: () => FinishAndStartNextChildCommunicationRequest(connection, beginCommunicationRequestSignal));
         }
 
         private void ProcessChildCancelCommunicationRequest(ISignal processingSignal)
@@ -263,7 +258,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 () => _LifetimeManager.DeviceModel.ChildCommunicationChannel.Communication.CancelCommunicationRequest(asyncResult),
                 _Logger, 
                 _InteractionController.OutgoingSignalConnector,
-                abortIfExceptionOccurs: true));
+                logCallScope: true));
             cancelCommunicationRequestSignal.SetExecutionResult(VoidSignalResult.Value);
         }
 
@@ -281,7 +276,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 beginScanRequestSignal,
                 _Logger,
                 _InteractionController,
-                InitNestedAsyncSignalAction: () => 
+                initNestedAsyncSignalAction: () => 
                 {
                     if (string.IsNullOrEmpty(channelId))
                     {
@@ -300,8 +295,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
                     RegisterScanRequest();
                 },
-                BeginNestedAsyncSignalAction: (ProgressCallback<FdtList<DeviceScanInfo>> progressCallback, AsyncCallback asyncCallback) => _LifetimeManager.DeviceModel.ChildCommunicationChannel.Scanning.BeginScanRequest(channelId, request, progressCallback, asyncCallback),
-                NestedSignalCallbackAction: (asyncResult) =>
+                beginNestedAsyncSignalAction: (ProgressCallback<FdtList<DeviceScanInfo>> progressCallback, AsyncCallback asyncCallback) => _LifetimeManager.DeviceModel.ChildCommunicationChannel.Scanning.BeginScanRequest(channelId, request, progressCallback, asyncCallback, null),
+                nestedSignalCallbackAction: (asyncResult) =>
                 {
                     FdtList<DeviceScanInfo> scanInfoList = _LifetimeManager.DeviceModel.ChildCommunicationChannel.Scanning.EndScanRequest(asyncResult);
 
@@ -312,8 +307,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
                     beginScanRequestSignal.SetExecutionResult(scanInfoList);
                 },
-                FinishNestedAsyncSignalAction: null,
-                AfterNestedAsyncSignalAction: () => UnregisterScanRequest());
+                finishNestedAsyncSignalAction: null,
+                afterNestedAsyncSignalAction: () => UnregisterScanRequest());
         }
 
         private void ProcessChildCancelScanRequest(ISignal processingSignal)
@@ -324,7 +319,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 () => _LifetimeManager.DeviceModel.ChildCommunicationChannel.Scanning.CancelScanRequest(asyncResult),
                 _Logger,
                 _InteractionController.OutgoingSignalConnector,
-                abortIfExceptionOccurs: true));
+                logCallScope: true));
             cancelScanRequestSignal.SetExecutionResult(VoidSignalResult.Value);
         }
 

@@ -5,11 +5,12 @@ using Fdt.Communication;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
 using Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
+using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 
 namespace Fdt.Dtm.CommonComponent.Core.Managers
@@ -32,11 +33,11 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
             childConnection.RegisterSubscription(subscriptionCallback);
 
             _SignalProcessor.StartNestedAsyncSignal<IChildSubscribtion>(
-                code: IChildSubscribtion.BeginSubscriptionInitialization,
-                signal: signal,
+                signalType: IChildSubscribtion.BeginSubscriptionInitialization,
+                parentSignal: signal,
                 logger: _Logger,
                 interactionController: _InteractionController,
-                initAction: () =>
+                initNestedAsyncSignalAction: () =>
                 {
                     if (string.IsNullOrEmpty(channelId))
                     {
@@ -59,17 +60,17 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                         throw ExceptionFactory.FdtConnectionAbortedException(this, _Logger, "The connection was aborted.");
                     }
                 },
-                beginAction: (progressCallback, asyncCallback) =>
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                 {
                     return _LifetimeManager.DeviceModel.ChildCommunicationChannel.Subscription.BeginSubscriptionInitialization(
                         channelId,
                         subscribeRequest,
-                        progressCallback: progressCallback,
+                        progress: progressCallback,
                         subscriptionCallback: SubscriptionCallbackFromChildChannelDtm,
-                        asyncCallback: asyncCallback,
+                        callback: asyncCallback,
                         asyncState: null);
                 },
-                callbackAction: (asyncResult) =>
+                nestedSignalCallbackAction: (asyncResult) =>
                 {
                     var subscribeResponse = _LifetimeManager.DeviceModel.ChildCommunicationChannel.Subscription.EndSubscriptionInitialization(asyncResult);
                     if (subscribeResponse == null)
@@ -86,7 +87,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
                     signal.SetExecutionResult(subscribeResponse);
                 },
-                finishAction: (unhandledException) =>
+                finishNestedAsyncSignalAction: (unhandledException) =>
                 {
                     if (unhandledException != null)
                     {
@@ -110,11 +111,11 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
             var childConnection = GetChildConnection(unsubscribeRequest.CommunicationReference);
 
             _SignalProcessor.StartNestedAsyncSignal<IChildSubscribtion>(
-                code: IChildSubscribtion.BeginSubscriptionTermination,
-                signal: signal,
+                signalType: IChildSubscribtion.BeginSubscriptionTermination,
+                parentSignal: signal,
                 logger: _Logger,
                 interactionController: _InteractionController,
-                initAction: () =>
+                initNestedAsyncSignalAction: () =>
                 {
                     if (string.IsNullOrEmpty(channelId))
                     {
@@ -138,16 +139,16 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                             this, _Logger, "The UnsubscribeRequest CommunicationReference {0} doesn't match the active subscription.", unsubscribeRequest.CommunicationReference);
                     }
                 },
-                beginAction: (progressCallback, asyncCallback) =>
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                 {
                     return _LifetimeManager.DeviceModel.ChildCommunicationChannel.Subscription.BeginSubscriptionTermination(
                         channelId,
                         unsubscribeRequest,
-                        progressCallback: progressCallback,
-                        asyncCallback: asyncCallback,
+                        progress: progressCallback,
+                        callback: asyncCallback,
                         asyncState: null);
                 },
-                callbackAction: (asyncResult) =>
+                nestedSignalCallbackAction: (asyncResult) =>
                 {
                     var unsubscribeResponse = _LifetimeManager.DeviceModel.ChildCommunicationChannel.Subscription.EndSubscriptionTermination(asyncResult);
                     if (unsubscribeResponse == null)
@@ -248,7 +249,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                     logger: logger,
                     signalConnector: interactionController.OutgoingSignalConnector,
                     roleContainer: null,
-                    verifySignal: true);
+                    logCallScope: true);
 
                 signal.SetExecutionResult(VoidSignalResult.Value);
             }
@@ -315,7 +316,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                     logger: logger,
                     signalConnector: interactionController.OutgoingSignalConnector,
                     roleContainer: null,
-                    verifySignal: true);
+                    logCallScope: true);
 
                 signal.SetExecutionResult(VoidSignalResult.Value);
             }
@@ -333,12 +334,12 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
             var protocolId = signal.Parameters.ProtocolId;
             _OnlineOperationActive = true;
 
-            _SignalProcessor.StartNestedAsyncSignal<IHardwareInformation>(
-                IHardwareInformation.BeginHardwareScan,
+            _SignalProcessor.StartNestedAsyncSignal<CustomCodeSignal.DeviceModel.IHardwareInformation>(
+                CustomCodeSignal.DeviceModel.IHardwareInformation.BeginHardwareScan,
                 signal,
                 _Logger,
                 _InteractionController,
-                initAction: () =>
+                initNestedAsyncSignalAction: () =>
                 {
                     var busCategoriesDm = _ConfigurationManager.GetActiveDeviceTypeBusCategories();
                     try
@@ -351,11 +352,11 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                         throw ExceptionFactory.FdtOperationFailedException(this, _Logger, e, "Specified protocol Id is not supported.");
                     }
                 },
-                beginAction: (progressCallback, asyncCallback) =>
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                 {
                     return _LifetimeManager.DeviceModel.HardwareInformation.BeginHardwareScan(protocolId, progressCallback, asyncCallback, null);
                 },
-                callbackAction: (asyncResult) =>
+                nestedSignalCallbackAction: (asyncResult) =>
                 {
                     // endoperation
                     var result = _LifetimeManager.DeviceModel.HardwareInformation.EndHardwareScan(asyncResult);
@@ -371,7 +372,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
                     signal.SetExecutionResult(result);
                 },
-                afterFinishAction: () =>
+                afterNestedAsyncSignalAction: () =>
                 {
                     // Online operation finished, no other online operations are allowed during this one is running
                     _OnlineOperationActive = false;
@@ -384,7 +385,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
             _SignalProcessor.CancelNestedOperation(
                     signal.Parameters.CancellingSignal,
-                    beginCancelAction: (asyncResult) =>
+                    cancelAction: (asyncResult) =>
                     {
                         // BeginCancel
                         Signals.CustomCodeSignal.DeviceModel.IHardwareInformation.CancelHardwareScan.Execute(
@@ -404,24 +405,24 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
             _OnlineOperationActive = true;
 
-            _SignalProcessor.StartNestedAsyncSignal<IOnlineOperation>(
-                IOnlineOperation.BeginReadDataFromDevice,
+            _SignalProcessor.StartNestedAsyncSignal<CustomCodeSignal.DeviceModel.IOnlineOperation>(
+                CustomCodeSignal.DeviceModel.IOnlineOperation.BeginReadDataFromDevice,
                 signal,
                 _Logger,
                 _InteractionController,
-                initAction: null,
-                beginAction: (progressCallback, asyncCallback) =>
+                initNestedAsyncSignalAction: null,
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                 {
                     return _LifetimeManager.DeviceModel.OnlineOperations.BeginReadDataFromDevice(progressCallback, asyncCallback, null);
                 },
-                callbackAction: (asyncResult) =>
+                nestedSignalCallbackAction: (asyncResult) =>
                 {
                     // endoperation
                     _LifetimeManager.DeviceModel.OnlineOperations.EndReadDataFromDevice(asyncResult);
 
                     signal.SetExecutionResult(VoidSignalResult.Value);
                 },
-                afterFinishAction: () =>
+                afterNestedAsyncSignalAction: () =>
                 {
                     // Online operation finished, no other online operations are allowed during this one is running
                     _OnlineOperationActive = false;
@@ -434,7 +435,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
             _SignalProcessor.CancelNestedOperation(
                     signal.Parameters.CancellingSignal,
-                    beginCancelAction: (asyncResult) =>
+                    cancelAction: (asyncResult) =>
                     {
                         // BeginCancel
                         Signals.CustomCodeSignal.DeviceModel.IOnlineOperation.CancelReadDataFromDevice.Execute(
@@ -453,24 +454,24 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
             var signal = Signals.FdtSignal.Dtm.IOnlineOperation.BeginWriteDataToDevice.Cast(processingSignal);
             _OnlineOperationActive = true;
 
-            _SignalProcessor.StartNestedAsyncSignal<IOnlineOperation>(
-                IOnlineOperation.BeginWriteDataToDevice,
+            _SignalProcessor.StartNestedAsyncSignal<CustomCodeSignal.DeviceModel.IOnlineOperation>(
+                CustomCodeSignal.DeviceModel.IOnlineOperation.BeginWriteDataToDevice,
                 signal,
                 _Logger,
                 _InteractionController,
-                initAction: null,
-                beginAction: (progressCallback, asyncCallback) =>
+                initNestedAsyncSignalAction: null,
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                 {
                     return _LifetimeManager.DeviceModel.OnlineOperations.BeginWriteDataToDevice(progressCallback, asyncCallback, null);
                 },
-                callbackAction: (asyncResult) =>
+                nestedSignalCallbackAction: (asyncResult) =>
                 {
                     // endoperation
                     _LifetimeManager.DeviceModel.OnlineOperations.EndWriteDataToDevice(asyncResult);
 
                     signal.SetExecutionResult(VoidSignalResult.Value);
                 },
-                afterFinishAction: () =>
+                afterNestedAsyncSignalAction: () =>
                 {
                     // Online operation finished, no other online operations are allowed during this one is running
                     _OnlineOperationActive = false;
@@ -483,7 +484,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
             _SignalProcessor.CancelNestedOperation(
                     signal.Parameters.CancellingSignal,
-                    beginCancelAction: (asyncResult) =>
+                    cancelAction: (asyncResult) =>
                     {
                         // BeginCancel
                         Signals.CustomCodeSignal.DeviceModel.IOnlineOperation.CancelWriteDataToDevice.Execute(

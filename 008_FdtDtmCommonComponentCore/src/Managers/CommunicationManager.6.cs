@@ -6,10 +6,9 @@ using Fdt.Communication;
 using Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignals.Dtm;
-using Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent.CommunicationManager;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent.CommunicationManager;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
@@ -130,7 +129,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
             onlineStateChangedSignal.SetExecutionResult(VoidSignalResult.Value);
             _SignalProcessor.BeginProcessSignal(onlineStateChangedSignal.Identifier);
 
-            if (onlineStateChangedSignal.Parameters.DtmOnlineState != DtmOnlineState.Unknown)
+            if (onlineStateChangedSignal.Parameters.DtmOnlineState != DtmOnlineState.CommunicationNotAllowed)
             {
                 try
                 {

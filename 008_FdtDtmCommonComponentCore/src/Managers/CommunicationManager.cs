@@ -6,13 +6,6 @@ using Fdt.DataTypes;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 using Fdt.Dtm.CommonComponent.Infrastructure;
-using Fdt.Dtm.CommonComponent.Infrastructure.Communication;
-using Fdt.Dtm.CommonComponent.Infrastructure.Communication.Input;
-using Fdt.Dtm.CommonComponent.Infrastructure.Communication.Output;
-using Fdt.Dtm.CommonComponent.Infrastructure.Configuration;
-using Fdt.Dtm.CommonComponent.Infrastructure.Configuration.Info;
-using Fdt.Dtm.CommonComponent.Infrastructure.CustomCode;
-using Fdt.Dtm.CommonComponent.Infrastructure.CustomCode.Context;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement;
@@ -32,7 +25,6 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
         private readonly SignalProcessor _SignalProcessor;
         private readonly OnlineStateMachine _OnlineStateMachine;
         private readonly InteractionController<DtmOnlineState> _InteractionController;
-        public InteractionController<DtmOnlineState> InteractionController { get; }
 
         private readonly List<DtmConnection> _PendingChildConnections;
         private readonly DtmConnectionCollection _ChildConnections;
@@ -327,7 +319,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 DtmConnection parentConnection;
                 switch (deviceTypeCategory)
                 {
-                    case DtmCategory.Device:
+                    case DtmCategory.Communication:
                         parentConnection = new DtmConnection(
                             _ConfigurationManager.DtmSystemTag,
                             _UseChildSequentialCommunication,
@@ -339,7 +331,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                             _ConfigurationManager.DtmSystemTag,
                             abortCallback,
                             _UseParentSequentialCommunication,
-                            _LifetimeManager.DeviceModel.HasIChannels ? ConnectionType.ParentHostComponentDtmWithIChannels : ConnectionType.ParentHostComponentDtmWithoutIChannels, null,
+                            _LifetimeManager.DeviceModel.HasIChannels ? ConnectionType.ParentRealGatewayDtm : ConnectionType.ParentRealDeviceDtm, null,
                             _ParentConnection.CanDisconnectParentConnection);
                         break;
                     case DtmCategory.Gateway:
@@ -353,7 +345,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                             null,
                             _ParentConnection.CanDisconnectParentConnection);
                         break;
-                    case DtmCategory.DeviceShadow:
+                    case DtmCategory.Device:
                     case DtmCategory.DeviceAndShadowCompositeDTM:
                         parentConnection = new DtmConnection(
                             "ParentChannel",

@@ -117,14 +117,14 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
          {
             switch (deviceTypeCategory.Category)
             {
-               case DeviceTypeCategory.Executive:
-                  return DtmCategory.Executive;
-               case DeviceTypeCategory.FunctionBlock:
-                  return DtmCategory.FunctionBlock;
+               case DeviceTypeCategory.Device:
+                  return DtmCategory.Device;
+               case DeviceTypeCategory.CompositeDevice:
+                  return DtmCategory.DeviceAndShadowCompositeDTM;
                case DeviceTypeCategory.Gateway:
                   return DtmCategory.Gateway;
-               case DeviceTypeCategory.TELRALOR:
-                  return DtmCategory.Telralor;
+               case DeviceTypeCategory.Communication:
+                  return DtmCategory.Communication;
                default:
                   throw new NotImplementedException();
             }
@@ -132,12 +132,12 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
          if (activeDeviceType is IModuleTypeConfiguration)
          {
-            return DtmCategory.Module;
+            return DtmCategory.ModuleDevice;
          }
 
          if (activeDeviceType is IBlockTypeConfiguration)
          {
-            return DtmCategory.Block;
+            return DtmCategory.BlockDevice;
          }
 
          throw new NotImplementedException();
@@ -277,15 +277,15 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
       private void ProcessGetDtmInfo(ISignal processingSignal)
       {
-         Signal<FdtSignal.Dtm.IDtmInformation.GetDtmInfoParameters, FdtList<DtmInfo>> signal = FdtSignal.Dtm.IDtmInformation.GetDtmInfo.Cast(processingSignal);
-         FdtList<DtmInfo> typeIdentInfo = DtmInformationProvider.GetDtmInfo();
+         var signal = FdtSignal.Dtm.IDtmInformation.GetDtmInfo.Cast(processingSignal);
+         DtmInfo typeIdentInfo = DtmInformationProvider.GetDtmInfo();
          signal.SetExecutionResult(typeIdentInfo);
       }
 
       private void ProcessBeginGetSupportedTypes(ISignal processingSignal)
       {
-         Signal<FdtSignal.Dtm.IDtmInformation.BeginGetSupportedTypesParameters, IReadOnlyCollection<TypeInfo>> signal = FdtSignal.Dtm.IDtmInformation.BeginGetSupportedTypes.Cast(processingSignal);
-         IReadOnlyCollection<TypeInfo> typeInfos = DtmInformationProvider.GetSupportedTypes(processingSignal.Progress.ProgressCallback);
+         var signal = FdtSignal.Dtm.IDtmInformation.BeginGetSupportedTypes.Cast(processingSignal);
+         FdtList<TypeInfo> typeInfos = DtmInformationProvider.GetSupportedTypes(processingSignal.Progress.ProgressCallback);
          signal.SetExecutionResult(typeInfos);
       }
 
@@ -344,14 +344,14 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
       private void ProcessGetActiveType(ISignal processingSignal)
       {
-         Signal<FdtSignal.Dtm.IDtm.ActiveType.ActiveTypeParameters, TypeInfo> signal = FdtSignal.Dtm.IDtm.ActiveType.Get.Cast(processingSignal);
+         var signal = FdtSignal.Dtm.IDtm.ActiveType.Get.Cast(processingSignal);
          TypeInfo typeInfo = DtmInformationProvider.GetSupportedType(ActiveDeviceType);
          signal.SetExecutionResult(typeInfo);
       }
 
       private void ProcessGetFdtVersion(ISignal processingSignal)
       {
-         Signal<FdtSignal.Dtm.IDtm.FdtVersion.FdtVersionParameters, FdtVersion> signal = FdtSignal.Dtm.IDtm.FdtVersion.Get.Cast(processingSignal);
+         var signal = FdtSignal.Dtm.IDtm.FdtVersion.Get.Cast(processingSignal);
          signal.SetExecutionResult(DtmInformationProvider.FdtVersion);
       }
 

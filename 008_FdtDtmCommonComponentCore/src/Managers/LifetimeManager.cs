@@ -230,9 +230,9 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
             get { return _ConcurrentSignalController; }
         }
 
-        public IDtmComponent DtmComponent
+        public DtmComponent DtmComponent
         {
-            get { return _DtmComponent.Value; }
+            get { return (DtmComponent)_DtmComponent.Value; }
         }
 
         public DeadlockDetector DeadlockDetector
@@ -695,9 +695,37 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
         private void ProcessBeginConfigurationCall(ISignal processingSignal)
         {
             Signal<VoidSignalParameters, VoidSignalResult> signal = FdtSignal.Dtm.IDtm.BeginConfiguration.Cast(processingSignal);
-            InitializeDeviceModel(DatasetState.SavedData, null, signal.Progress);
+            InitializeDeviceModel(DatasetState.Initialized, null, signal.Progress);
             _ExecutionEngine.DtmStateMachine.BeginConfigurationSucceed = true;
             signal.SetExecutionResult(VoidSignalResult.Value);
+        }
+
+        /// <summary>
+        /// Creates the device model from the manifest, initializes it with the DTM component and connects its interfaces
+        /// to the managers.
+        /// </summary>
+        private void InitializeDeviceModel(DatasetState datasetState, FdtList<ChangedTopologyNodes> newChildTopology, OperationProgress progress)
+        {
+            IDeviceModel deviceModel = _DeviceModel.Value;
+
+            //The interfaces are read from the device model on each access until they are initialized below,
+            //so the device model can already declare its functions during IDeviceModel.Initialize(...).
+            _DeviceModelInterfaces = new DeviceModelInterfaces(deviceModel, _Logger, _DefaultInteractionController);
+            _FunctionManager.DeviceModel = _DeviceModelInterfaces;
+            _DeadlockDetectedAction = deviceModel.PossibleDeadlockDetected;
+
+            CustomCodeSignal.DeviceModel.IDeviceModel.Initialize.Execute(() =>
+            {
+                deviceModel.Initialize(DtmComponent, datasetState, newChildTopology, progress.ProgressCallback);
+            }, _Logger, _LifetimeManagerInteractionController.OutgoingSignalConnector, null, true);
+            _StateFlags[DeviceModelInitialized] = true;
+
+            _DeviceModelInterfaces.Initialize(_ConfigurationManager.GetDeviceTypeCategory(), _ConfigurationManager.GetActiveDeviceType().CommunicationSupport);
+            _DefaultDeviceRoleContainer.SetDeviceModelRoleAccess(_DeviceModelInterfaces);
+            _FunctionManager.Initialize();
+            _TopologyManager.Initialize();
+
+            _Logger.LogVerbose(this, "DeviceModel initialized.");
         }
 
         private void ProcessRunCall(ISignal processingSignal)
@@ -900,7 +928,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
         private void ProcessGetProcessDataCall(ISignal processingSignal)
         {
-            Signal<VoidSignalParameters, bool> signal = FdtSignal.Dtm.IDtm.ProcessData.Get.Cast(processingSignal);
+            Signal<IDeviceRoleContainer, bool> signal = FdtSignal.Dtm.IDtm.ProcessData.Get.Cast(processingSignal);
             signal.SetExecutionResult(_DeviceModelInterfaces.HasIProcessData);
         }
 
@@ -912,7 +940,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
         private void ProcessGetCommandFunctionCall(ISignal processingSignal)
         {
-            Signal<VoidSignalParameters, bool> signal = FdtSignal.Dtm.IDtm.CommandFunction.Get.Cast(processingSignal);
+            Signal<IDeviceRoleContainer, bool> signal = FdtSignal.Dtm.IDtm.CommandFunction.Get.Cast(processingSignal);
             signal.SetExecutionResult(_DeviceModelInterfaces.HasICommandFunction);
         }
 
@@ -924,13 +952,13 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
         private void ProcessGetComparisonCall(ISignal processingSignal)
         {
-            Signal<VoidSignalParameters, bool> signal = FdtSignal.Dtm.IDtm.Comparison.Get.Cast(processingSignal);
+            Signal<IDeviceRoleContainer, bool> signal = FdtSignal.Dtm.IDtm.Comparison.Get.Cast(processingSignal);
             signal.SetExecutionResult(_DeviceModelInterfaces.HasIComparison);
         }
 
         private void ProcessGetInstanceDataCall(ISignal processingSignal)
         {
-            Signal<VoidSignalParameters, VoidSignalResult> signal = FdtSignal.Dtm.IDtm.InstanceData.Get.Cast(processingSignal);
+            Signal<IDeviceRoleContainer, VoidSignalResult> signal = FdtSignal.Dtm.IDtm.InstanceData.Get.Cast(processingSignal);
             signal.SetExecutionResult(VoidSignalResult.Value);
         }
 
@@ -942,13 +970,13 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
         private void ProcessGetReportingCall(ISignal processingSignal)
         {
-            Signal<VoidSignalParameters, VoidSignalResult> signal = FdtSignal.Dtm.IDtm.Reporting.Get.Cast(processingSignal);
+            Signal<IDeviceRoleContainer, VoidSignalResult> signal = FdtSignal.Dtm.IDtm.Reporting.Get.Cast(processingSignal);
             signal.SetExecutionResult(VoidSignalResult.Value);
         }
 
         private void ProcessGetFunctionsCall(ISignal processingSignal)
         {
-            Signal<VoidSignalParameters, VoidSignalResult> signal = FdtSignal.Dtm.IDtm.Functions.Get.Cast(processingSignal);
+            Signal<IDeviceRoleContainer, VoidSignalResult> signal = FdtSignal.Dtm.IDtm.Functions.Get.Cast(processingSignal);
             signal.SetExecutionResult(VoidSignalResult.Value);
         }
 
@@ -1008,13 +1036,13 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
         private void ProcessGetDeviceDataCall(ISignal processingSignal)
         {
-            Signal<VoidSignalParameters, bool> signal = FdtSignal.Dtm.IDtm.DeviceData.Get.Cast(processingSignal);
+            Signal<IDeviceRoleContainer, bool> signal = FdtSignal.Dtm.IDtm.DeviceData.Get.Cast(processingSignal);
             signal.SetExecutionResult(_DeviceModelInterfaces.HasIDeviceData);
         }
 
         private void ProcessGetNetworkDataCall(ISignal processingSignal)
         {
-            Signal<VoidSignalParameters, VoidSignalResult> signal = FdtSignal.Dtm.IDtm.NetworkData.Get.Cast(processingSignal);
+            Signal<IDeviceRoleContainer, VoidSignalResult> signal = FdtSignal.Dtm.IDtm.NetworkData.Get.Cast(processingSignal);
             signal.SetExecutionResult(VoidSignalResult.Value);
         }
 

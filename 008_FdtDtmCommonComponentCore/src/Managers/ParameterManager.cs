@@ -414,7 +414,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 }
 
                 this._ConfigurationManager.SetActiveDeviceTypeInternal(newTypeIdParameters.NewTypeId);
-                datasetState = DatasetState.VersionUpgraded;
+                datasetState = DatasetState.Upgraded;
                 newChildTopology = null;
             }
             else if (parameters is FdtSignal.Dtm.IDtm.LoadDataWithNewChildTopologyParameters)
@@ -436,7 +436,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 }
 
                 this._ConfigurationManager.SetActiveDeviceTypeInternal(persistentData.ActiveDeviceType);
-                datasetState = newChildTopologyParameters.IsCloned ? DatasetState.Cloned : DatasetState.Valid;
+                datasetState = newChildTopologyParameters.IsCloned ? DatasetState.Cloned : DatasetState.Loaded;
                 newChildTopology = newChildTopologyParameters.NewChildTopology;
             }
             else

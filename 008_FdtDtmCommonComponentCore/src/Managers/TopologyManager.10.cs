@@ -6,7 +6,6 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
     using Contract;
     using Core.Signals;
     using Core.SignalExecution;
-    using DeviceRole;
     using Exceptions;
     using Fdt.Communication;
     using Infrastructure;
@@ -14,8 +13,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
     using Managers.LifetimeManagement;
     using Network;
     using Signals;
-    using Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
-    using Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel.ISubTopology;
+    using static Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
+    using static Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel.ISubTopology;
 
     /// <summary>
     /// Defines an instance of the internal DTM core IFDT framework Topology Manager.
@@ -89,7 +88,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                     signal,
                     _Logger,
                     _InteractionController,
-                    initSignalAction: () =>
+                    initNestedAsyncSignalAction: () =>
                                           {
                                               lock (_SyncObject)
                                               {
@@ -97,14 +96,14 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                                                   dtmSystemTagOfPredecessor, typeInfo);
                                               }
                                           },
-                    beginSignalAction: (progressCallback, asyncCallback) =>
+                    beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                                            _LifetimeManager.DeviceModel.ChildCommunicationChannel.SubTopology.
                                                BeginValidateAddChild(
                                                    channelId, typeInfo,
                                                    dtmSystemTag, dtmSystemTagOfPredecessor,
                                                    asyncCallback,
                                                    null),
-                    callbackSignalAction: delegate(IAsyncResult asyncResult)
+                    nestedSignalCallbackAction: delegate(IAsyncResult asyncResult)
                                               {
                                                   CheckParameters(asyncResult);
 
@@ -143,7 +142,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 signal,
                 _Logger,
                 _InteractionController,
-                initSignalAction: () =>
+                initNestedAsyncSignalAction: () =>
                                       {
                                           lock (_SyncObject)
                                           {
@@ -154,12 +153,12 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                               AddChildDtmToChannel(channelId, dtmSystemTag);
                                           }
                                       },
-                beginSignalAction: (progressCallback, asyncCallback) =>
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                                        _LifetimeManager.DeviceModel.ChildCommunicationChannel.SubTopology.
                                            BeginChildAdded(channelId, typeInfo, dtmSystemTag,
                                                            dtmSystemTagOfPredecessor, asyncCallback,
                                                            null),
-                callbackSignalAction: delegate(IAsyncResult asyncResult)
+                nestedSignalCallbackAction: delegate(IAsyncResult asyncResult)
                                           {
                                               CheckParameters(asyncResult);
                                               _LifetimeManager.DeviceModel.ChildCommunicationChannel.
@@ -167,7 +166,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                                   EndChildAdded(asyncResult);
                                               signal.SetExecutionResult(VoidSignalResult.Value);
                                           },
-                finishSignalAction: delegate(Exception unhandledException)
+                finishNestedAsyncSignalAction: delegate(Exception unhandledException)
                                         {
                                             if (unhandledException != null)
                                             {
@@ -195,7 +194,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 signal,
                 _Logger,
                 _InteractionController,
-                initSignalAction: () =>
+                initNestedAsyncSignalAction: () =>
                                       {
                                           lock (_SyncObject)
                                           {
@@ -211,14 +210,14 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                               }
                                           }
                                       },
-                beginSignalAction: (progressCallback, asyncCallback) =>
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                                        _LifetimeManager.DeviceModel.ChildCommunicationChannel.SubTopology.
                                            BeginValidateRemoveChild(
                                                channelId,
                                                dtmSystemTag,
                                                asyncCallback,
                                                null),
-                callbackSignalAction: delegate(IAsyncResult asyncResult)
+                nestedSignalCallbackAction: delegate(IAsyncResult asyncResult)
                                           {
                                               CheckParameters(asyncResult);
 
@@ -244,7 +243,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 signal,
                 _Logger,
                 _InteractionController,
-                initSignalAction: () =>
+                initNestedAsyncSignalAction: () =>
                                       {
                                           lock (_SyncObject)
                                           {
@@ -262,11 +261,11 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                               CheckAndClearChildValidationResult(channelId, dtmSystemTag);
                                           }
                                       },
-                beginSignalAction: (progressCallback, asyncCallback) =>
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                                        _LifetimeManager.DeviceModel.ChildCommunicationChannel.SubTopology.
                                            BeginChildRemoved(channelId,
                                                              dtmSystemTag, asyncCallback, null),
-                callbackSignalAction:
+                nestedSignalCallbackAction:
                     delegate(IAsyncResult asyncResult)
                         {
                             CheckParameters(asyncResult);
@@ -291,7 +290,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 signal,
                 _Logger,
                 _InteractionController,
-                initSignalAction: () =>
+                initNestedAsyncSignalAction: () =>
                                       {
                                           lock (_SyncObject)
                                           {
@@ -311,7 +310,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                               }
                                           }
                                       },
-                beginSignalAction:
+                beginNestedAsyncSignalAction:
                     (progressCallback, asyncCallback) =>
                     _LifetimeManager.DeviceModel.ChildCommunicationChannel.SubTopology.
                         BeginValidateRepositionChild(
@@ -320,7 +319,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                             dtmSystemTagOfPredecessor,
                             asyncCallback,
                             null),
-                callbackSignalAction: delegate(IAsyncResult asyncResult)
+                nestedSignalCallbackAction: delegate(IAsyncResult asyncResult)
                                           {
                                               CheckParameters(asyncResult);
 
@@ -348,7 +347,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 signal,
                 _Logger,
                 _InteractionController,
-                initSignalAction: () =>
+                initNestedAsyncSignalAction: () =>
                                       {
                                           lock (_SyncObject)
                                           {
@@ -358,13 +357,13 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                                                                  dtmSystemTagOfPredecessor);
                                           }
                                       },
-                beginSignalAction: (progressCallback, asyncCallback) =>
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                                        _LifetimeManager.DeviceModel.ChildCommunicationChannel.SubTopology.
                                            BeginChildRepositioned(
                                                channelId,
                                                dtmSystemTag, dtmSystemTagOfPredecessor, asyncCallback,
                                                null),
-                callbackSignalAction:
+                nestedSignalCallbackAction:
                     delegate(IAsyncResult asyncResult)
                         {
                             CheckParameters(asyncResult);
@@ -391,7 +390,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 signal,
                 _Logger,
                 _InteractionController,
-                initSignalAction: () =>
+                initNestedAsyncSignalAction: () =>
                                       {
                                           foreach (DeviceAddressInfo item in addressList)
                                           {
@@ -416,14 +415,14 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                               }
                                           }
                                       },
-                beginSignalAction: (progressCallback, asyncCallback) =>
+                beginNestedAsyncSignalAction: (progressCallback, asyncCallback) =>
                                        _LifetimeManager.DeviceModel.ChildCommunicationChannel.SubTopology.
                                            BeginSetChildrenAddresses(
                                                portMode,
                                                addressList, setAddressMode, progressCallback,
                                                asyncCallback,
                                                null),
-                callbackSignalAction: delegate(IAsyncResult asyncResult)
+                nestedSignalCallbackAction: delegate(IAsyncResult asyncResult)
                                           {
                                               CheckParameters(asyncResult);
 

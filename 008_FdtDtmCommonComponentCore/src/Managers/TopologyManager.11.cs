@@ -6,14 +6,12 @@ using Fdt.Communication;
 using Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame.ITopology;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame.ITopology;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame;
 using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Infrastructure.Mapping;
 using Fdt.Exceptions;
 using Fdt.Frame;
-using Fdt.Logging;
 
 namespace Fdt.Dtm.CommonComponent.Core.Managers
 {
@@ -286,7 +284,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
         {
             switch (_ConfigurationManager.GetDeviceTypeCategory())
             {
-                case DtmCategory.CommDtm:
+                case DtmCategory.Communication:
                     {
                         if (!(childTypeInfo is BlockTypeInfo))
                         {
@@ -294,7 +292,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                         }
                         break;
                     }
-                case DtmCategory.DeviceDtm:
+                case DtmCategory.Device:
                 case DtmCategory.TechnologyDtm:
                     {
                         if ((childTypeInfo is BlockTypeInfo) || (childTypeInfo is ModuleTypeInfo))
@@ -303,7 +301,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                         }
                         break;
                     }
-                case DtmCategory.GatewayDtm:
+                case DtmCategory.Gateway:
                     {
                         if (!(childTypeInfo is ModuleTypeInfo))
                         {
@@ -311,8 +309,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                         }
                         break;
                     }
-                case DtmCategory.ModuleDtm:
-                case DtmCategory.BlockDtm:
+                case DtmCategory.ModuleDevice:
+                case DtmCategory.BlockDevice:
                     {
                         return false;
                     }

@@ -1,13 +1,11 @@
 using System;
 using ErrorEventArgs = Fdt.Frame.ErrorEventArgs;
 using Fdt.Dtm.CommonComponent.Contract;
-using Fdt.Dtm.CommonComponent.Core.Managers.ConfigurationConverter;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame.ITopology;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.DtmInformation;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame.ITopology;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;

@@ -3,6 +3,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
   using System;
   using Fdt.Dtm.CommonComponent.Core.Signals;
   using Fdt.Dtm.CommonComponent.Core.SignalExecution;
+  using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
   using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
   using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
   using Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement;
@@ -255,8 +256,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                                    signal,
                                                    this._Logger,
                                                    this._LifetimeManager.ExecutionEngine,
-                                                   nestedAsyncSignalAction: (progressCallback, asyncCallback) => originalDtmProxy.Comparison.BeginDeviceDataCompare(progressCallback, asyncCallback, null),
-                                                   executeCallbackAction: (asyncResult) =>
+                                                   initNestedAsyncSignalAction: null, beginNestedAsyncSignalAction: (progressCallback, asyncCallback) => originalDtmProxy.Comparison.BeginDeviceDataCompare(progressCallback, asyncCallback, null),
+                                                   nestedSignalCallbackAction: (asyncResult) =>
                                                                           {
                                                                             this.CheckParameters(asyncResult);
                                                                             var result = originalDtmProxy.Comparison.EndDeviceDataCompare(asyncResult);
@@ -309,8 +310,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                                                                     "The datasetToCompare parameter is null.");
                                                      }
                                                    },
-                                                   nestedAsyncSignalAction: (progressCallback, asyncCallback) => originalDtmProxy.Comparison.BeginInstanceDataCompare(datasetToCompare, progressCallback, asyncCallback, null),
-                                                   executeCallbackAction: (asyncResult) =>
+                                                   beginNestedAsyncSignalAction: (progressCallback, asyncCallback) => originalDtmProxy.Comparison.BeginInstanceDataCompare(datasetToCompare, progressCallback, asyncCallback, null),
+                                                   nestedSignalCallbackAction: (asyncResult) =>
                                                                           {
                                                                             this.CheckParameters(asyncResult);
                                                                             var result = originalDtmProxy.Comparison.EndInstanceDataCompare(asyncResult);
@@ -352,8 +353,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                                    signal,
                                                    this._Logger,
                                                    this._LifetimeManager.ExecutionEngine,
-                                                   nestedAsyncSignalAction: (progressCallback, asyncCallback) => ((IData)originalDtmProxy.DeviceData).BeginGetDataInfo(progressCallback, asyncCallback, null),
-                                                   executeCallbackAction: (asyncResult) =>
+                                                   initNestedAsyncSignalAction: null, beginNestedAsyncSignalAction: (progressCallback, asyncCallback) => ((IData)originalDtmProxy.DeviceData).BeginGetDataInfo(progressCallback, asyncCallback, null),
+                                                   nestedSignalCallbackAction: (asyncResult) =>
                                                                           {
                                                                             this.CheckParameters(asyncResult);
                                                                             var result = ((IData)originalDtmProxy.DeviceData).EndGetDataInfo(asyncResult);

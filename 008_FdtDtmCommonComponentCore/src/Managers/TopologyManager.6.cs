@@ -11,23 +11,19 @@ using Fdt.Exceptions;
 using Fdt.Datatypes.Frame.Managers;
 using Fdt.Frame;
 using Fdt.Interfaces;
-using Fdt.Context;
 using Fdt.Managers;
 using Fdt.Dtm.DataAccess;
 using Fdt.Contexts;
 
 using Fdt.Dtm.CommonComponent.Core.Signals;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
-using Fdt.Dtm.CommonComponent.Core.Configuration;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Datatypes.Infrastructure;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame.DtmProxy;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame.DtmProxy;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame.DtmProxy;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame.DtmProxy;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
-using Fdt.Dtm.CommonComponent.Core.Managers.AuthenticationManagement;
-using Fdt.Dtm.CommonComponent.Core.Parameters;
 
 using CustomCodeDtmProxy = Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame.DtmProxy;
 using FdtSignalDtmProxy = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame.DtmProxy;
@@ -86,8 +82,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 (asyncResult) =>
                 {
                     FdtSignalDtmProxy.IDeviceData.CancelRead.Execute(() => dtmProxy.DeviceData.CancelRead(asyncResult), _Logger,
-                        outgoingConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector,
-                        deviceRoleContainer: signal.DeviceRoleContainer);
+                        signalConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector,
+                        roleContainer: signal.DeviceRoleContainer);
                 }
             );
 
@@ -135,8 +131,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 (asyncResult) =>
                 {
                     FdtSignalDtmProxy.IDeviceData.CancelWrite.Execute(() => dtmProxy.DeviceData.CancelWrite(asyncResult), _Logger,
-                        outgoingConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector,
-                        deviceRoleContainer: signal.DeviceRoleContainer);
+                        signalConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector,
+                        roleContainer: signal.DeviceRoleContainer);
                 }
             );
 
@@ -154,8 +150,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
             var dtmProxy = signal.Parameters;
             var result = FdtSignalDtmProxy.IDeviceData.ModifiedInDevice.Get.Execute
                 (() => dtmProxy.DeviceData.ModifiedInDevice, _Logger,
-                    outgoingConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector,
-                    deviceRoleContainer: signal.DeviceRoleContainer);
+                    signalConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector,
+                    roleContainer: signal.DeviceRoleContainer);
             signal.SetExecutionResult(result);
         }
 
@@ -182,8 +178,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
             CustomCodeDtmProxy.IDeviceData.DataInfoChanged.Execute(
                 () => deviceDataSignalAdapter.RaiseDataInfoChangedEvent(dtmSystemTag, changedAccessibleData), _Logger,
-                incomingConnector: _InteractionController.IncomingSignalConnector,
-                deviceRoleContainer: signal.DeviceRoleContainer);
+                signalConnector: _InteractionController.IncomingSignalConnector,
+                roleContainer: signal.DeviceRoleContainer);
 
             signal.SetExecutionResult(VoidSignalResult.Value);
         }
@@ -206,8 +202,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
             CustomCodeDtmProxy.IDeviceData.ModifiedInDeviceChanged.Execute(
                 () => deviceDataSignalAdapter.RaiseModifiedInDeviceChangedEvent(dtmSystemTag, modifiedOnline), _Logger,
-                incomingConnector: _InteractionController.IncomingSignalConnector,
-                deviceRoleContainer: signal.DeviceRoleContainer);
+                signalConnector: _InteractionController.IncomingSignalConnector,
+                roleContainer: signal.DeviceRoleContainer);
 
             signal.SetExecutionResult(VoidSignalResult.Value);
         }
@@ -253,7 +249,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 (asyncResult) =>
                 {
                     FdtSignalDtmProxy.IDtmMessaging.CancelSendMessages.Execute(() => dtmProxy.DtmMessaging.CancelSendMessages(asyncResult), _Logger,
-                        outgoingConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector);
+                        signalConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector);
                 }
             );
 
@@ -272,7 +268,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
             var result = FdtSignalDtmProxy.IDtmMessaging.PrivateMessageTypes.Get.Execute
                 (() => parameters.OriginalDtmProxy.DtmMessaging.PrivateMessageTypes, _Logger,
-                    outgoingConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector);
+                    signalConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector);
 
             signal.SetExecutionResult(result);
         }
@@ -318,7 +314,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 (asyncResult) =>
                 {
                     FdtSignalDtmProxy.IHardwareInformation.CancelHardwareScan.Execute(() => dtmProxy.HardwareInformation.CancelHardwareScan(asyncResult), _Logger,
-                        outgoingConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector);
+                        signalConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector);
                 }
             );
 
@@ -365,8 +361,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                 (asyncResult) =>
                 {
                     FdtSignalDtmProxy.IInstanceData.CancelGetDataInfo.Execute(() => dtmProxy.InstanceData.CancelGetDataInfo(asyncResult), _Logger,
-                        outgoingConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector,
-                        deviceRoleContainer: signal.DeviceRoleContainer);
+                        signalConnector: _LifetimeManager.ExecutionEngine.OutgoingSignalConnector,
+                        roleContainer: signal.DeviceRoleContainer);
                 }
             );
 

@@ -10,9 +10,9 @@ using Fdt.Datatypes;
 using Fdt.Dtm.Channels;
 using Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame;
 using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
@@ -219,7 +219,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 							}
 
 							// Child DTM tag is valid, we can add it to the DTM channel
-							Debug.AssertFdt(!communicationChannel.AddedChildDtms.Contains(childChange.NewTopologyNode.DtmSystemTag));
+							System.Diagnostics.Debug.Assert(!communicationChannel.AddedChildDtms.Contains(childChange.NewTopologyNode.DtmSystemTag));
 							communicationChannel.AddedChildDtms.Add(childChange.NewTopologyNode.DtmSystemTag);
 
 							childChangesPerChannel[oldParentInfo.ChannelId] = childChangesPerChannel.ContainsKey(oldParentInfo.ChannelId)
@@ -294,7 +294,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
 		private void ProcessBeginSendMessages(ISignal processingSignal)
 		{
-			Signal<IDtmMessaging.BeginSendMessagesParameters, FdtList<DtmResponseMessage>> signal = IDtmMessaging.BeginSendMessages.Cast(processingSignal);
+			Signal<FdtSignal.Dtm.IDtmMessaging.BeginSendMessagesParameters, FdtList<DtmResponseMessage>> signal = FdtSignal.Dtm.IDtmMessaging.BeginSendMessages.Cast(processingSignal);
 			FdtList<DtmRequestMessage> requests = signal.Parameters.Requests;
 
 			if (_LifetimeManager.DeviceModel.DtmMessageConnector == null)
@@ -334,7 +334,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
 		private void ProcessCancelSendMessages(ISignal processingSignal)
 		{
-			Signal<CancelSignalParameters, VoidSignalResult> signal = IDtmMessaging.CancelSendMessages.Cast(processingSignal);
+			Signal<CancelSignalParameters, VoidSignalResult> signal = FdtSignal.Dtm.IDtmMessaging.CancelSendMessages.Cast(processingSignal);
 
 			if (_LifetimeManager.DeviceModel.DtmMessageConnector == null)
 			{
@@ -364,7 +364,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
 		private void ProcessGetPrivateMessageTypes(ISignal processingSignal)
 		{
-			Signal<VoidSignalParameters, DtmMessageTypes> signal = IDtmMessaging.PrivateMessageTypes.Get.Cast(processingSignal);
+			Signal<VoidSignalParameters, DtmMessageTypes> signal = FdtSignal.Dtm.IDtmMessaging.PrivateMessageTypes.Get.Cast(processingSignal);
 
 			DtmMessageTypes result = CreateDtmMessageTypes();
 
@@ -510,7 +510,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 					}
 					else
 					{
-						Debug.AssertFdt(type.IsSubclassOf(typeof(DtmEventMessage)));
+						System.Diagnostics.Debug.Assert(type.IsSubclassOf(typeof(DtmEventMessage)));
 						eventMessageTypes.Add(new MessageType(type.AssemblyQualifiedName));
 					}
 				}

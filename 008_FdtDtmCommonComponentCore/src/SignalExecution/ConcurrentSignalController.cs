@@ -4,11 +4,11 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
    using System.Collections.Generic;
    using System.Linq;
    using Fdt.Dtm.CommonComponent.Core.Signals;
-   using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
-   using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel;
-   using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
-   using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
-   using Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
+   using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
+   using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel;
+   using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
+   using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
+   using static Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
    using JetBrains.Annotations;
    using ICommunicationChannelChild = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel.ICommunication;
    using ICommunicationChannelParent = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ParentChannel.ICommunication;

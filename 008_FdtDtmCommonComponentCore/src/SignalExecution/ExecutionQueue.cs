@@ -32,8 +32,8 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
          lock (signalQueue)
          {
             result = _ActiveSignalOperation == null && _SignalQueue.Count == 0
-               ? EnqueueOperationStatus.ActivateImmediately
-               : EnqueueOperationStatus.CreatePending;
+               ? EnqueueOperationStatus.First
+               : EnqueueOperationStatus.Pending;
 
             _SignalQueue.Enqueue(signalOperation);
             _SignalOperationNames.Add(signalOperation.SignalNameWithId);
@@ -51,8 +51,8 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
          lock (taskQueue)
          {
             result = _ActiveTaskOperation == null && _TaskQueue.Count == 0
-               ? EnqueueOperationStatus.ActivateImmediately
-               : EnqueueOperationStatus.CreatePending;
+               ? EnqueueOperationStatus.First
+               : EnqueueOperationStatus.Pending;
 
             _TaskQueue.Enqueue(signalOperation);
             _TaskOperationNames.Add(signalOperation.SignalNameWithId);

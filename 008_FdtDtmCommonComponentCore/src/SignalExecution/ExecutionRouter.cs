@@ -1,11 +1,11 @@
 using System;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame.Storage;
-using Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.DeviceModel.ChildCommunicationChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame.Storage;
+using static Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using ICommunicationChannel = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel;
 
@@ -73,17 +73,17 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
         private void ConfigureFdtSignalRouting()
         {
             // Dtm Signals
-            this._SignalProcessor.RegisterProcessingAction<IDtm>(this.SendToLifetimeManager);
-            this._SignalProcessor.RegisterProcessingAction(IDtm.DtmSystemGuiLabel, this.SendToConfigurationManager);
-            this._SignalProcessor.RegisterProcessingAction(IDtm.DtmSystemTag, this.SendToConfigurationManager);
-            this._SignalProcessor.RegisterProcessingAction(IDtm.ActiveType, this.SendToConfigurationManager);
-            this._SignalProcessor.RegisterProcessingAction(IDtm.FdtVersion, this.SendToConfigurationManager);
-            this._SignalProcessor.RegisterProcessingAction(IDtm.EnableCommunication, this.SendToCommunicationManager);
-            this._SignalProcessor.RegisterProcessingAction(IDtm.DisableCommunication, this.SendToCommunicationManager);
-            this._SignalProcessor.RegisterProcessingAction(IDtm.StopCommunication, this.SendToCommunicationManager);
-            this._SignalProcessor.RegisterProcessingAction<IDtmInformation>(this.SendToConfigurationManager);
-            this._SignalProcessor.RegisterProcessingAction<IDtmUiMessaging>(this.SendToFunctionManager);
-            this._SignalProcessor.RegisterProcessingAction<IDtmMessaging>(this.SendToTopologyManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IDtm>(this.SendToLifetimeManager);
+            this._SignalProcessor.RegisterProcessingAction(Signals.FdtSignal.Dtm.IDtm.DtmSystemGuiLabel, this.SendToConfigurationManager);
+            this._SignalProcessor.RegisterProcessingAction(Signals.FdtSignal.Dtm.IDtm.DtmSystemTag, this.SendToConfigurationManager);
+            this._SignalProcessor.RegisterProcessingAction(Signals.FdtSignal.Dtm.IDtm.ActiveType, this.SendToConfigurationManager);
+            this._SignalProcessor.RegisterProcessingAction(Signals.FdtSignal.Dtm.IDtm.FdtVersion, this.SendToConfigurationManager);
+            this._SignalProcessor.RegisterProcessingAction(Signals.FdtSignal.Dtm.IDtm.EnableCommunication, this.SendToCommunicationManager);
+            this._SignalProcessor.RegisterProcessingAction(Signals.FdtSignal.Dtm.IDtm.DisableCommunication, this.SendToCommunicationManager);
+            this._SignalProcessor.RegisterProcessingAction(Signals.FdtSignal.Dtm.IDtm.StopCommunication, this.SendToCommunicationManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IDtmInformation>(this.SendToConfigurationManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IDtmUiMessaging>(this.SendToFunctionManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IDtmMessaging>(this.SendToTopologyManager);
             this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IFunction>(this.SendToFunctionManager);
             this._SignalProcessor.RegisterProcessingAction<ICommandFunction>(this.SendToFunctionManager);
             this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.INetworkData>(this.SendToTopologyManager);
@@ -92,24 +92,24 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
             this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IDeviceData>(this.SendToParameterManager);
             this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IProcessData>(this.SendToParameterManager);
             this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IProcessImage>(this.SendToParameterManager);
-            this._SignalProcessor.RegisterProcessingAction<INetworkInfoValidation>(this.SendToParameterManager);
-            this._SignalProcessor.RegisterProcessingAction<IComparison>(this.SendToParameterManager);
-            this._SignalProcessor.RegisterProcessingAction<IReporting>(this.SendToParameterManager);
-            this._SignalProcessor.RegisterProcessingAction<IChildDtmEvents>(this.SendToParameterManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.INetworkInfoValidation>(this.SendToParameterManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IComparison>(this.SendToParameterManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IReporting>(this.SendToParameterManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IChildDtmEvents>(this.SendToParameterManager);
             
             // ChannelModel
             this._SignalProcessor.RegisterProcessingAction<IChannels>(this.SendToTopologyManager);
             this._SignalProcessor.RegisterProcessingAction<IPorts>(this.SendToTopologyManager);
 
             // Roles
-            this._SignalProcessor.RegisterProcessingAction<IDtmRoleAccess>(this.SendToLifetimeManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IDtmRoleAccess>(this.SendToLifetimeManager);
             this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.AccessControl.IDeviceCustomConfiguration>
                 (this.SendToParameterManager);
             this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.AccessControl.IInstanceCustomConfiguration>
                 (this.SendToParameterManager);
 
             // Frame
-            this._SignalProcessor.RegisterProcessingAction<IDataset>(
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Frame.Storage.IDataset>(
                 this.SendToParameterManager);
             
             // Frame.DtmProxy
@@ -128,7 +128,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
             this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IOnlineOperation>(this.SendToCommunicationManager);
 
             // HardwareInformation
-            this._SignalProcessor.RegisterProcessingAction<IHardwareInformation>(this.SendToCommunicationManager);
+            this._SignalProcessor.RegisterProcessingAction<Signals.FdtSignal.Dtm.IHardwareInformation>(this.SendToCommunicationManager);
 
             // CommunicationChannel
             this._SignalProcessor.RegisterProcessingAction(

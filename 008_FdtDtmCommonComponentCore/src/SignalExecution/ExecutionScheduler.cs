@@ -72,7 +72,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
             _Logger.LogVerbose(this, @"[{0}]: Start signal operation: Signal Name={1}, Id={2}.",
                 _Name, operation.Signal.FullName, operation.Signal.Identifier);
 
-            if (_SignalOperationQueue.EnqueueSignalOperation(operation) == EnqueuedInfo.NoActiveOperation)
+            if (_SignalOperationQueue.EnqueueSignalOperation(operation) == EnqueueOperationStatus.First)
             {
                 ScheduleSignalOperationExecution();
             }
@@ -103,7 +103,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
                     _Logger.LogVerbose(this, @"[{0}]: Enqueue task operation: Signal Name={1}, Id={2}.", 
                         _Name, operation.Signal.FullName, operation.Signal.Identifier);
                     _SignalOperationQueue.RemoveActiveSignalOperation(operation);
-                    if (_SignalOperationQueue.EnqueueTaskOperation(operation) == EnqueuedInfo.NoActiveOperation)
+                    if (_SignalOperationQueue.EnqueueTaskOperation(operation) == EnqueueOperationStatus.First)
                     {
                         ScheduleTaskOperationExecution();
                     }

@@ -6,7 +6,6 @@ using System.Text;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using Fdt.Dtm.CommonComponent.Core.Utilities;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;

@@ -7,9 +7,7 @@ using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
 using Fdt.Exceptions;
-using Fdt.Dtm.CommonComponent.Core.Signals.Extensions;
 using Fdt.Dtm.CommonComponent.Core.StaticFunctions2;
-using Fdt.Dtm.CommonComponent.Core.Validation;
 
 #endregion
 

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Threading;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal;
+using static Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;

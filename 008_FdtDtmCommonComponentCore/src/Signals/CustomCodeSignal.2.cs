@@ -6,10 +6,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
     using Fdt.Dtm.CommonComponent.Contract;
     using Fdt.Dtm.CommonComponent.Infrastructure;
     using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-    using Fdt.Dtm.CommonComponent.Infrastructure.Serialization;
     using Fdt.Dtm.DataAccess;
     using Fdt.Dtm.IO;
-    using Fdt.Dtm.Logging;
     using Fdt.Dtm.Network;
     using Fdt.Dtm.Reporting;
     using Fdt.Exceptions;
@@ -123,13 +121,13 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
                         }
 
                         public class BeginGetDataInfoParameters : DtmProxySignalParameters {
-                            internal BeginGetDataInfoParameters(IDtmProxy originalDtmProxy)
+                            internal BeginGetDataInfoParameters(Fdt.Frame.IDtmProxy originalDtmProxy)
                                 : base(originalDtmProxy) { }
                         }
 
                         public class BeginReadParameters : DtmProxySignalParameters {
                             public FdtList<ReadRequest> ReadRequests { get; private set; }
-                            internal BeginReadParameters(IDtmProxy originalDtmProxy, FdtList<ReadRequest> readRequests)
+                            internal BeginReadParameters(Fdt.Frame.IDtmProxy originalDtmProxy, FdtList<ReadRequest> readRequests)
                                 : base(originalDtmProxy) {
                                 this.ReadRequests = readRequests;
                             }
@@ -137,7 +135,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
 
                         public class BeginWriteParameters : DtmProxySignalParameters {
                             public FdtList<WriteRequest> WriteRequests { get; private set; }
-                            internal BeginWriteParameters(IDtmProxy originalDtmProxy, FdtList<WriteRequest> writeRequests)
+                            internal BeginWriteParameters(Fdt.Frame.IDtmProxy originalDtmProxy, FdtList<WriteRequest> writeRequests)
                                 : base(originalDtmProxy) {
                                 this.WriteRequests = writeRequests;
                             }
@@ -217,7 +215,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
                         public class GetAddressInfoParameters : DtmProxySignalParameters {
                             public Guid ProtocolId { get; private set; }
 
-                            internal GetAddressInfoParameters(IDtmProxy originalDtmProxy, Guid protocolId)
+                            internal GetAddressInfoParameters(Fdt.Frame.IDtmProxy originalDtmProxy, Guid protocolId)
                                 : base(originalDtmProxy) {
                                 this.ProtocolId = protocolId;
                             }
@@ -226,7 +224,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
                         public class GetNetworkDataInfoParameters : DtmProxySignalParameters {
                             public Guid ProtocolId { get; private set; }
 
-                            internal GetNetworkDataInfoParameters(IDtmProxy originalDtmProxy, Guid protocolId)
+                            internal GetNetworkDataInfoParameters(Fdt.Frame.IDtmProxy originalDtmProxy, Guid protocolId)
                                 : base(originalDtmProxy) {
                                 this.ProtocolId = protocolId;
                             }
@@ -235,7 +233,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
                         public class SetAddressInfoParameters : DtmProxySignalParameters {
                             public AddressInfo DeviceAddresses { get; private set; }
 
-                            internal SetAddressInfoParameters(IDtmProxy originalDtmProxy, AddressInfo deviceAddresses)
+                            internal SetAddressInfoParameters(Fdt.Frame.IDtmProxy originalDtmProxy, AddressInfo deviceAddresses)
                                 : base(originalDtmProxy) {
                                 this.DeviceAddresses = deviceAddresses;
                             }
@@ -244,13 +242,13 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
                         public class SetNetworkDataParameters : DtmProxySignalParameters {
                             public NetworkData NetworkData { get; private set; }
 
-                            internal SetNetworkDataParameters(IDtmProxy originalDtmProxy, NetworkData networkData)
+                            internal SetNetworkDataParameters(Fdt.Frame.IDtmProxy originalDtmProxy, NetworkData networkData)
                                 : base(originalDtmProxy) {
                                 this.NetworkData = networkData;
                             }
                         }
                         public class GetActiveProtocolsParameters : DtmProxySignalParameters {
-                            internal GetActiveProtocolsParameters(IDtmProxy originalDtmProxy)
+                            internal GetActiveProtocolsParameters(Fdt.Frame.IDtmProxy originalDtmProxy)
                                 : base(originalDtmProxy) {
                             }
                         }
@@ -258,7 +256,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
                         public class SetActiveProtocolsParameters : DtmProxySignalParameters {
                             public FdtList<BusCategory> ActiveProtocols { get; private set; }
 
-                            internal SetActiveProtocolsParameters(IDtmProxy originalDtmProxy, FdtList<BusCategory> activeProtocols)
+                            internal SetActiveProtocolsParameters(Fdt.Frame.IDtmProxy originalDtmProxy, FdtList<BusCategory> activeProtocols)
                                 : base(originalDtmProxy) {
                                 this.ActiveProtocols = activeProtocols;
                             }
@@ -284,7 +282,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
                         }
 
                         public class BeginGetPortInfoParameters : DtmProxySignalParameters {
-                            internal BeginGetPortInfoParameters(IDtmProxy originalDtmProxy)
+                            internal BeginGetPortInfoParameters(Fdt.Frame.IDtmProxy originalDtmProxy)
                                 : base(originalDtmProxy) { }
                         }
                     }
@@ -330,7 +328,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
 
                         public class BeginGetProcessDataParameters : DtmProxySignalParameters {
                             public Guid ProtocolId { get; private set; }
-                            internal BeginGetProcessDataParameters(IDtmProxy originalDtmProxy, Guid protocolId)
+                            internal BeginGetProcessDataParameters(Fdt.Frame.IDtmProxy originalDtmProxy, Guid protocolId)
                                 : base(originalDtmProxy) {
                                 this.ProtocolId = protocolId;
                             }
@@ -342,7 +340,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
                             public String FrameApplicationTag { get; private set; }
                             public Boolean IsLocked { get; private set; }
 
-                            internal SetIOSignalInfoParameters(IDtmProxy originalDtmProxy, Guid protocolId, String id, String frameApplicationTag, Boolean isLocked)
+                            internal SetIOSignalInfoParameters(Fdt.Frame.IDtmProxy originalDtmProxy, Guid protocolId, String id, String frameApplicationTag, Boolean isLocked)
                                 : base(originalDtmProxy) {
                                 this.ProtocolId = protocolId;
                                 this.Id = id;
@@ -355,7 +353,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals {
                     internal partial class IReporting {
                         public static readonly SignalType<IReporting, BeginGenerateReportParameters, String> BeginGenerateReport = new SignalType<IReporting, BeginGenerateReportParameters, string>("BeginGenerateReport", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
                         public static readonly SignalType<IReporting, DtmProxyCancelSignalParameters, VoidSignalResult> CancelGenerateReport = new SignalType<IReporting, DtmProxyCancelSignalParameters, VoidSignalResult>("CancelGenerateReport", SignalFeatures.CustomCode);
-                        public static readonly SignalType<IReporting, IDtmProxy, ReportInfo> GetReports = new SignalType<IReporting, IDtmProxy, ReportInfo>("GetReports", SignalFeatures.CustomCode);
+                        public static readonly SignalType<IReporting, Fdt.Frame.IDtmProxy, ReportInfo> GetReports = new SignalType<IReporting, Fdt.Frame.IDtmProxy, ReportInfo>("GetReports", SignalFeatures.CustomCode);
                     }
                 }
             }

@@ -4,7 +4,6 @@ using Fdt.Frame.Storage;
 using Fdt.Dtm.Reporting;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.Topology;
-using Fdt.Dtm.CommonComponent.Core.Communication;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Datatypes;
 
@@ -52,7 +51,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
               public int ReportId { get; private set; }
               public System.Uri DirectoryPath { get; private set; }
 
-              internal BeginGenerateReportParameters(IDtmProxy originalDtmProxy, int reportId, System.Uri directoryPath)
+              internal BeginGenerateReportParameters(Fdt.Frame.IDtmProxy originalDtmProxy, int reportId, System.Uri directoryPath)
                 : base(originalDtmProxy)
               {
                 ReportId = reportId;
@@ -66,14 +65,14 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
           }
           internal class DtmProxyCancelSignalParameters : CancelSignalParameters, CustomCodeSignal.CommonComponent.Frame.DtmProxy.IDtmProxySignalParameters, FdtSignal.Dtm.IDtm.IDeviceRoleAccessParameters
           {
-            public IDtmProxy OriginalDtmProxy { get; private set; }
+            public Fdt.Frame.IDtmProxy OriginalDtmProxy { get; private set; }
 
             public Managers.LifetimeManagement.IDeviceRoleContainer RoleContainer
             {
               get { return OriginalDtmProxy as Managers.LifetimeManagement.IDeviceRoleContainer; }
             }
 
-            internal DtmProxyCancelSignalParameters(IDtmProxy originalDtmProxy)
+            internal DtmProxyCancelSignalParameters(Fdt.Frame.IDtmProxy originalDtmProxy)
             {
               OriginalDtmProxy = originalDtmProxy;
             }
@@ -81,14 +80,14 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
           }
           internal abstract class DtmProxySignalParameters : CustomCodeSignal.CommonComponent.Frame.DtmProxy.IDtmProxySignalParameters, FdtSignal.Dtm.IDtm.IDeviceRoleAccessParameters
           {
-            public IDtmProxy OriginalDtmProxy { get; private set; }
+            public Fdt.Frame.IDtmProxy OriginalDtmProxy { get; private set; }
 
             public Managers.LifetimeManagement.IDeviceRoleContainer RoleContainer
             {
               get { return OriginalDtmProxy as Managers.LifetimeManagement.IDeviceRoleContainer; }
             }
 
-            protected DtmProxySignalParameters(IDtmProxy originalDtmProxy)
+            protected DtmProxySignalParameters(Fdt.Frame.IDtmProxy originalDtmProxy)
             {
               OriginalDtmProxy = originalDtmProxy;
             }
@@ -96,7 +95,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
           }
           internal interface IDtmProxySignalParameters
           {
-            IDtmProxy OriginalDtmProxy { get; }
+            Fdt.Frame.IDtmProxy OriginalDtmProxy { get; }
 
           }
         }
@@ -295,7 +294,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
           internal class SetCommDtmDeviceTypeCheckResultParameters : CustomCodeSignal.CommonComponent.ParentCommunicationChannel.IParentCommunication.SetDeviceTypeCheckResultParameters
           {
             internal SetCommDtmDeviceTypeCheckResultParameters()
-              : base(DeviceTypeCheckResult.Success)
+              : base(DeviceTypeCheckResult.OkWithCurrentCommunication)
             {
             }
           }

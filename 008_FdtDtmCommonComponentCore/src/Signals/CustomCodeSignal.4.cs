@@ -98,7 +98,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 
                 public readonly static SignalType<CustomCodeSignal.CommonComponent.INetworkData, NetworkDataInfoChangedParameters, VoidSignalResult> NetworkDataInfoChanged = new SignalType<CustomCodeSignal.CommonComponent.INetworkData, NetworkDataInfoChangedParameters, VoidSignalResult>("NetworkDataInfoChanged", SignalFeatures.CustomCode);
 
-                public class AddressInfoChangedParameters : global::FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
+                public class AddressInfoChangedParameters : FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
                 {
 
                     public global::System.Guid DtmSystemTag { get; private set; }
@@ -116,7 +116,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                     }
                 }
 
-                public class NetworkDataInfoChangedParameters : global::FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
+                public class NetworkDataInfoChangedParameters : FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
                 {
 
                     public global::System.Guid DtmSystemTag { get; private set; }
@@ -162,7 +162,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 
                 public readonly static SignalType<CustomCodeSignal.CommonComponent.IInstanceData, ModifiedInDtmChangedParameters, VoidSignalResult> ModifiedInDtmChanged = new SignalType<CustomCodeSignal.CommonComponent.IInstanceData, ModifiedInDtmChangedParameters, VoidSignalResult>("ModifiedInDtmChanged", SignalFeatures.CustomCode);
 
-                public class DataInfoChangedParameters : global::FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
+                public class DataInfoChangedParameters : FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
                 {
 
                     public global::System.Guid DtmSystemTag { get; private set; }
@@ -177,7 +177,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                     }
                 }
 
-                public class DataValueChangedParameters : global::FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
+                public class DataValueChangedParameters : FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
                 {
 
                     public global::System.Guid DtmSystemTag { get; private set; }
@@ -192,7 +192,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                     }
                 }
 
-                public class ModifiedInDtmChangedParameters : global::FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
+                public class ModifiedInDtmChangedParameters : FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
                 {
 
                     public global::System.Guid DtmSystemTag { get; private set; }
@@ -214,7 +214,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 
                 public readonly static SignalType<CustomCodeSignal.CommonComponent.IDeviceData, ModifiedInDeviceChangedParameters, VoidSignalResult> ModifiedInDeviceChanged = new SignalType<CustomCodeSignal.CommonComponent.IDeviceData, ModifiedInDeviceChangedParameters, VoidSignalResult>("ModifiedInDeviceChanged", SignalFeatures.CustomCode);
 
-                public class DataInfoChangedParameters : global::FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
+                public class DataInfoChangedParameters : FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
                 {
 
                     public global::System.Guid DtmSystemTag { get; private set; }
@@ -229,7 +229,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                     }
                 }
 
-                public class ModifiedInDeviceChangedParameters : global::FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
+                public class ModifiedInDeviceChangedParameters : FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
                 {
 
                     public global::System.Guid DtmSystemTag { get; private set; }
@@ -249,7 +249,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
             {
                 public readonly static SignalType<CustomCodeSignal.CommonComponent.IProcessData, ProcessDataChangedParameters, VoidSignalResult> ProcessDataChanged = new SignalType<CustomCodeSignal.CommonComponent.IProcessData, ProcessDataChangedParameters, VoidSignalResult>("ProcessDataChanged", SignalFeatures.CustomCode);
 
-                public class ProcessDataChangedParameters : global::FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
+                public class ProcessDataChangedParameters : FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
                 {
 
                     public global::System.Guid DtmSystemTag { get; private set; }
@@ -272,7 +272,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
             {
                 public readonly static SignalType<CustomCodeSignal.CommonComponent.IProcessImage, ProcessImageChangedParameters, VoidSignalResult> ProcessImageChanged = new SignalType<CustomCodeSignal.CommonComponent.IProcessImage, ProcessImageChangedParameters, VoidSignalResult>("ProcessImageChanged", SignalFeatures.CustomCode);
 
-                public class ProcessImageChangedParameters : global::FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
+                public class ProcessImageChangedParameters : FdtSignal.Dtm.IDtm.DeviceRoleAccessParameters
                 {
 
                     public global::System.Guid DtmSystemTag { get; private set; }

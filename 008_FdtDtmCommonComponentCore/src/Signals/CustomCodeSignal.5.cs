@@ -59,7 +59,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                 public static readonly ActionSignalType<ICommandFunction> CancelExecute = new ActionSignalType<ICommandFunction>("CancelExecute", SignalFeatures.CustomCode);
             }
 
-            [Obsolete("IDtmStaticFunction is deprecated. Use IDtmStaticFunction2 instead.", true)]
+            [Obsolete("IDtmStaticFunction is deprecated. Use IDtmStaticFunction2 instead.")]
             internal class IDtmStaticFunction
             {
                 public static readonly ActionSignalType<IDtmStaticFunction> BeginRelease = new ActionSignalType<IDtmStaticFunction>("BeginRelease", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode | SignalFeatures.WaitOnShutdown);
@@ -243,6 +243,60 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
             {
                 internal partial class IChildCommunication
                 {
+                    public static readonly ActionSignalType<IChildCommunication> BeginConnect = new ActionSignalType<IChildCommunication>("BeginConnect", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildCommunication> CancelConnect = new ActionSignalType<IChildCommunication>("CancelConnect", SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildCommunication> BeginDisconnect = new ActionSignalType<IChildCommunication>("BeginDisconnect", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildCommunication, FdtList<Fdt.Communication.TransactionResponse>> BeginCommunicationRequest = new ActionSignalType<IChildCommunication, FdtList<Fdt.Communication.TransactionResponse>>("BeginCommunicationRequest", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildCommunication> CancelCommunicationRequest = new ActionSignalType<IChildCommunication>("CancelCommunicationRequest", SignalFeatures.CustomCode);
+
+                    // Called back by the device model when a child connection is aborted; like the FDT parent channel AbortCallback it may wait on shutdown.
+                    public static readonly SignalType<IChildCommunication, AbortCallbackParameters, VoidSignalResult> AbortCallback = new SignalType<IChildCommunication, AbortCallbackParameters, VoidSignalResult>("AbortCallback", SignalFeatures.CustomCode | SignalFeatures.WaitOnShutdown);
+
+                    public class AbortCallbackParameters
+                    {
+                        public Fdt.Communication.AbortMessage AbortMessage { get; private set; }
+
+                        internal AbortCallbackParameters(Fdt.Communication.AbortMessage abortMessage)
+                        {
+                            AbortMessage = abortMessage;
+                        }
+                    }
+                }
+
+                internal class IChildScanning
+                {
+                    public static readonly ActionSignalType<IChildScanning, FdtList<DeviceScanInfo>> BeginScanRequest = new ActionSignalType<IChildScanning, FdtList<DeviceScanInfo>>("BeginScanRequest", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildScanning> CancelScanRequest = new ActionSignalType<IChildScanning>("CancelScanRequest", SignalFeatures.CustomCode);
+                }
+
+                internal class IChildSubscribtion
+                {
+                    public static readonly ActionSignalType<IChildSubscribtion> BeginSubscriptionInitialization = new ActionSignalType<IChildSubscribtion>("BeginSubscriptionInitialization", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildSubscribtion> BeginSubscriptionTermination = new ActionSignalType<IChildSubscribtion>("BeginSubscriptionTermination", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+
+                    // Called back by the device model for subscribed transactions; like the FDT parent channel SubscriptionCallback it may wait on shutdown.
+                    public static readonly SignalType<IChildSubscribtion, SubscriptionCallbackParameters, VoidSignalResult> SubscriptionCallback = new SignalType<IChildSubscribtion, SubscriptionCallbackParameters, VoidSignalResult>("SubscriptionCallback", SignalFeatures.CustomCode | SignalFeatures.WaitOnShutdown);
+
+                    public class SubscriptionCallbackParameters
+                    {
+                        public Fdt.Communication.TransactionResponse TranscationInfo { get; private set; }
+
+                        internal SubscriptionCallbackParameters(Fdt.Communication.TransactionResponse transcationInfo)
+                        {
+                            TranscationInfo = transcationInfo;
+                        }
+                    }
+                }
+
+                internal class IChildSubtopology
+                {
+                    public static readonly ActionSignalType<IChildSubtopology> BeginValidateAddChild = new ActionSignalType<IChildSubtopology>("BeginValidateAddChild", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildSubtopology> BeginChildAdded = new ActionSignalType<IChildSubtopology>("BeginChildAdded", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildSubtopology> BeginValidateRemoveChild = new ActionSignalType<IChildSubtopology>("BeginValidateRemoveChild", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildSubtopology> BeginChildRemoved = new ActionSignalType<IChildSubtopology>("BeginChildRemoved", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildSubtopology> BeginValidateRepositionChild = new ActionSignalType<IChildSubtopology>("BeginValidateRepositionChild", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildSubtopology> BeginChildRepositioned = new ActionSignalType<IChildSubtopology>("BeginChildRepositioned", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
+                    public static readonly ActionSignalType<IChildSubtopology> BeginSetChildrenAddresses = new ActionSignalType<IChildSubtopology>("BeginSetChildrenAddresses", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
                 }
             }
         }

@@ -9,10 +9,8 @@ using Fdt.Dtm.CommonComponent.Core;
 using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Interfaces;
 using Fdt.Dtm.Comparison;
 using Fdt.Dtm.DataAccess;
-using Fdt.Dtm.FdtImpl.CommonComponent.Core.Signals;
 using Fdt.Exceptions;
 using Fdt.Frame;
 using Fdt.Frame.Communication;
@@ -119,7 +117,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 
                   public class BeginDeviceDataCompareParameters : DtmProxySignalParameters
                   {
-                     internal BeginDeviceDataCompareParameters(IDtmProxy originalDtmProxy)
+                     internal BeginDeviceDataCompareParameters(Fdt.Frame.IDtmProxy originalDtmProxy)
                         : base(originalDtmProxy)
                      {
                      }
@@ -127,9 +125,9 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 
                   public class BeginInstanceDataCompareParameters : DtmProxySignalParameters
                   {
-                     public IDataset DatasetToCompare { get; private set; }
+                     public Fdt.Frame.Storage.IDataset DatasetToCompare { get; private set; }
 
-                     internal BeginInstanceDataCompareParameters(IDtmProxy originalDtmProxy, IDataset datasetToCompare)
+                     internal BeginInstanceDataCompareParameters(Fdt.Frame.IDtmProxy originalDtmProxy, Fdt.Frame.Storage.IDataset datasetToCompare)
                         : base(originalDtmProxy)
                      {
                         DatasetToCompare = datasetToCompare;
@@ -186,9 +184,9 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 
 
                   public static readonly
-                     SignalType<IDeviceData, IDtmProxy, ModificationInDevice>
+                     SignalType<IDeviceData, Fdt.Frame.IDtmProxy, ModificationInDevice>
                      GetModifiedInDevice = new SignalType
-                        <IDeviceData, IDtmProxy, ModificationInDevice>
+                        <IDeviceData, Fdt.Frame.IDtmProxy, ModificationInDevice>
                         ("ModifiedInDevice.Get", SignalFeatures.CustomCode);
 
 
@@ -336,7 +334,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                   public class BeginGetDataInfoParameters : DtmProxySignalParameters
                   {
 
-                     internal BeginGetDataInfoParameters(IDtmProxy originalDtmProxy)
+                     internal BeginGetDataInfoParameters(Fdt.Frame.IDtmProxy originalDtmProxy)
                         : base(originalDtmProxy)
                      {
                      }
@@ -346,7 +344,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                   {
                      public FdtList<ReadRequest> ReadRequests { get; private set; }
 
-                     internal BeginReadParameters(IDtmProxy originalDtmProxy,
+                     internal BeginReadParameters(Fdt.Frame.IDtmProxy originalDtmProxy,
                         FdtList<ReadRequest> readRequests)
                         : base(originalDtmProxy)
                      {
@@ -358,7 +356,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                   {
                      public FdtList<WriteRequest> WriteRequests { get; private set; }
 
-                     internal BeginWriteParameters(IDtmProxy originalDtmProxy,
+                     internal BeginWriteParameters(Fdt.Frame.IDtmProxy originalDtmProxy,
                         FdtList<WriteRequest> writeRequests)
                         : base(originalDtmProxy)
                      {
@@ -446,7 +444,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                   {
                      public FdtList<DtmRequestMessage> Requests { get; private set; }
 
-                     internal BeginSendMessagesParameters(IDtmProxy originalDtmProxy,
+                     internal BeginSendMessagesParameters(Fdt.Frame.IDtmProxy originalDtmProxy,
                         FdtList<DtmRequestMessage> requests)
                         : base(originalDtmProxy)
                      {
@@ -456,7 +454,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 
                   public class GetPrivateMessageTypesParameters : DtmProxySignalParameters
                   {
-                     internal GetPrivateMessageTypesParameters(IDtmProxy originalDtmProxy)
+                     internal GetPrivateMessageTypesParameters(Fdt.Frame.IDtmProxy originalDtmProxy)
                         : base(originalDtmProxy)
                      {
                      }
@@ -531,7 +529,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                   {
                      public Guid ProtocolId { get; private set; }
 
-                     internal BeginHardwareScanParameters(IDtmProxy originalDtmProxy, Guid protocolId)
+                     internal BeginHardwareScanParameters(Fdt.Frame.IDtmProxy originalDtmProxy, Guid protocolId)
                         : base(originalDtmProxy)
                      {
                         ProtocolId = protocolId;
@@ -588,9 +586,9 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 
 
                   public static readonly
-                     SignalType<IInstanceData, IDtmProxy, ModificationInDtm>
+                     SignalType<IInstanceData, Fdt.Frame.IDtmProxy, ModificationInDtm>
                      GetModifiedInDtm = new SignalType
-                        <IInstanceData, IDtmProxy, ModificationInDtm>
+                        <IInstanceData, Fdt.Frame.IDtmProxy, ModificationInDtm>
                         ("ModifiedInDtm.Get", SignalFeatures.CustomCode);
 
 

@@ -618,22 +618,22 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                         /// <summary>
                         /// The BeginDeviceDataCompare signal
                         /// </summary>
-                        public static readonly SignalType<IComparison, BeginDeviceDataCompareParameters, ComparisonResult> BeginDeviceDataCompare;
+                        public static readonly SignalType<IComparison, BeginDeviceDataCompareParameters, ComparisonResult> BeginDeviceDataCompare = new SignalType<IComparison, BeginDeviceDataCompareParameters, ComparisonResult>("BeginDeviceDataCompare", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
 
                         /// <summary>
                         /// The CancelDeviceDataCompare signal
                         /// </summary>
-                        public static readonly SignalType<IComparison, DtmProxyCancelSignalParameters, VoidSignalResult> CancelDeviceDataCompare;
+                        public static readonly SignalType<IComparison, DtmProxyCancelSignalParameters, VoidSignalResult> CancelDeviceDataCompare = new SignalType<IComparison, DtmProxyCancelSignalParameters, VoidSignalResult>("CancelDeviceDataCompare", SignalFeatures.CustomCode);
 
                         /// <summary>
                         /// The BeginInstanceDataCompare signal
                         /// </summary>
-                        public static readonly SignalType<IComparison, BeginInstanceDataCompareParameters, ComparisonResult> BeginInstanceDataCompare;
+                        public static readonly SignalType<IComparison, BeginInstanceDataCompareParameters, ComparisonResult> BeginInstanceDataCompare = new SignalType<IComparison, BeginInstanceDataCompareParameters, ComparisonResult>("BeginInstanceDataCompare", SignalFeatures.ProcessAsynchronously | SignalFeatures.CustomCode);
 
                         /// <summary>
                         /// The CancelInstanceDataCompare signal
                         /// </summary>
-                        public static readonly SignalType<IComparison, DtmProxyCancelSignalParameters, VoidSignalResult> CancelInstanceDataCompare;
+                        public static readonly SignalType<IComparison, DtmProxyCancelSignalParameters, VoidSignalResult> CancelInstanceDataCompare = new SignalType<IComparison, DtmProxyCancelSignalParameters, VoidSignalResult>("CancelInstanceDataCompare", SignalFeatures.CustomCode);
                     }
                 }
             }

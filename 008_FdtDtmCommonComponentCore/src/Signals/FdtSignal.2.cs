@@ -9,7 +9,6 @@ using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Dtm.CommonComponent.InfoBuilder;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.InfoBuilder.DataTypes;
 using Fdt.Dtm.DataAccess;
 
 
@@ -366,8 +365,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 
                 internal partial class IInstanceCustomConfiguration
                 {
-                    public static readonly SignalType<IInstanceCustomConfiguration, DataInfo> BeginGetAllDataInfo;
-                    public static readonly SignalType<IInstanceCustomConfiguration, ICustomConfiguration.BeginEnableParametersParameters, VoidSignalResult> BeginEnableParameters;
+                    public static readonly SignalType<IInstanceCustomConfiguration, DataInfo> BeginGetAllDataInfo = new SignalType<IInstanceCustomConfiguration, DataInfo>("BeginGetAllDataInfo", SignalFeatures.ProcessAsynchronously);
+                    public static readonly SignalType<IInstanceCustomConfiguration, ICustomConfiguration.BeginEnableParametersParameters, VoidSignalResult> BeginEnableParameters = new SignalType<IInstanceCustomConfiguration, ICustomConfiguration.BeginEnableParametersParameters, VoidSignalResult>("BeginEnableParameters", SignalFeatures.ProcessAsynchronously);
                 }
             }
         }

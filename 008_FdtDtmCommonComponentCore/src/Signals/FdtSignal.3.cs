@@ -6,7 +6,6 @@ using Fdt.Dtm.Functions;
 using Fdt.Frame;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 using Fdt.Exceptions;
-using Fdt.Dtm.Communication;
 using Fdt.Frame.Storage;
 using Fdt.Dtm.Network;
 using Fdt.Dtm.Reporting;

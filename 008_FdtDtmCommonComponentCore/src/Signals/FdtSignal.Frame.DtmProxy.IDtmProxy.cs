@@ -31,8 +31,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                         new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, DataAccess.IInstanceData>("InstanceData");
                     public static readonly ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, DataAccess.IDeviceData> DeviceData =
                         new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, DataAccess.IDeviceData>("DeviceData");
-                    public static readonly ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, INetworkData> NetworkData =
-                        new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, INetworkData>("NetworkData");
+                    public static readonly ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.Network.INetworkData> NetworkData =
+                        new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.Network.INetworkData>("NetworkData");
                     public static readonly ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.IO.IProcessData> ProcessData =
                         new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.IO.IProcessData>("ProcessData");
                     public static readonly ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.IHardwareInformation> HardwareInformation =
@@ -41,8 +41,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                         new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.IComparison>("Comparison");
                     public static readonly ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.IReporting> Reporting =
                         new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.IReporting>("Reporting");
-                    public static readonly ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, IPorts> Ports =
-                        new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, IPorts>("Ports");
+                    public static readonly ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.Network.IPorts> Ports =
+                        new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.Network.IPorts>("Ports");
                     public static readonly ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.IDtmMessaging> DtmMessaging =
                         new ReadonlyPropertyActionSignalGroup<FdtSignal.Frame.DtmProxy.IDtmProxy, Fdt.Dtm.IDtmMessaging>("DtmMessaging");
                     public static readonly FunctionSignalType<FdtSignal.Frame.DtmProxy.IDtmProxy, IDtmProxyRoleAccess> GetDtmProxyRoleAccess =

@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Fdt.Dtm.CommonComponent.Core.Managers.SignalManager;
 using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Frame;
 using Fdt.Dtm.ProcessImage;
 using System.Drawing;
 using Fdt.Dtm.Functions;
 using Fdt.Dtm.CommonComponent.Core.Managers.FunctionManagement;
-using Fdt.Dtm.CommonComponent.Core.Managers.CommunicationChannelManagement;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
+using Logging = Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals
 {
@@ -625,18 +624,15 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
             {
                 internal partial class IDtmUiFunction
                 {
-                    public static readonly AsyncSignalGroup<IDtmUiFunction, InitParameters, VoidSignalResult> Init =
-                        new AsyncSignalGroup<IDtmUiFunction, InitParameters, VoidSignalResult>();
+                    public static readonly AsyncSignalGroup<IDtmUiFunction, InitParameters, VoidSignalResult> Init;
 
-                    public static readonly AsyncSignalGroup<IDtmUiFunction, Fdt.Dtm.Functions.FunctionResult> Close =
-                        new AsyncSignalGroup<IDtmUiFunction, Fdt.Dtm.Functions.FunctionResult>();
+                    public static readonly AsyncSignalGroup<IDtmUiFunction, Fdt.Dtm.Functions.FunctionResult> Close;
 
-                    public static readonly PropertySignalGroup<IDtmUiFunction, string> DtmSystemGuiLabel =
-                        new PropertySignalGroup<IDtmUiFunction, string>();
+                    public static readonly PropertySignalGroup<IDtmUiFunction, string> DtmSystemGuiLabel;
 
-                    public static readonly PropertySignalGroup<IDtmUiFunction, TraceEventType> TraceLevel = new PropertySignalGroup<IDtmUiFunction, TraceEventType>();
+                    public static readonly PropertySignalGroup<IDtmUiFunction, TraceEventType> TraceLevel;
 
-                    public static readonly ActionSignalType<IDtmUiFunction> CloseMeRequestCallback = new ActionSignalType<IDtmUiFunction>();
+                    public static readonly ActionSignalType<IDtmUiFunction> CloseMeRequestCallback;
                 }
             }
 

@@ -1,7 +1,5 @@
 using System;
 using Fdt.Dtm.CommonComponent.Infrastructure;
-using Fdt.Dtm.CommonComponent.Infrastructure.PipeCommunication;
-using Fdt.Dtm.CommonComponent.Infrastructure.Resources;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Infrastructure.PipeCommunication;
-using Fdt.Dtm.CommonComponent.Infrastructure.Resources;
 using Fdt.Dtm.Comparison;
 using Fdt.Frame.Storage;
 

@@ -1,6 +1,5 @@
 using System;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
-using Fdt.Dtm.CommonComponent.InfoBuilder.Interfaces;
 using Fdt.Frame;
 using Fdt.Frame.Storage;
 

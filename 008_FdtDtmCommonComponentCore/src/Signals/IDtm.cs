@@ -2,11 +2,8 @@ using System;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.Internal;
 using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Infrastructure.PipeCommunication;
-using Fdt.Dtm.CommonComponent.Infrastructure.Resources;
 using Fdt.Frame;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals

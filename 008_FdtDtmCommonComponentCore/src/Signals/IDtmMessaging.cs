@@ -34,8 +34,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                 /// </summary>
                 public static readonly
                     SignalType<IDtmMessaging,
-                        Fdt.Dtm.CommonComponent.Core.CancelSignalParameters, VoidSignalResult> CancelSendMessages = new SignalType<IDtmMessaging,
-                        Fdt.Dtm.CommonComponent.Core.CancelSignalParameters, VoidSignalResult>("CancelSendMessages");
+                        Fdt.Dtm.CommonComponent.Core.Signals.CancelSignalParameters, VoidSignalResult> CancelSendMessages = new SignalType<IDtmMessaging,
+                        Fdt.Dtm.CommonComponent.Core.Signals.CancelSignalParameters, VoidSignalResult>("CancelSendMessages");
 
                 /// <summary>
                 /// Represents the initial signal passed by <see cref="Fdt.Dtm.DtmMessaging.IDtmMessaging.PrivateMessageTypes"/>.

@@ -3,8 +3,6 @@ using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters;
 using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Infrastructure.PipeCommunication;
-using Fdt.Dtm.CommonComponent.Infrastructure.Resources;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals
 {

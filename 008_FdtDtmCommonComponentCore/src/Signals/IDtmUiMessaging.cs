@@ -35,8 +35,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                 /// <include file='SignalXmlComments.IDtmUiMessaging.xml' path='/SignalXmlComments/Signals/CancelSendMessages/*' />
                 public static readonly
                     SignalType<IDtmUiMessaging,
-                        Fdt.Dtm.CommonComponent.Core.CancelSignalParameters, VoidSignalResult> CancelSendMessages = new SignalType<IDtmUiMessaging,
-                        Fdt.Dtm.CommonComponent.Core.CancelSignalParameters, VoidSignalResult>("CancelSendMessages");
+                        Fdt.Dtm.CommonComponent.Core.Signals.CancelSignalParameters, VoidSignalResult> CancelSendMessages = new SignalType<IDtmUiMessaging,
+                        Fdt.Dtm.CommonComponent.Core.Signals.CancelSignalParameters, VoidSignalResult>("CancelSendMessages");
 
                 /// <summary>
                 /// Represents the initial signal passed by <see cref="Fdt.Dtm.DtmMessaging.IDtmUiMessaging.UiMessageTypes"/>.

@@ -8,7 +8,6 @@ using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Utilities;
 using Fdt.Frame;
-using Fdt.Dtm.CommonComponent.Core.Signals.Extensions;
 using Fdt.DeviceType.Interfaces;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals
@@ -94,6 +93,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
     internal enum SignalFeatures
     {
         Default = 0,
+        TriggeredInSeparateThread = 1 << 0,
         ProcessAsynchronously = 1 << 1,
         Internal = 1 << 2,
         CustomCode = 1 << 3,

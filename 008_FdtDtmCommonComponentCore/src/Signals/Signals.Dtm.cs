@@ -30,7 +30,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                         public int FunctionId { get; private set; }
                         public string InitData { get; private set; }
                         public TypeInfo DtmTypeInfo { get; private set; }
-                        public IDtmUiMessaging DtmUiMessaging { get; private set; }
+                        public Fdt.Dtm.IDtmUiMessaging DtmUiMessaging { get; private set; }
                         public UserInfo UserInfo { get; private set; }
                         public IFrame Frame { get; private set; }
                         public CloseMeRequestHandler CloseMeRequestCallback { get; private set; }
@@ -38,7 +38,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                         public bool ShowIdentificationArea { get; private set; }
 
                         internal InitParameters(string dtmRootPath, int functionId, string initData, TypeInfo dtmTypeInfo,
-                           IDtmUiMessaging dtmUiMessaging, UserInfo userInfo, IFrame frame, 
+                           Fdt.Dtm.IDtmUiMessaging dtmUiMessaging, UserInfo userInfo, IFrame frame, 
                            CloseMeRequestHandler closeMeRequestCallback, System.Guid invokeId, bool showIdentificationArea)
                         {
                             this.DtmRootPath = dtmRootPath;

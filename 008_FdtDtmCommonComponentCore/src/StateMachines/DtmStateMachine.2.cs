@@ -1,6 +1,5 @@
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.Extensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.StateMachines;
 
 namespace Fdt.Dtm.CommonComponent.Core.StateMachines
@@ -13,7 +12,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StateMachines
 
 		private void OnTransitionExecuted(Fdt.Dtm.CommonComponent.Infrastructure.StateMachines.Transition<DtmState, ISignalType> transition)
 		{
-			if (this.CustomConfigurationAllowed && transition.Allowed && transition.SourceState == DtmState.OFFLINE && transition.Signal != FdtSignal.Dtm.IDtm.DeviceCustomConfiguration.Get && transition.Signal != FdtSignal.Dtm.IDtm.InstanceCustomConfiguration.Get && transition.Signal != InternalSignal.Core.AsyncCallbackFromCommonComponent && !transition.Signal.IsMemberOf<FdtSignal.Dtm.AccessControl.IDeviceCustomConfiguration>() && !transition.Signal.IsMemberOf<FdtSignal.Dtm.AccessControl.IInstanceCustomConfiguration>())
+			if (this.CustomConfigurationAllowed && transition.Allowed && transition.SourceState == DtmState.Running && transition.Signal != FdtSignal.Dtm.IDtm.DeviceCustomConfiguration.Get && transition.Signal != FdtSignal.Dtm.IDtm.InstanceCustomConfiguration.Get && transition.Signal != InternalSignal.Core.AsyncCallbackFromCommonComponent && !transition.Signal.IsMemberOf<FdtSignal.Dtm.AccessControl.IDeviceCustomConfiguration>() && !transition.Signal.IsMemberOf<FdtSignal.Dtm.AccessControl.IInstanceCustomConfiguration>())
 			{
 				this.CustomConfigurationAllowed = false;
 			}

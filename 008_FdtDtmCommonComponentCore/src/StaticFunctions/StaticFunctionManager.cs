@@ -5,7 +5,7 @@ using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.CommonComponent.Core.Managers;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
@@ -67,8 +67,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions
         private readonly DtmOperationManager _DtmOperationManager;
 
         /// <summary>
-        /// Never assigned in the code shown, so the loader and Initialize receive whatever value it
-        /// holds at that point.
+        /// Set by ProcessInitCall; the loader and Initialize use it.
         /// </summary>
         private string _DtmRootPath;
 
@@ -220,8 +219,8 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions
 
             // Execute and the start of Release can wait on vendor code, so they run
             // asynchronously; all other signals finish before this call returns.
-            if ((signalExecutionContainer.Signal.Type == IStaticFunction.BeginExecute) ||
-                (signalExecutionContainer.Signal.Type == IStaticFunction.Release.Begin))
+            if ((signalExecutionContainer.Signal.Type == FdtSignal.Dtm.IStaticFunction.BeginExecute) ||
+                (signalExecutionContainer.Signal.Type == FdtSignal.Dtm.IStaticFunction.Release.Begin))
             {
                 _SignalProcessor.StartAsynchronousSignalProcessing(signalExecutionContainer.Signal.Identifier, signalExecutionContainer, false);
             }
@@ -237,11 +236,11 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions
 
         private void ConfigureSignalProcessing()
         {
-            _SignalProcessor.RegisterProcessingAction(IStaticFunction.BeginExecute, ProcessBeginExecuteCall);
-            _SignalProcessor.RegisterProcessingAction(IStaticFunction.CancelExecute, ProcessCancelExecuteCall);
-            _SignalProcessor.RegisterProcessingAction(IStaticFunction.Release.Begin, ProcessBeginReleaseCall);
-            _SignalProcessor.RegisterProcessingAction(IStaticFunction.Release.End, ProcessEndReleaseCall);
-            _SignalProcessor.RegisterProcessingAction(IStaticFunction.Init, ProcessInitCall);
+            _SignalProcessor.RegisterProcessingAction(FdtSignal.Dtm.IStaticFunction.BeginExecute, ProcessBeginExecuteCall);
+            _SignalProcessor.RegisterProcessingAction(FdtSignal.Dtm.IStaticFunction.CancelExecute, ProcessCancelExecuteCall);
+            _SignalProcessor.RegisterProcessingAction(FdtSignal.Dtm.IStaticFunction.Release.Begin, ProcessBeginReleaseCall);
+            _SignalProcessor.RegisterProcessingAction(FdtSignal.Dtm.IStaticFunction.Release.End, ProcessEndReleaseCall);
+            _SignalProcessor.RegisterProcessingAction(FdtSignal.Dtm.IStaticFunction.Init, ProcessInitCall);
         }
 
         #endregion
@@ -266,7 +265,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions
 
             try
             {
-                var staticFunction = customCodeLoader.CreateStaticFunctionProvider();
+                var staticFunction = (IDtmStaticFunction)customCodeLoader.CreateStaticFunctionProvider();
 
                 _Logger.LogInfo(this, "Custom code StaticFunctionProvider loaded successfully.");
 
@@ -302,8 +301,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions
             // If this method throws an exception, the application might crash
             try
             {
-                // _DeadlockDetectedAction is never assigned in this code, so the action is
-                // normally skipped.
+                // _DeadlockDetectedAction is set by ProcessInitCall to the custom code's PossibleDeadlockDetected.
                 if (_DeadlockDetectedAction != null)
                 {
                     _DeadlockDetectedAction(info);
@@ -379,7 +377,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions
         /// </summary>
         private void ProcessBeginExecuteCall(ISignal processingSignal)
         {
-            var fdtStaticFunctionBeginExecute = IStaticFunction.BeginExecute.Cast(processingSignal);
+            var fdtStaticFunctionBeginExecute = FdtSignal.Dtm.IStaticFunction.BeginExecute.Cast(processingSignal);
 
             var functionId = fdtStaticFunctionBeginExecute.Parameters.FunctionId;
             var functionArguments = fdtStaticFunctionBeginExecute.Parameters.Parameters;
@@ -444,7 +442,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions
 
         private void ProcessCancelExecuteCall(ISignal processingSignal)
         {
-            var fdtStaticFunctionCancelExecute = IStaticFunction.CancelExecute.Cast(processingSignal);
+            var fdtStaticFunctionCancelExecute = FdtSignal.Dtm.IStaticFunction.CancelExecute.Cast(processingSignal);
             // Cancel never loads the vendor code; nothing can be running if it was never created.
             if (_DeviceModelStaticFunction.IsValueCreated == false)
             {
@@ -465,7 +463,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions
 
         private void ProcessBeginReleaseCall(ISignal processingSignal)
         {
-            var fdtStaticFunctionRelease = IStaticFunction.Release.Begin.Cast(processingSignal);
+            var fdtStaticFunctionRelease = FdtSignal.Dtm.IStaticFunction.Release.Begin.Cast(processingSignal);
 
             // If the vendor code was never created, there is nothing to release, so the signal is
             // completed at once.
@@ -493,7 +491,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions
 
         private void ProcessEndReleaseCall(ISignal processingSignal)
         {
-            IStaticFunction.Release.End.Cast(processingSignal).SetExecutionResult(VoidSignalResult.Value);
+            FdtSignal.Dtm.IStaticFunction.Release.End.Cast(processingSignal).SetExecutionResult(VoidSignalResult.Value);
         }
 
         #endregion

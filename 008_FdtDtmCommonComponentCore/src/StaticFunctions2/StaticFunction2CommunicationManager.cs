@@ -227,7 +227,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions2
         /// </summary>
         public OnlineState FdtOnlineState
         {
-            get{return CommunicationManager.ConvertOnlineState(_OnlineStateMachine.CurrentState, _ParentConnection.GetDeviceTypeCheckResult() == DeviceTypeCheckResult.DeviceTypeCheckFailed);}
+            get{return CommunicationManager.ConvertOnlineState(_OnlineStateMachine.CurrentState, _ParentConnection.GetDeviceTypeCheckResult() == DeviceTypeCheckResult.DeviceTypeCheckRejected);}
         }
         
         /// <summary>
@@ -481,7 +481,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions2
         /// <param name="processingSignal">Signal to process.</param>
         private void ProcessParentBeginDisconnectForDeviceDtm(ISignal processingSignal)
         {
-            CommunicationManager.ProcessParentBeginDisconnectForDeviceDtm(processingSignal, _SignalProcessor, this, _Logger, _ExecutionEngine, _ParentConnection, _OriginalParentChannelCommunicationProxy);
+            CommunicationManager.ProcessParentBeginDisconnectForDeviceDtm(processingSignal, _SignalProcessor, this, _Logger, _ExecutionEngine, _ParentConnection, _OriginalParentChannelCommunicationProxy, null, null);
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
 using Enum = System.Enum;
 using FdtSignal = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
 

@@ -120,7 +120,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions2
                 new StaticFunction2StateMachine(this._Logger),
                 this._ExecutionRouter);
 
-            this._DtmOperationManager = new DtmOperationManager(this._Logger, this.DeadlockDetector, cancelDisabledDueToChangeCommand:false);
+            this._DtmOperationManager = new DtmOperationManager(this._Logger, this.DeadlockDetector, false);
 
             this._SignalProcessor = new SignalProcessor(this._Logger, "StaticFunction2Manager");
             this.ConfigureSignalProcessing();

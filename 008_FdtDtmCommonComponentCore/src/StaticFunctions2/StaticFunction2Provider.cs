@@ -120,13 +120,13 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions2
             try
             {
                 // Execution routing and FDT calls done, so throw away exceptions
-                FdtSignal.Dtm.IStaticFunction2.Release.Begin.EndExecution(DtmLogger, asyncResult, throwExceptionsFromReceiverSide: false);
+                FdtSignal.Dtm.IStaticFunction2.Release.Begin.EndExecution(DtmLogger, asyncResult, logCallScope: false);
                 
                 // Followed by the DTM provider specific call
                 _StaticFunction2Manager.Release(
-                    releaseAction: () =>
+                    swithExecutionEngineToReleasedState: () =>
                     {
-                        FdtSignal.Dtm.IStaticFunction2.Release.End.Execute(operation.Signal, DtmLogger, IncomingSignalConnector, throwExceptionsFromReceiverSide: false);
+                        FdtSignal.Dtm.IStaticFunction2.Release.End.Execute(operation.Signal, DtmLogger, IncomingSignalConnector, logCallScope: false);
                     });
             }
             catch (Exception ex)
@@ -222,7 +222,7 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions2
         void IStaticFunction.Init(Guid staticFunctionTag, string dtmRootPath, ITrace trace, TraceEventType traceLevel)
         {
             FdtSignal.Dtm.IStaticFunction.InitializeParameters signalData = new FdtSignal.Dtm.IStaticFunction.InitializeParameters(staticFunctionTag, dtmRootPath, trace, traceLevel);
-            FdtSignal.Dtm.IStaticFunction.Init.Execute(signalData, DtmLogger, IncomingSignalConnector, throwExceptionsFromReceiverSide: true);
+            FdtSignal.Dtm.IStaticFunction.Init.Execute(signalData, DtmLogger, IncomingSignalConnector, logCallScope: true);
         }
         
         IAsyncResult IStaticFunction.BeginRelease(ProgressCallback progress, AsyncCallback callback, object asyncState)
@@ -242,13 +242,13 @@ namespace Fdt.Dtm.CommonComponent.Core.StaticFunctions2
             try
             {
                 // Execution routing and FDT calls done, so throw away exceptions
-                FdtSignal.Dtm.IStaticFunction.Release.Begin.EndExecution(DtmLogger, asyncResult, throwExceptionsFromReceiverSide: false);
+                FdtSignal.Dtm.IStaticFunction.Release.Begin.EndExecution(DtmLogger, asyncResult, logCallScope: false);
                 
                 // Followed by the DTM provider specific call
                 _StaticFunction2Manager.Release(
-                    releaseAction: () =>
+                    swithExecutionEngineToReleasedState: () =>
                     {
-                        FdtSignal.Dtm.IStaticFunction.Release.End.Execute(operation.Signal, DtmLogger, IncomingSignalConnector, throwExceptionsFromReceiverSide: false);
+                        FdtSignal.Dtm.IStaticFunction.Release.End.Execute(operation.Signal, DtmLogger, IncomingSignalConnector, logCallScope: false);
                     });
             }
             catch (Exception ex)

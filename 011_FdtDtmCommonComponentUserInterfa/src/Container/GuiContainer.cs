@@ -4,10 +4,10 @@ using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters;
-using Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
+using static Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.UserInterface;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.Ui;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.UserInterface;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.Ui;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 
 namespace Fdt.Dtm.CommonComponent.UserInterface.Container

@@ -10,7 +10,7 @@ using Fdt.Dtm.CommonComponent.Contract.UserInterface.Messages;
 using Fdt.Dtm.CommonComponent.Core.Managers;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.Ui;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.Ui;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;

@@ -778,7 +778,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
 
       private Boolean ChildConnectionDisconnectingWithAbortGuard(DtmConnectionState state, DtmConnectionSignal signal)
       {
-         return _ConnectionType == ConnectionType.ConnectedDtm && IsDisconnectingWithAbortPendingTransactions;
+         return _ConnectionType == ConnectionType.ChildDtm && IsDisconnectingWithAbortPendingTransactions;
       }
 
       private Boolean GatewayParentChannelConnectionGuard(DtmConnectionState state, DtmConnectionSignal signal)

@@ -287,18 +287,18 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
         {
             if (_ConfigurationManager == null)
             {
-                return (_DtmCategory == DtmCategory.CommunicationDtm);
+                return (_DtmCategory == DtmCategory.Communication);
             }
-            return (_ConfigurationManager.GetDeviceTypeCategory() == DtmCategory.CommunicationDtm);    
+            return (_ConfigurationManager.GetDeviceTypeCategory() == DtmCategory.Communication);    
         }
 
         private bool IsNotCommunicationDtmGuard(DtmOnlineState state, ISignalType signal)
         {
             if (_ConfigurationManager == null)
             {
-                return !(_DtmCategory == DtmCategory.CommunicationDtm);
+                return !(_DtmCategory == DtmCategory.Communication);
             }
-            return !(_ConfigurationManager.GetDeviceTypeCategory() == DtmCategory.CommunicationDtm);    
+            return !(_ConfigurationManager.GetDeviceTypeCategory() == DtmCategory.Communication);    
         }
     }
 }

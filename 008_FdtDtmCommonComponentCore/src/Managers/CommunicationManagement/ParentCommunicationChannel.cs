@@ -6,7 +6,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
     using Fdt.Communication;
     using Fdt.Dtm.CommonComponent.Contract.Topology;
     using Fdt.Dtm.CommonComponent.Core.SignalExecution;
-    using Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
+    using static Fdt.Dtm.CommonComponent.Core.Signals.InternalSignal.CommonComponent;
 
     // WSP: DocEP DTM-V1R3: Annex A.12.2
     // WSP: DocEP DTM-V1R3: Annex A.12.3
@@ -25,7 +25,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
 
         private readonly IEnumerable<BusCategory> _SupportedProtocols;
 
-        private readonly InteractionController<CommonComponent.DtmOnlineState> _InteractionController;
+        private readonly InteractionController<DtmOnlineState> _InteractionController;
 
         private readonly IParentCommunication _ParentCommuncation;
 
@@ -47,7 +47,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
         /// <param name="parentSubscription">The parent event subscription that is to be used.</param>
         /// <param name="channelBusCategories">The bus categories that are to be supported.</param>
         public ParentCommunicationChannel(
-            InteractionController<CommonComponent.DtmOnlineState> interactionController,
+            InteractionController<DtmOnlineState> interactionController,
             IParentCommunication parentCommunication,
             IScanning parentScanning,
             ISubscription parentSubscription,
@@ -94,7 +94,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
         /// <param name="parentScanning">The parent scanning that is to be used.</param>
         /// <param name="channelBusCategories">The bus categories that are to be supported.</param>
         public ParentCommunicationChannel(
-            InteractionController<CommonComponent.DtmOnlineState> interactionController,
+            InteractionController<DtmOnlineState> interactionController,
             IParentCommunication parentCommunication,
             IScanning parentScanning,
             IEnumerable<BusCategory> channelBusCategories)
@@ -134,7 +134,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
         /// <param name="parentSubscription">The parent event subscription that is to be used.</param>
         /// <param name="channelBusCategories">The bus categories that are to be supported.</param>
         public ParentCommunicationChannel(
-            InteractionController<CommonComponent.DtmOnlineState> interactionController,
+            InteractionController<DtmOnlineState> interactionController,
             IParentCommunication parentCommunication,
             ISubscription parentSubscription,
             IEnumerable<BusCategory> channelBusCategories)
@@ -173,7 +173,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
         /// <param name="parentCommunication">The parent communication that is to be used.</param>
         /// <param name="channelBusCategories">The bus categories that are to be supported.</param>
         public ParentCommunicationChannel(
-            InteractionController<CommonComponent.DtmOnlineState> interactionController,
+            InteractionController<DtmOnlineState> interactionController,
             IParentCommunication parentCommunication,
             IEnumerable<BusCategory> channelBusCategories)
         {

@@ -2,7 +2,7 @@ using System;
 
 using Fdt.Communication;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.ParentCommunicationChannel;
 using Fdt.Exceptions;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
@@ -28,7 +28,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
         /// <summary>
         /// The interaction controller to be used.
         /// </summary>
-        private readonly InteractionController<CommonComponent.DtmOnlineState> _InteractionController;
+        private readonly InteractionController<DtmOnlineState> _InteractionController;
 
         #endregion
 
@@ -40,7 +40,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
         /// </summary>
         /// <param name="logger">The logger to be used.</param>
         /// <param name="interactionController">The interaction controller to be used.</param>
-        public ParentCommunicationSignalAdapter(DtmLogger logger, InteractionController<CommonComponent.DtmOnlineState> interactionController)
+        public ParentCommunicationSignalAdapter(DtmLogger logger, InteractionController<DtmOnlineState> interactionController)
         {
             // Prüfung Übergabeparameter auf null
             if (logger == null)

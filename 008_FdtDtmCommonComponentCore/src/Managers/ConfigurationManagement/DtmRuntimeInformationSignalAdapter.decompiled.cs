@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
@@ -14,7 +14,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ConfigurationManagement
 	{
 		private readonly Fdt.Dtm.CommonComponent.Infrastructure.Logging.DtmLogger _Logger;
 
-		private readonly Fdt.Dtm.CommonComponent.Core.SignalExecution.InteractionController<Fdt.Dtm.CommonComponent.Core.InteractionControllerState> _InteractionController;
+		private readonly Fdt.Dtm.CommonComponent.Core.SignalExecution.InteractionController<Fdt.Dtm.CommonComponent.Core.Managers.InteractionControllerState> _InteractionController;
 
 		public System.Guid ActiveDeviceType => Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions.SignalExecutionExtension.Execute<Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.IDtmLifetimeInformation, System.Guid>(Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.IDtmLifetimeInformation.ActiveDeviceType.Get, _Logger, _InteractionController.IncomingSignalConnector, true);
 
@@ -38,7 +38,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ConfigurationManagement
 
 		public OnlineState DtmOnlineState => Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions.SignalExecutionExtension.Execute<Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.IDtmLifetimeInformation, OnlineState>(Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.IDtmLifetimeInformation.DtmOnlineState.Get, _Logger, _InteractionController.IncomingSignalConnector, true);
 
-		public DtmRuntimeInformationSignalAdapter(Fdt.Dtm.CommonComponent.Infrastructure.Logging.DtmLogger logger, Fdt.Dtm.CommonComponent.Core.SignalExecution.InteractionController<Fdt.Dtm.CommonComponent.Core.InteractionControllerState> interactionController)
+		public DtmRuntimeInformationSignalAdapter(Fdt.Dtm.CommonComponent.Infrastructure.Logging.DtmLogger logger, Fdt.Dtm.CommonComponent.Core.SignalExecution.InteractionController<Fdt.Dtm.CommonComponent.Core.Managers.InteractionControllerState> interactionController)
 		{
 			if (logger == null)
 			{

@@ -108,7 +108,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.DtmOperationManagement
 			}
 			switch (schedulerType)
 			{
-			case Fdt.Dtm.CommonComponent.Contract.DtmOperations.DtmOperationExecutionType.Sequential:
+			case Fdt.Dtm.CommonComponent.Contract.DtmOperations.DtmOperationExecutionType.Sequentially:
 				StartOperationsSequential(list);
 				break;
 			case Fdt.Dtm.CommonComponent.Contract.DtmOperations.DtmOperationExecutionType.Parallel:

@@ -1,13 +1,10 @@
 using System;
 using Fdt.Dtm.AccessControl;
-using Fdt.Dtm.CommonComponent.Core.Logging;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.Topology;
 using Fdt.Dtm.CommonComponent.Contract.UserInterface;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Infrastructure.UiBase;
-using Fdt.Dtm.CommonComponent.Infrastructure.Util;
 using Fdt.Dtm.Datatypes;
 using Fdt.Dtm.Launcher;
 using Fdt.Dtm.Network;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Fdt.Communication;
 using Fdt.Dtm.CommonComponent.Core.Signals;
 using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
@@ -223,7 +222,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -256,7 +255,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -291,7 +290,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -329,7 +328,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -368,7 +367,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -401,7 +400,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -433,7 +432,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -544,7 +543,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -580,7 +579,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -613,7 +612,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -653,7 +652,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }
@@ -698,7 +697,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement
                 parameter,
                 Logger,
                 IncomingSignalConnector,
-                null,
+                (ProgressCallback)null,
                 callback,
                 asyncState);
         }

@@ -6,7 +6,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
 
     using Fdt;
     using Fdt.Dtm.CommonComponent.Core.Signals;
-    using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal;
+    using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal;
     using Fdt.Dtm.CommonComponent.Infrastructure;
     using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
     using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
@@ -73,7 +73,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                 try
                 {
                     result = FdtDatasetSignal.StartTransaction.Execute(
-                        function: () => _OriginalDataset.StartTransaction(),
+                        signalAction: () => _OriginalDataset.StartTransaction(),
                         logger: Logger,
                         signalConnector: FdtOutgoingSignalConnector);
                 }
@@ -118,7 +118,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
 
                 // Do outgoing call.
                 FdtDatasetSignal.CommitTransaction.Execute(
-                    action: () =>
+                    signalAction: () =>
                     {
                         try
                         {
@@ -160,7 +160,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
 
                 // Do outgoing call.
                 FdtDatasetSignal.CloseTransaction.Execute(
-                    action: () =>
+                    signalAction: () =>
                     {
                         try
                         {
@@ -212,7 +212,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                     try
                     {
                         formatId = FdtDatasetSignal.FormatId.Get.Execute(
-                            function: () => _OriginalDataset.FormatId,
+                            signalAction: () => _OriginalDataset.FormatId,
                             logger: Logger,
                             signalConnector: FdtOutgoingSignalConnector);
                     }
@@ -246,7 +246,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                     try
                     {
                         FdtDatasetSignal.FormatId.Set.Execute(
-                            action: () => _OriginalDataset.FormatId = value,
+                            signalAction: () => _OriginalDataset.FormatId = value,
                             logger: Logger,
                             signalConnector: FdtOutgoingSignalConnector);
                     }
@@ -305,7 +305,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
             _IsFormatIdReadonly = false;
         }
 
-        public FdtSignalAdapters.OutgoingEventInvoker OutgoingEventInvoker { get; set; }
+        public Signals.FdtSignalAdapters.OutgoingEventInvoker OutgoingEventInvoker { get; set; }
 
         public IDataset OriginalDataset
         {
@@ -343,7 +343,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                 // Invoke event handlers of the underlying DTM's developer or CX, 
                 // register to IDataset events (TransactionStarted, TransactionCommitted and TransactionClosed events).
                 DeviceModelDatasetSignal.TransactionStarted.Execute(
-                    action: () =>
+                    signalAction: () =>
                     {
                         if (TransactionStarted != null)
                             TransactionStarted();
@@ -355,7 +355,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                 // Invoke IDataset.TransactionStarted on the Frame application and DTM Contract of the application hosting the DTM,
                 // In practice these are the events to perform an transaction (e.g. see PDM Parametrization feature addon).
                 FdtDatasetSignal.TransactionStartedProxy.Execute(
-                    action: () =>
+                    signalAction: () =>
                     {
                         if (OutgoingEventInvoker != null)
                             OutgoingEventInvoker.DtmUiMessaging.RaiseTransactionStartedEvent();
@@ -377,7 +377,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                 // Invoke event handlers of the underlying DTM's developer or CX, 
                 // register to IDataset events (TransactionStarted, TransactionCommitted and TransactionClosed events).
                 DeviceModelDatasetSignal.TransactionClosed.Execute(
-                    action: () =>
+                    signalAction: () =>
                     {
                         if (TransactionClosed != null)
                             TransactionClosed();
@@ -389,7 +389,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                 // Invoke IDataset.TransactionClosed on the Frame application and DTM Contract of the application hosting the DTM,
                 // In practise these are the events to perform an transaction (e.g. see PDM Parametrization feature addon).
                 FdtDatasetSignal.TransactionClosedProxy.Execute(
-                    action: () =>
+                    signalAction: () =>
                     {
                         if (OutgoingEventInvoker != null)
                             OutgoingEventInvoker.DtmUiMessaging.RaiseTransactionClosedEvent();
@@ -415,7 +415,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                 // Invoke event handlers of the underlying DTM's developer or CX, 
                 // register to IDataset events (TransactionStarted, TransactionCommitted and TransactionClosed events).
                 DeviceModelDatasetSignal.TransactionCommitted.Execute(
-                action: () =>
+                signalAction: () =>
                 {
                     if (TransactionCommitted != null)
                         TransactionCommitted(parameters.SubsetsChanged);
@@ -426,7 +426,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                 // Invoke IDataset.TransactionCommitted on the Frame application and DTM Contract of the application hosting the DTM,
                 // In practice these are the events to perform an transaction (e.g. see PDM Parametrization feature addon).
                 FdtDatasetSignal.TransactionCommittedProxy.Execute(
-                    action: () =>
+                    signalAction: () =>
                     {
                         if (OutgoingEventInvoker != null)
                             OutgoingEventInvoker.DtmUiMessaging.RaiseTransactionCommittedEvent(parameters.SubsetsChanged);
@@ -483,7 +483,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                 try
                 {
                     instanceData = FdtDatasetSignal.InstanceData.Get.Execute(
-                        function: () => _OriginalDataset.InstanceData,
+                        signalAction: () => _OriginalDataset.InstanceData,
                         logger: Logger,
                         signalConnector: FdtOutgoingSignalConnector);
                 }
@@ -513,7 +513,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                 try
                 {
                     bulkData = FdtDatasetSignal.BulkData.Get.Execute(
-                        function: () => _OriginalDataset.BulkData,
+                        signalAction: () => _OriginalDataset.BulkData,
                         logger: Logger,
                         signalConnector: FdtOutgoingSignalConnector);
                 }

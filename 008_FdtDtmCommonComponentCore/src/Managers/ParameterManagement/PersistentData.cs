@@ -2,10 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using Fdt.Dtm.CommonComponent.Core.Managers.BackupManagement;
 using Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement;
-using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations.OperationExecutionHandling;
-using Fdt.Dtm.CommonComponent.Infrastructure.Logging.Communication;
 
 namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
 {
@@ -112,7 +109,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                  * Starts an outer transaction if the dataset has not been opened
                  * before.
                  */
-                if (dataset.DatasetStateMachine.CurrentState == DatasetProxyState.Closed)
+                if (dataset.DatasetStateMachine.CurrentState == DatasetProxyState.ReadOnly)
                 {
                     if (!dataset.StartTransaction().IsLocked)
                     {

@@ -1,7 +1,6 @@
 using System;
 
 using Fdt.Dtm.CommonComponent.Contract;
-using Fdt.Dtm.CommonComponent.Infrastructure.Logging.Communication;
 
 namespace Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement
 {

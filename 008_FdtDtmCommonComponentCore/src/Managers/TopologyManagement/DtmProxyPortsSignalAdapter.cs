@@ -1,7 +1,6 @@
 using System;
-using Fdt.Dtm.CommonComponent.Contract.Disposable;
-using Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame.DtmProxy;
-using Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame.DtmProxy;
+using static Fdt.Dtm.CommonComponent.Core.Signals.CustomCodeSignal.CommonComponent.Frame.DtmProxy;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Frame.DtmProxy;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.Network;
@@ -29,7 +28,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement
         {
             CheckDisposed();
             var parameters = new CustomCodePorts.BeginGetPortInfoParameters(OriginalDtmProxy);
-            return CustomCodePorts.BeginGetPortInfo.StartExecution(parameters, Logger, IncomingSignalConnector, null,
+            return CustomCodePorts.BeginGetPortInfo.StartExecution(parameters, Logger, IncomingSignalConnector, (ProgressCallback)null,
                                                           callback, asyncState);
         }
 

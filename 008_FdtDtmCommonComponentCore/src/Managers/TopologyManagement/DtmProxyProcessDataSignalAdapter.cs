@@ -38,7 +38,7 @@ internal class DtmProxyProcessDataSignalAdapter : DtmProxySubInterfaceSignalAdap
         var parameters = new ProcessDataSignal.BeginGetProcessDataParameters(this.OriginalDtmProxy, protocolId);
         return SignalExecutionExtension.StartExecution
                    <ProcessDataSignal, ProcessDataSignal.BeginGetProcessDataParameters, ProcessDataInfo>(
-                   ProcessDataSignal.BeginGetProcessData, parameters, this.Logger, this.IncomingSignalConnector, null, callback, asyncState);
+                   ProcessDataSignal.BeginGetProcessData, parameters, this.Logger, this.IncomingSignalConnector, (ProgressCallback)null, callback, asyncState);
     }
 
     /// <summary>

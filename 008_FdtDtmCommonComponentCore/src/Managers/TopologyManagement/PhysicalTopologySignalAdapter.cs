@@ -46,7 +46,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement
                 SignalExecutionExtension.StartExecution
                     <PhysicalTopologySignal,
                     PhysicalTopologySignal.BeginAddConnectionParameters, VoidSignalResult>(
-                        PhysicalTopologySignal.BeginAddConnection, parameters, _Logger, _InteractionController.IncomingSignalConnector, null, callback, asyncState);
+                        PhysicalTopologySignal.BeginAddConnection, parameters, _Logger, _InteractionController.IncomingSignalConnector, (ProgressCallback)null, callback, asyncState);
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement
                 SignalExecutionExtension.StartExecution
                     <PhysicalTopologySignal,
                     PhysicalTopologySignal.BeginMoveConnectionParameters, VoidSignalResult>(
-                        PhysicalTopologySignal.BeginMoveConnection, parameters, _Logger, _InteractionController.IncomingSignalConnector, null, callback, asyncState);
+                        PhysicalTopologySignal.BeginMoveConnection, parameters, _Logger, _InteractionController.IncomingSignalConnector, (ProgressCallback)null, callback, asyncState);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement
                 SignalExecutionExtension.StartExecution
                     <PhysicalTopologySignal,
                     PhysicalTopologySignal.BeginRemoveConnectionParameters, VoidSignalResult>(
-                        PhysicalTopologySignal.BeginRemoveConnection, parameters, _Logger, _InteractionController.IncomingSignalConnector, null, callback, asyncState);
+                        PhysicalTopologySignal.BeginRemoveConnection, parameters, _Logger, _InteractionController.IncomingSignalConnector, (ProgressCallback)null, callback, asyncState);
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement
                 SignalExecutionExtension.StartExecution
                     <PhysicalTopologySignal,
                     PhysicalTopologySignal.BeginGetConnectionsParameters, FdtList<Connection>>(
-                        PhysicalTopologySignal.BeginGetConnections, parameters, _Logger, _InteractionController.IncomingSignalConnector, null, callback, asyncState);
+                        PhysicalTopologySignal.BeginGetConnections, parameters, _Logger, _InteractionController.IncomingSignalConnector, (ProgressCallback)null, callback, asyncState);
         }
 
         /// <summary>

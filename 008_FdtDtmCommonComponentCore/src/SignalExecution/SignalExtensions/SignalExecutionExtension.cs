@@ -235,7 +235,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions
 
                             callScope.Dispose();
                         }
-                    });
+                    }, null);
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions
 
                             callScope.Dispose();
                         }
-                    });
+                    }, null);
         }
 
         /// <summary>
@@ -747,7 +747,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions
 
                             ((IDisposable)callScope).Dispose();
                         }
-                    });
+                    }, null);
         }
 
         /// <summary>
@@ -833,7 +833,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions
 
                             ((IDisposable)exceptionScope).Dispose();
                         }
-                    });
+                    }, null);
 
             if (isAsynchronous)
             {
@@ -935,7 +935,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions
 
                             ((IDisposable)exceptionScope).Dispose();
                         }
-                    });
+                    }, null);
 
             if (isAsynchronous)
             {
@@ -1037,7 +1037,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions
 
                             ((IDisposable)exceptionScope).Dispose();
                         }
-                    });
+                    }, null);
 
             if (isAsynchronous)
             {
@@ -1113,7 +1113,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions
 
                             callScope.Dispose();
                         }
-                    });
+                    }, null);
         }
 
         /// <summary>

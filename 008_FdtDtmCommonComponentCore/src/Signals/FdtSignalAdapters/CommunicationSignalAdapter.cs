@@ -1,8 +1,7 @@
 using System;
 using Fdt.Communication;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using FdtSignal.Dtm.ICommunicationChannel.ChildChannel;
-using ICommunication = FdtSignal.Dtm.ICommunicationChannel.ChildChannel.ICommunication;
+using ICommunication = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel.ICommunication;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {

@@ -1,9 +1,7 @@
 using System;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using Fdt.Dtm.CommonComponent.Core.SignalSlot;
-using IDeviceData = FdtSignal.Dtm.IDeviceData;
-using IDtm = FdtSignal.Dtm.IDtm;
+using IDeviceData = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.IDeviceData;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {
@@ -114,7 +112,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
             get
             {
                 return IDeviceData
-                    .ModifiedInDevice.Get(DeviceRoleContainer, Logger, IncomingSignalConnector);
+                    .ModifiedInDevice.Get.Execute(DeviceRoleContainer, Logger, IncomingSignalConnector);
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using FdtSignal.Dtm;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 

@@ -40,7 +40,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 		public FdtList<DtmResponseMessage> EndSendMessages(IAsyncResult asyncResult)
 		{
 			return FdtSignal.Dtm.IDtmMessaging.BeginSendMessages.EndExecution(
-				Logger, asyncResult, isRemotingAllowed: true);
+				Logger, asyncResult);
 		}
 
 		public DtmMessageTypes PrivateMessageTypes

@@ -1,8 +1,6 @@
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.Signals;
-using Fdt.Dtm.CommonComponent.Core.Signals.Extensions;
-using Fdt.Dtm.CommonComponent.Core.Validation;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
 using Fdt.Exceptions;

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using Fdt.Dtm.AccessControl;
 using Fdt.Dtm.CommonComponent.Contract;
-using Fdt.Dtm.CommonComponent.Core.Extensions;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;

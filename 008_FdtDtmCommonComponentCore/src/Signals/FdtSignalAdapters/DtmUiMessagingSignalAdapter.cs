@@ -1,5 +1,4 @@
 using System;
-using FdtSignal.Dtm;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 

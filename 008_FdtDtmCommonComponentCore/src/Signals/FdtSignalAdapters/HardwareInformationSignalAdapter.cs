@@ -1,7 +1,5 @@
 using System;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using IDtm = FdtSignal.Dtm.IDtm;
-using IHardwareInformation = FdtSignal.Dtm.IHardwareInformation;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {
@@ -37,7 +35,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
         }
 
         /// <see cref="Fdt.Dtm.IHardwareInformation.EndHardwareScan"/>
-        public Fdt.Dtm.HardwareInformation.DeviceScanInfo EndHardwareScan(IAsyncResult asyncResult)
+        public DeviceScanInfo EndHardwareScan(IAsyncResult asyncResult)
         {
             return FdtSignal.Dtm.IHardwareInformation.BeginHardwareScan.EndExecution(Logger, asyncResult);
         }

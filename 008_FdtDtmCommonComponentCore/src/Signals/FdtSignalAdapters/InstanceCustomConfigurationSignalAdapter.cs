@@ -34,7 +34,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 		public DataInfo EndGetAllDataInfo(IAsyncResult asyncResult)
 		{
 			return FdtSignal.Dtm.AccessControl.IInstanceCustomConfiguration.BeginGetAllDataInfo.EndExecution(
-				Logger, asyncResult, isRemotingAllowed: true);
+				Logger, asyncResult);
 		}
 
 		#endregion
@@ -46,12 +46,12 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 			var param = new FdtSignal.Dtm.AccessControl.ICustomConfiguration.BeginEnableParametersParameters(accessibleDataItemIds);
 
 			return FdtSignal.Dtm.AccessControl.IInstanceCustomConfiguration.BeginEnableParameters.StartExecution(
-				param, Logger, IncomingSignalConnector, null, callback, asyncState);
+				param, Logger, IncomingSignalConnector, (ProgressCallback)null, callback, asyncState);
 		}
 
 		public void EndEnableParameters(IAsyncResult asyncResult)
 		{
-			FdtSignal.Dtm.AccessControl.IInstanceCustomConfiguration.BeginEnableParameters.EndExecution(Logger, asyncResult, isRemotingAllowed: true);
+			FdtSignal.Dtm.AccessControl.IInstanceCustomConfiguration.BeginEnableParameters.EndExecution(Logger, asyncResult);
 		}
 
 		#endregion

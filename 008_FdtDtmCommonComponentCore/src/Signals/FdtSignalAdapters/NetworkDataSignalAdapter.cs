@@ -1,8 +1,7 @@
 using System;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using FdtSignal.Dtm;
-using IDtm = FdtSignal.Dtm.IDtm;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {
@@ -61,7 +60,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
             get
             {
                 return INetworkData
-                           .ActiveProtocols.Get(DeviceRoleContainer, Logger, IncomingSignalConnector);
+                           .ActiveProtocols.Get.Execute(DeviceRoleContainer, Logger, IncomingSignalConnector);
             }
 
             set
@@ -70,7 +69,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
                     new FdtSignal.Dtm.IDtm.DeviceRolePropertySetterParameters<FdtList<BusCategory>>(DeviceRoleContainer, value);
 
                 INetworkData
-                    .ActiveProtocols.Set(callParameters, Logger, IncomingSignalConnector);
+                    .ActiveProtocols.Set.Execute(callParameters, Logger, IncomingSignalConnector);
             }
         }
 

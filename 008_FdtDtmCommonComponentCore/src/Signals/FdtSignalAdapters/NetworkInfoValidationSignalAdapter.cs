@@ -41,7 +41,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 		public Boolean EndValidateNetworkInfo(IAsyncResult asyncResult)
 		{
 			return FdtSignal.Dtm.INetworkInfoValidation.BeginValidateNetworkInfo.EndExecution(
-				Logger, asyncResult, isRemotingAllowed: true);
+				Logger, asyncResult);
 		}
 
 		#endregion

@@ -1,6 +1,5 @@
 using System;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using Fdt.Dtm.CommonComponent.Core.SignalSlot;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {
@@ -81,7 +80,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
         {
             get
             {
-                return FdtSignal.Dtm.IOnlineOperation.SupportedTransfers.Get(Logger, IncomingSignalConnector);
+                return FdtSignal.Dtm.IOnlineOperation.SupportedTransfers.Get.Execute(Logger, IncomingSignalConnector);
             }
         }
 

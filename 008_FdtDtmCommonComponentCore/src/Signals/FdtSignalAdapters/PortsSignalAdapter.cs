@@ -29,13 +29,13 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 			var signalParam = VoidSignalParameters.Value;
 
 			return FdtSignal.Dtm.IPorts.BeginGetPortInfo.StartExecution(
-					  signalParam, Logger, IncomingSignalConnector, null, callback, asyncState);
+					  signalParam, Logger, IncomingSignalConnector, (ProgressCallback)null, callback, asyncState);
 		}
 
 		public PortInfo EndGetPortInfo(IAsyncResult asyncResult)
 		{
 			return FdtSignal.Dtm.IPorts.BeginGetPortInfo.EndExecution(
-					Logger, asyncResult, isRemotingAllowed: true);
+					Logger, asyncResult);
 		}
 
 		#endregion

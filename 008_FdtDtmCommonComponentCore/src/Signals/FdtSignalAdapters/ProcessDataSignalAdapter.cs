@@ -1,7 +1,6 @@
 using System;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using Fdt.Dtm.CommonComponent.Core.SignalSlot;
-using FdtSignal.Dtm;
+using static Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {
@@ -28,7 +27,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
             var callParameters = new IProcessData.BeginGetProcessDataParameters(DeviceRoleContainer, protocolId);
 
             return IProcessData
-                .BeginGetProcessData.StartExecution(callParameters, Logger, IncomingSignalConnector,
+                .BeginGetProcessData.StartExecution(callParameters, Logger, IncomingSignalConnector, (ProgressCallback)null,
                                                     callback: callback,
                                                     asyncState: asyncState);
         }

@@ -40,7 +40,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 		public ProcessImageInfo EndGetProcessImageInfo(IAsyncResult asyncResult)
 		{
 			return FdtSignal.Dtm.IProcessImage.BeginGetProcessImageInfo.EndExecution(
-				Logger, asyncResult, isRemotingAllowed: true);
+				Logger, asyncResult);
 		}
 
 		public void SetIOSignalInfo(String id, String frameApplicationTag, bool isLocked)
@@ -63,7 +63,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 		public void EndSetProcessImageInfo(IAsyncResult asyncResult)
 		{
 			FdtSignal.Dtm.IProcessImage.BeginSetProcessImageInfo.EndExecution(
-				Logger, asyncResult, isRemotingAllowed: true);
+				Logger, asyncResult);
 		}
 
 		#region Public Properties

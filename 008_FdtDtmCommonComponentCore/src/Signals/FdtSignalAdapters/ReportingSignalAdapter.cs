@@ -2,7 +2,6 @@ using System;
 using Fdt.Dtm.CommonComponent.Core.Managers.LifetimeManagement;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Dtm.Reporting;
-using IDtm = FdtSignal.Dtm.IDtm;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {
@@ -51,7 +50,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
             get
             {
                 return FdtSignal.Dtm.IReporting
-                           .Reports.Get(DeviceRoleContainer, Logger, IncomingSignalConnector);
+                           .Reports.Get.Execute(DeviceRoleContainer, Logger, IncomingSignalConnector);
             }
         }
     }

@@ -2,8 +2,7 @@ using System;
 using Fdt.Communication;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
 using Fdt.Exceptions;
-using FdtSignal.Dtm.ICommunicationChannel.ChildChannel;
-using IScanning = FdtSignal.Dtm.ICommunicationChannel.ChildChannel.IScanning;
+using IScanning = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel.IScanning;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {

@@ -1,8 +1,7 @@
 using System;
 using Fdt.Communication;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using FdtSignal.Dtm.ICommunicationChannel.ChildChannel;
-using ISubTopology = FdtSignal.Dtm.ICommunicationChannel.ChildChannel.ISubTopology;
+using ISubTopology = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel.ISubTopology;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {

@@ -1,8 +1,7 @@
 using System;
 using Fdt.Communication;
 using Fdt.Dtm.CommonComponent.Core.SignalExecution.SignalExtensions;
-using FdtSignal.Dtm.ICommunicationChannel.ChildChannel;
-using ISubscription = FdtSignal.Dtm.ICommunicationChannel.ChildChannel.ISubscription;
+using ISubscription = Fdt.Dtm.CommonComponent.Core.Signals.FdtSignal.Dtm.ICommunicationChannel.ChildChannel.ISubscription;
 
 namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
 {

@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using Altatec.Comm.Dtm.UserInterface.Messages;
+using Fdt.Communication;
+using Fdt.Communication.Telralor;
+using Fdt.Dtm.CommonComponent.Contract;
+using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
+using Fdt.Dtm.CommonComponent.Contract.Topology;
+using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
+using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
+using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
+using Fdt.Dtm.Functions;
+using Fdt.Frame.Ui;
+using Fdt.Telralor;
+using Xunit;
+
+namespace Fdt.Dtm.CommonComponent.Tests
+{
+      /// <summary>
+      /// The TELRALOR communication DTM (001-003) on a serial line (a pty pair) with the EV-200 stand-in at the other end.
+      /// The device model is created from the DTM's manifest by the framework's CustomCodeLoader, as DtmMain does; until
+      /// the Core (008) builds, the tests initialize it with the small host below and call its channel and UI connector
+      /// the way the Core's communication and function managers do.
+      /// </summary>
+      public class CommDtmTests
+      {
+            private const string ChannelId = "TELRALOR";
+
+            [Fact]
+            public void CreatedFromItsManifestItDeclaresItsTelralorChannelAndSettingsFunction()
+            {
+                  var host = new Host();
+                  var deviceModel = CreateCommDtm(host);
+
+                  var channel = host.Channels.Single();
+                  Assert.Equal(ChannelId, channel.Id);
+                  var protocol = channel.InitiallySupportedProtocols.Single();
+                  Assert.Equal(TelralorFskInfo.ProtocolId, protocol.ProtocolId);
+                  Assert.Equal(BusCategory.CategoryType.Supported, protocol.CommunicationType);
+                  Assert.Equal(101, host.FunctionInfo.FunctionItems.OfType<UiFunction>().Single().FunctionId);
+                  Assert.NotNull(deviceModel.ChildCommunicationChannel.SubTopology);
+                  Assert.NotNull(deviceModel.ChildDtmEvents);
+                  Assert.Equal(new[] { typeof(SetComPortRequestMessage), typeof(SetComPortResponseMessage) }, deviceModel.UserInterfaceConnector.KnownMessageTypes);
+            }
+
+            [Fact]
+            public void ConnectIdentifiesTheDeviceAndReturnsItsLongAddress()
+            {
+                  Repository.RequirePtyShim();
+                  using (var line = new PtyPair())
+                  using (var device = new DeviceStandIn(line.DevicePort))
+                  {
+                        var host = new Host();
+                        var deviceModel = CreateCommDtm(host);
+                        SetComPort(deviceModel, line.HostPort);
+
+                        var response = (TelralorConnectResponse)Connect(deviceModel);
+
+                        var longAddress = response.Address.LongAddress;
+                        Assert.Equal(new byte[] { 0xA4, 0x29, 0x12, 0x34, 0x56 },
+                              new[] { longAddress.Address1, longAddress.Address2, longAddress.Address3, longAddress.Address4, longAddress.Address5 });
+                        Assert.Equal(5, response.PreambleCount);
+                        Assert.NotEqual(Guid.Empty, response.CommunicationReference);
+                        Assert.Empty(host.MessageBoxes);
+                        Release(deviceModel);
+                  }
+            }
+
+            [Fact]
+            public void BatchOfTransactionsComesBackInOrderWithEachResponsesOwnStatus()
+            {
+                  Repository.RequirePtyShim();
+                  using (var line = new PtyPair())
+                  using (var device = new DeviceStandIn(line.DevicePort))
+                  {
+                        var host = new Host();
+                        var deviceModel = CreateCommDtm(host);
+                        SetComPort(deviceModel, line.HostPort);
+                        var communicationReference = Connect(deviceModel).CommunicationReference;
+
+                        // Fix the loop current at 12 mA, read it, an unknown command, a fixed current without its value,
+                        // leave the fixed current, read the current computed from the flow (12.5 of 0..50 -> 8 mA).
+                        var requests = new FdtList<TransactionRequest>
+                        {
+                              Request(40, 0x41, 0x40, 0x00, 0x00),
+                              Request(2),
+                              Request(99),
+                              Request(40),
+                              Request(40, 0, 0, 0, 0),
+                              Request(2),
+                        };
+                        var communication = deviceModel.ChildCommunicationChannel.Communication;
+                        var responses = communication.EndCommunicationRequest(
+                              communication.BeginCommunicationRequest(ChannelId, requests, communicationReference, null, null, null))
+                              .Cast<TelralorTransactionResponse>().ToList();
+
+                        Assert.Equal(new byte[] { 40, 2, 99, 40, 40, 2 }, responses.Select(r => r.CommandNumber));
+                        Assert.Equal(requests.Select(r => r.Id), responses.Select(r => r.Id));
+                        Assert.All(responses, r => Assert.Equal(communicationReference, r.CommunicationReference));
+                        Assert.Equal(new int?[] { 0, 0, 64, 5, 0, 0 }, responses.Select(r => r.Status.CommandStatus));
+                        Assert.All(responses, r => Assert.Null(r.Status.CommunicationStatus));
+                        // Device status bit 3: loop current fixed, from the first reply until the fixed current is left.
+                        Assert.Equal(new[] { 8, 8, 8, 8, 0, 0 }, responses.Select(r => r.Status.DeviceStatus));
+                        Assert.Equal(new byte[] { 0x41, 0x40, 0, 0, 0x42, 0x48, 0, 0 }, responses[1].CommunicationData);
+                        Assert.Equal(new byte[] { 0x41, 0, 0, 0, 0x41, 0xC8, 0, 0 }, responses[5].CommunicationData);
+                        Assert.Null(responses[2].CommunicationData);
+                        Assert.Empty(host.MessageBoxes);
+                        Release(deviceModel);
+                  }
+            }
+
+            [Fact]
+            public void ReplyWithBadChecksumIsReportedAsTheParserReportsIt()
+            {
+                  Repository.RequirePtyShim();
+                  using (var line = new PtyPair())
+                  using (var device = new DeviceStandIn(line.DevicePort, "--bad-checksum 2"))
+                  {
+                        var host = new Host();
+                        var deviceModel = CreateCommDtm(host);
+                        SetComPort(deviceModel, line.HostPort);
+                        var communicationReference = Connect(deviceModel).CommunicationReference;
+
+                        var communication = deviceModel.ChildCommunicationChannel.Communication;
+                        var asyncResult = communication.BeginCommunicationRequest(ChannelId, new FdtList<TransactionRequest> { Request(2) }, communicationReference, null, null, null);
+
+                        Assert.Throws<FdtCommunicationErrorException>(() => communication.EndCommunicationRequest(asyncResult));
+                        Assert.Equal(new[] { "Ошибка CRC" }, host.MessageBoxes);
+                        Release(deviceModel);
+                  }
+            }
+
+            [Fact]
+            public void SetComPortRequestMessageMovesThePort()
+            {
+                  Repository.RequirePtyShim();
+                  using (var silentLine = new PtyPair())
+                  using (var line = new PtyPair())
+                  using (var device = new DeviceStandIn(line.DevicePort))
+                  {
+                        var host = new Host();
+                        var deviceModel = CreateCommDtm(host);
+
+                        SetComPort(deviceModel, silentLine.HostPort);
+                        Assert.Throws<FdtCommunicationErrorException>(() => Connect(deviceModel));
+                        Assert.Equal(new[] { "Устройство не идентифицировано" }, host.MessageBoxes);
+
+                        SetComPort(deviceModel, line.HostPort);
+                        var response = (TelralorConnectResponse)Connect(deviceModel);
+                        Assert.Equal(0x56, response.Address.LongAddress.Address5);
+                        Release(deviceModel);
+                  }
+            }
+
+            /// <summary>
+            /// Creates the comm DTM's device model from the manifest in its DTM root path and initializes it.
+            /// </summary>
+            private static IDeviceModel CreateCommDtm(Host host)
+            {
+                  var loader = new CustomCodeLoader(new DtmLogger(), Repository.DtmRootPath("Altatec", "CommDtm"));
+                  var deviceModel = loader.CreateDeviceModel();
+                  deviceModel.Initialize(host, DatasetState.Initialized, new FdtList<Fdt.Frame.ChangedTopologyNodes>(), null);
+                  return deviceModel;
+            }
+
+            /// <summary>
+            /// Sends the settings screen's message through the UI connector: one request, one response.
+            /// </summary>
+            private static void SetComPort(IDeviceModel deviceModel, string port)
+            {
+                  var connector = deviceModel.UserInterfaceConnector;
+                  var responses = connector.EndProcessMessages(connector.BeginProcessMessages(
+                        new DtmRequestMessage[] { new SetComPortRequestMessage(port) }, null, null, null));
+                  Assert.IsType<SetComPortResponseMessage>(responses.Single());
+            }
+
+            private static ConnectResponse Connect(IDeviceModel deviceModel)
+            {
+                  var communication = deviceModel.ChildCommunicationChannel.Communication;
+                  var request = new TelralorConnectRequest(TelralorFskInfo.ProtocolId, Guid.NewGuid(), new TelralorDeviceAddress(0));
+                  return communication.EndConnect(communication.BeginConnect(ChannelId, request, null, null, null, null));
+            }
+
+            /// <summary>
+            /// Releases the device model, which closes its COM port.
+            /// </summary>
+            private static void Release(IDeviceModel deviceModel)
+            {
+                  deviceModel.EndRelease(deviceModel.BeginRelease(false, null, null, null));
+            }
+
+            private static TelralorTransactionRequest Request(byte command, params byte[] data)
+            {
+                  return new TelralorTransactionRequest(command) { Id = Guid.NewGuid(), CommunicationData = data.Length > 0 ? data : null };
+            }
+
+            /// <summary>
+            /// The part of the DTM component (IDtmComponent) that the comm DTM uses, until DtmMain hands in its own: the
+            /// frame's message boxes are recorded, operations run on the thread pool, channels and functions are kept.
+            /// </summary>
+            private sealed class Host : IDtmComponent, IFrameApplication, IFrameUi, IFunctionController, IChannelController, IDtmOperationController
+            {
+                  private readonly DtmOperationThreadPoolScheduler _Scheduler = new DtmOperationThreadPoolScheduler();
+                  private readonly List<string> _MessageBoxes = new List<string>();
+
+                  public List<CommunicationChannelConfiguration> Channels { get; } = new List<CommunicationChannelConfiguration>();
+
+                  public FunctionInfo FunctionInfo { get; private set; }
+
+                  public List<string> MessageBoxes
+                  {
+                        get
+                        {
+                              lock (_MessageBoxes)
+                              {
+                                    return _MessageBoxes.ToList();
+                              }
+                        }
+                  }
+
+                  IDtmLogger IDtmComponent.Logger => null;
+                  IDtmRuntimeInformation IDtmComponent.RuntimeInformation => null;
+                  IFrameApplication IDtmComponent.FrameApplication => this;
+                  Fdt.Frame.Storage.IDataset IDtmComponent.Dataset => null;
+                  IFunctionController IDtmComponent.Functions => this;
+                  IDtmOperationController IDtmComponent.DtmOperation => this;
+                  IChannelController IDtmComponent.Channels => this;
+                  IParentCommunicationChannel IDtmComponent.ParentCommunicationChannel => null;
+
+                  IFrameUi IFrameApplication.FrameUi => this;
+                  Fdt.Frame.ITopology IFrameApplication.Topology => null;
+                  Fdt.Frame.IAuditTrail IFrameApplication.AuditTrail => null;
+                  Fdt.Frame.IProcessImageValidation IFrameApplication.ProcessImageValidation => null;
+                  Fdt.Frame.IPhysicalTopology IFrameApplication.PhysicalTopology => null;
+
+                  public MessageBoxResult ShowMessageBox(string messageBoxText)
+                  {
+                        lock (_MessageBoxes)
+                        {
+                              _MessageBoxes.Add(messageBoxText);
+                        }
+                        return default(MessageBoxResult);
+                  }
+
+                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption) => ShowMessageBox(messageBoxText);
+                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button) => ShowMessageBox(messageBoxText);
+                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) => ShowMessageBox(messageBoxText);
+                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) => ShowMessageBox(messageBoxText);
+                  public IProgressUi ShowProgress(string message, CancelEventHandler cancelCallback) => throw new NotSupportedException();
+                  public IAsyncResult BeginOpenDtmUi(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+                  public void EndOpenDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
+                  public IAsyncResult BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+                  public FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult) => throw new NotSupportedException();
+                  public IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+                  public void EndCloseDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
+
+                  public void SetFunctions(FunctionInfo functionInfo) => FunctionInfo = functionInfo;
+                  public void SetFunctions(FunctionInfo functionInfo, Guid roleId) => throw new NotSupportedException();
+                  public void SendUiFunctionEvent(DtmEventMessage eventMessage) => throw new NotSupportedException();
+
+                  public void SetCommunicationChannels(IEnumerable<CommunicationChannelConfiguration> channelConfigurations) => Channels.AddRange(channelConfigurations);
+                  public void SetSupportedProtocols(string channelId, IEnumerable<BusCategory> supportedProtocols) => throw new NotSupportedException();
+
+                  public string DefaultExecutionGroupName => "Default";
+                  public void Start(DtmOperation operation, DtmOperationExecutionType schedulerType) => operation.Start(_Scheduler);
+                  public void Start(IEnumerable<DtmOperation> operations, DtmOperationExecutionType schedulerType) => throw new NotSupportedException();
+                  public void Start(DtmOperation operation, DtmOperationExecutionType schedulerType, DtmOperationThreadType threadType) => operation.Start(_Scheduler);
+                  public void Start(string executionGroupName, DtmOperation operation, DtmOperationExecutionType schedulerType) => operation.Start(_Scheduler);
+                  public void Start(string executionGroupName, IEnumerable<DtmOperation> operations, DtmOperationExecutionType schedulerType) => throw new NotSupportedException();
+                  public void Start(string executionGroupName, DtmOperation operation, DtmOperationExecutionType schedulerType, DtmOperationThreadType threadType) => operation.Start(_Scheduler);
+                  public void WaitAll() => _Scheduler.WaitAll();
+                  public void WaitAll(string executionGroupName) => _Scheduler.WaitAll();
+                  public void WaitAll(Func<string, bool> executionGroupFilter) => _Scheduler.WaitAll();
+                  public void CancelAll() => throw new NotSupportedException();
+                  public void CancelAll(string executionGroupName) => throw new NotSupportedException();
+                  public void CancelAll(Func<string, bool> executionGroupFilter) => throw new NotSupportedException();
+            }
+      }
+}

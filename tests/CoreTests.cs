@@ -1,0 +1,287 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Threading;
+using Fdt.Deployment;
+using Fdt.Dtm.CommonComponent.Contract;
+using Fdt.Dtm.CommonComponent.Contract.Configuration;
+using Fdt.Dtm.CommonComponent.Contract.Topology;
+using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+using Fdt.Dtm.CommonComponent.Core;
+using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
+using Fdt.Frame;
+using Fdt.Frame.AuditTrail;
+using Fdt.Frame.Storage;
+using Fdt.Frame.Ui;
+using Xunit;
+
+namespace Fdt.Dtm.CommonComponent.Tests
+{
+    /// <summary>
+    /// The device model that the tests hand to the framework: a class in the test assembly named in the
+    /// DtmConfiguration.manifest that the test writes. It is a passive device that offers only the interfaces the
+    /// framework requires of it (instance data, reporting, ports; none of them is called here) and records its calls.
+    /// </summary>
+    public sealed class CoreTestDeviceModel : IDeviceModel, Fdt.Dtm.DataAccess.IInstanceData, IReporting, Fdt.Dtm.Network.IPorts
+    {
+        /// <summary>The calls made on the device models of this assembly, in order (a DTM loads its own instance).</summary>
+        public static readonly List<string> Calls = new List<string>();
+
+        public void Initialize(IDtmComponent dtmComponent, DatasetState datasetState, FdtList<ChangedTopologyNodes> newChildTopology, ProgressCallback progressCallback)
+        {
+            lock (Calls)
+                Calls.Add("Initialize " + datasetState);
+        }
+
+        public IAsyncResult BeginRelease(bool deleteInstance, ProgressCallback progress, AsyncCallback callback, object asyncState)
+        {
+            lock (Calls)
+                Calls.Add("BeginRelease");
+            var result = new CompletedAsyncResult(asyncState);
+            if (callback != null)
+                callback(result);
+            return result;
+        }
+
+        public void EndRelease(IAsyncResult asyncResult)
+        {
+            lock (Calls)
+                Calls.Add("EndRelease");
+        }
+
+        public IUserInterfaceConnector UserInterfaceConnector { get { return null; } }
+        public Fdt.Dtm.Functions.ICommandFunction CommandFunction { get { return null; } }
+        public IOnlineOperation OnlineOperations { get { return null; } }
+        public IDtmMessageConnector DtmMessageConnector { get { return null; } }
+        public Fdt.Dtm.Network.INetworkData NetworkData { get { return null; } }
+        public Fdt.Dtm.DataAccess.IInstanceData InstanceData { get { return this; } }
+        public Fdt.Dtm.IO.IProcessData ProcessData { get { return null; } }
+        public Fdt.Dtm.ProcessImage.IProcessImage ProcessImage { get { return null; } }
+        public INetworkInfoValidation NetworkInfoValidation { get { return null; } }
+        public Fdt.Dtm.AccessControl.IDeviceCustomConfiguration DeviceCustomConfiguration { get { return null; } }
+        public Fdt.Dtm.AccessControl.IInstanceCustomConfiguration InstanceCustomConfiguration { get { return null; } }
+        public IReporting Reporting { get { return this; } }
+        public IHardwareInformation HardwareInformation { get { return null; } }
+        public Fdt.Dtm.DataAccess.IDeviceData DeviceData { get { return null; } }
+        public IComparison Comparison { get { return null; } }
+        public Fdt.Dtm.Network.IPorts Ports { get { return this; } }
+        public ChildCommunicationChannel ChildCommunicationChannel { get { return null; } }
+        public IChildDtmEvents ChildDtmEvents { get { return null; } }
+        public ICommunicationController CommunicationController { get { return null; } }
+
+        public IDeviceModelRoleAccess CreateDeviceModelRoleAccess(Guid roleId) { throw new NotSupportedException(); }
+        public IAsyncResult BeginCloseDeviceModelRoleAccess(Guid roleId, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+        public void EndCloseDeviceModelRoleAccess(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+        public void PossibleDeadlockDetected(DtmDiagnosticInformation diagnosticInformation) { }
+
+        IAsyncResult Fdt.Dtm.DataAccess.IData.BeginGetDataInfo(ProgressCallback progress, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+        void Fdt.Dtm.DataAccess.IData.CancelGetDataInfo(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+        Fdt.Dtm.DataAccess.DataInfo Fdt.Dtm.DataAccess.IData.EndGetDataInfo(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+        IAsyncResult Fdt.Dtm.DataAccess.IInstanceData.BeginRead(FdtList<Fdt.Dtm.DataAccess.ReadRequest> readRequests, ProgressCallback<FdtList<Fdt.Dtm.DataAccess.ResponseInfo>> progress, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+        void Fdt.Dtm.DataAccess.IInstanceData.CancelRead(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+        FdtList<Fdt.Dtm.DataAccess.ResponseInfo> Fdt.Dtm.DataAccess.IInstanceData.EndRead(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+        IAsyncResult Fdt.Dtm.DataAccess.IInstanceData.BeginWrite(FdtList<Fdt.Dtm.DataAccess.WriteRequest> writeRequests, ProgressCallback<FdtList<Fdt.Dtm.DataAccess.ResponseInfo>> progress, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+        void Fdt.Dtm.DataAccess.IInstanceData.CancelWrite(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+        FdtList<Fdt.Dtm.DataAccess.ResponseInfo> Fdt.Dtm.DataAccess.IInstanceData.EndWrite(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+        Fdt.Dtm.DataAccess.ModificationInDtm Fdt.Dtm.DataAccess.IInstanceData.ModifiedInDtm { get { throw new NotSupportedException(); } }
+        event Fdt.Dtm.DataAccess.DataInfoChangedEventHandler Fdt.Dtm.DataAccess.IInstanceData.DataInfoChanged { add { } remove { } }
+        event Fdt.Dtm.DataAccess.DataInfoChangedEventHandler Fdt.Dtm.DataAccess.IInstanceData.DataValueChanged { add { } remove { } }
+        event Fdt.Dtm.DataAccess.ModifiedInDtmChangedEventHandler Fdt.Dtm.DataAccess.IInstanceData.ModifiedInDtmChanged { add { } remove { } }
+        IAsyncResult IReporting.BeginGenerateReport(int reportId, Uri directoryPath, ProgressCallback progress, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+        void IReporting.CancelGenerateReport(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+        string IReporting.EndGenerateReport(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+        Fdt.Dtm.Reporting.ReportInfo IReporting.Reports { get { throw new NotSupportedException(); } }
+        IAsyncResult Fdt.Dtm.Network.IPorts.BeginGetPortInfo(AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+        Fdt.Dtm.Network.PortInfo Fdt.Dtm.Network.IPorts.EndGetPortInfo(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        private sealed class CompletedAsyncResult : IAsyncResult
+        {
+            public CompletedAsyncResult(object asyncState) { AsyncState = asyncState; }
+            public object AsyncState { get; private set; }
+            public WaitHandle AsyncWaitHandle { get { return new ManualResetEvent(true); } }
+            public bool CompletedSynchronously { get { return true; } }
+            public bool IsCompleted { get { return true; } }
+        }
+    }
+
+    /// <summary>The DTM configuration that the manifest names next to the device model: one device type.</summary>
+    public sealed class CoreTestDtmConfiguration : IDtmConfiguration
+    {
+        public static readonly Guid TypeId = new Guid("{5C0E7E57-0000-4000-8000-000000000001}");
+
+        public IdentityInfo DtmIdentity
+        {
+            get { return new IdentityInfo("{5C0E7E57-0000-4000-8000-000000000000}", "Core test DTM", "Test"); }
+        }
+
+        public IEnumerable<CompatibleDatasetFormat> CompatibleDatasetFormats
+        {
+            get { return new List<CompatibleDatasetFormat>(); }
+        }
+
+        public TypeConfiguration GetDeviceType(Guid identifier)
+        {
+            return GetDeviceTypes(null).Single(type => type.Identity.Id == identifier);
+        }
+
+        public IEnumerable<TypeConfiguration> GetDeviceTypes(ProgressCallback progressCallback)
+        {
+            return new List<TypeConfiguration>
+            {
+                new DeviceTypeConfiguration(
+                    DeviceTypeCategory.Device,
+                    new IdentityInfo(TypeId.ToString("B"), "Core test device", "Test"),
+                    new DatasetFormatId("{5C0E7E57-0000-4000-8000-000000000002}"),
+                    Fdt.Telralor.TelralorFskInfo.CreateBusCategory(BusCategory.CategoryType.Required),
+                    CommunicationCapability.PassiveDevice,
+                    new DeviceClassification(DeviceClassification.ClassificationId.PLC)),
+            };
+        }
+
+        public void Initialize(string dtmRootPath, IDtmCustomSettings customSettings, IDtmLogger dtmLogger)
+        {
+        }
+    }
+
+    /// <summary>Stand-in for the frame application: the DTM asks it only for its trace here.</summary>
+    internal sealed class CoreTestFrame : IFrame, ITrace
+    {
+        public IAuditTrail AuditTrail { get { return null; } }
+        public IFrameUi FrameUi { get { return null; } }
+        public IPhysicalTopology PhysicalTopology { get { return null; } }
+        public IProcessImageValidation ProcessImageValidation { get { return null; } }
+        public ITopology Topology { get { return null; } }
+        public ITrace Trace { get { return this; } }
+
+        public void TraceEvent(TraceEventType level, string classification, string message)
+        {
+        }
+    }
+
+    /// <summary>A new, empty dataset of the frame application, held in memory.</summary>
+    internal sealed class CoreTestDataset : IDataset
+    {
+        private readonly DataSubsets _InstanceData = new DataSubsets();
+        private readonly DataSubsets _BulkData = new DataSubsets();
+
+        public LockResult StartTransaction() { return new LockResult(true); }
+        public void CommitTransaction() { }
+        public void CloseTransaction(bool commitData) { }
+        public Guid FormatId { get; set; }
+        public IDataSubsetDictionary InstanceData { get { return _InstanceData; } }
+        public IDataSubsetDictionary BulkData { get { return _BulkData; } }
+        public event TransactionStartedEventHandler TransactionStarted { add { } remove { } }
+        public event TransactionCommittedEventHandler TransactionCommitted { add { } remove { } }
+        public event TransactionClosedEventHandler TransactionClosed { add { } remove { } }
+
+        private sealed class DataSubsets : IDataSubsetDictionary
+        {
+            private readonly Dictionary<string, IDataSubset> _Subsets = new Dictionary<string, IDataSubset>();
+
+            public IDataSubset Add(string key, byte[] data) { return Add(key, data, null); }
+            public IDataSubset Add(string key, byte[] data, string descriptor) { var subset = new DataSubset(key, data, descriptor); _Subsets.Add(key, subset); return subset; }
+            public bool Remove(string key) { return _Subsets.Remove(key); }
+            public void Clear() { _Subsets.Clear(); }
+            public bool ContainsKey(string key) { return _Subsets.ContainsKey(key); }
+            public bool TryGetValue(string key, out IDataSubset dataSubset) { return _Subsets.TryGetValue(key, out dataSubset); }
+            public IDataSubset this[string key] { get { return _Subsets[key]; } }
+            public IEnumerator<KeyValuePair<string, IDataSubset>> GetEnumerator() { return _Subsets.GetEnumerator(); }
+            IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        }
+
+        private sealed class DataSubset : IDataSubset
+        {
+            private byte[] _Data;
+
+            public DataSubset(string key, byte[] data, string descriptor) { Key = key; _Data = data; Descriptor = descriptor; }
+            public byte[] ReadData() { return _Data; }
+            public void WriteData(byte[] data) { _Data = data; }
+            public string Key { get; private set; }
+            public string Descriptor { get; set; }
+        }
+    }
+
+    /// <summary>The DTM lifecycle of DtmMain (008) with a device model that the test supplies.</summary>
+    public class CoreTests
+    {
+        /// <summary>Writes a DTM root path: the test assembly and a DtmConfiguration.manifest naming the test's device model and configuration.</summary>
+        private static string WriteDtmRootPath()
+        {
+            var assemblyName = typeof(CoreTests).Assembly.GetName();
+            var dtmRootPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "FDT", "DTMs", "Test", "CoreTestDtm");
+            Directory.CreateDirectory(dtmRootPath);
+            File.Copy(typeof(CoreTests).Assembly.Location, Path.Combine(dtmRootPath, assemblyName.Name + ".dll"));
+            var manifest = new DtmConfigurationManifest
+            {
+                DtmDeviceModel = new DtmClassReference { ClassName = typeof(CoreTestDeviceModel).FullName, AssemblyName = assemblyName.Name },
+                DtmConfiguration = new DtmClassReference { ClassName = typeof(CoreTestDtmConfiguration).FullName, AssemblyName = assemblyName.Name },
+                DtmAssemblies = new Dictionary<string, AssemblyInfo> { { assemblyName.Name, new AssemblyInfo { Name = assemblyName.Name, Version = assemblyName.Version, PublicKeyToken = "" } } }
+            };
+            using (var file = File.Create(Path.Combine(dtmRootPath, "DtmConfiguration.manifest")))
+            {
+                new DataContractSerializer(typeof(DtmConfigurationManifest)).WriteObject(file, manifest);
+            }
+            return dtmRootPath;
+        }
+
+        /// <summary>Creates DtmMain and initializes it with the frame stand-in and a new dataset up to the running state.</summary>
+        private static DtmMain CreateRunningDtm()
+        {
+            var dtm = new DtmMain();
+            Assert.Equal(DtmState.Created, dtm.CurrentDtmState);
+
+            dtm.Init(WriteDtmRootPath(), null, Guid.NewGuid(), new UserInfo(), new CoreTestFrame());
+            Assert.Equal(DtmState.Initialized, dtm.CurrentDtmState);
+
+            dtm.InitData(CoreTestDtmConfiguration.TypeId, new CoreTestDataset());
+            Assert.Equal(DtmState.Configuring, dtm.CurrentDtmState);
+
+            dtm.EndConfiguration(dtm.BeginConfiguration(null, null, null));
+            dtm.Run();
+            Assert.Equal(DtmState.Running, dtm.CurrentDtmState);
+            return dtm;
+        }
+
+        private static void Release(DtmMain dtm)
+        {
+            dtm.EndRelease(dtm.BeginRelease(false, null, null, null));
+        }
+
+        [Fact]
+        public void ADtmInitializedWithANewDatasetRunsAndIsReleased()
+        {
+            lock (CoreTestDeviceModel.Calls)
+                CoreTestDeviceModel.Calls.Clear();
+
+            var dtm = CreateRunningDtm();
+            Assert.Equal(CoreTestDtmConfiguration.TypeId, dtm.ActiveType.Id);
+
+            Release(dtm);
+            Assert.Equal(DtmState.Released, dtm.CurrentDtmState);
+
+            lock (CoreTestDeviceModel.Calls)
+                Assert.Equal(new[] { "Initialize " + DatasetState.Initialized, "BeginRelease", "EndRelease" }, CoreTestDeviceModel.Calls);
+            Assert.Throws<FdtInvalidStateException>(() => dtm.Run());
+        }
+
+        [Fact]
+        public void ACallTheDtmStateDoesNotAllowFailsWithTheFdtExceptionItsSignalDeclares()
+        {
+            var dtm = new DtmMain();
+            Assert.Throws<FdtInvalidStateException>(() => dtm.Run());
+            Assert.Equal(DtmState.Created, dtm.CurrentDtmState);
+            Release(dtm);
+
+            dtm = CreateRunningDtm();
+            // IDtm.StopCommunication.Begin declares FdtInvalidStateException; a DTM that runs offline refuses it.
+            var stop = dtm.BeginStopCommunication(null, null, null);
+            Assert.Throws<FdtInvalidStateException>(() => dtm.EndStopCommunication(stop));
+            Assert.Equal(DtmState.Running, dtm.CurrentDtmState);
+
+            Release(dtm);
+        }
+    }
+}
