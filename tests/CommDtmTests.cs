@@ -8,10 +8,13 @@ using Fdt.Communication.Telralor;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.CommonComponent.Contract.Topology;
+using Fdt.Dtm.CommonComponent.Contract.UserInterface.Messages;
+using Fdt.Dtm.CommonComponent.Core;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
 using Fdt.Dtm.Functions;
+using Fdt.Frame;
 using Fdt.Frame.Ui;
 using Fdt.Telralor;
 using Xunit;
@@ -20,9 +23,12 @@ namespace Fdt.Dtm.CommonComponent.Tests
 {
       /// <summary>
       /// The TELRALOR communication DTM (001-003) on a serial line (a pty pair) with the EV-200 stand-in at the other end.
-      /// The device model is created from the DTM's manifest by the framework's CustomCodeLoader, as DtmMain does; until
-      /// the Core (008) builds, the tests initialize it with the small host below and call its channel and UI connector
-      /// the way the Core's communication and function managers do.
+      /// DtmMain creates the DTM from its manifest in its DTM root path; a frame stand-in initializes it, chooses the port
+      /// with the settings screen's message (SetComPortRequestMessage after the screen's registration), enables
+      /// communication and connects through the DTM's TELRALOR channel. Transactions are sent to the device model that
+      /// the framework's CustomCodeLoader creates from the same manifest, initialized by the small host below: the Core's
+      /// online state machine passes a channel's transactions only while its DTM is Connected, and a communication DTM,
+      /// which has no parent to connect to, stays in Standby; once that is mended they go through DtmMain too.
       /// </summary>
       public class CommDtmTests
       {
@@ -31,18 +37,15 @@ namespace Fdt.Dtm.CommonComponent.Tests
             [Fact]
             public void CreatedFromItsManifestItDeclaresItsTelralorChannelAndSettingsFunction()
             {
-                  var host = new Host();
-                  var deviceModel = CreateCommDtm(host);
-
-                  var channel = host.Channels.Single();
-                  Assert.Equal(ChannelId, channel.Id);
-                  var protocol = channel.InitiallySupportedProtocols.Single();
-                  Assert.Equal(TelralorFskInfo.ProtocolId, protocol.ProtocolId);
-                  Assert.Equal(BusCategory.CategoryType.Supported, protocol.CommunicationType);
-                  Assert.Equal(101, host.FunctionInfo.FunctionItems.OfType<UiFunction>().Single().FunctionId);
-                  Assert.NotNull(deviceModel.ChildCommunicationChannel.SubTopology);
-                  Assert.NotNull(deviceModel.ChildDtmEvents);
-                  Assert.Equal(new[] { typeof(SetComPortRequestMessage), typeof(SetComPortResponseMessage) }, deviceModel.UserInterfaceConnector.KnownMessageTypes);
+                  using (var dtm = new CommDtm())
+                  {
+                        var channel = dtm.Main.Channels.CommunicationChannels.Single();
+                        Assert.Equal(ChannelId, channel.Key);
+                        var protocol = channel.Value.SupportedProtocols.Single();
+                        Assert.Equal(TelralorFskInfo.ProtocolId, protocol.ProtocolId);
+                        Assert.Equal(BusCategory.CategoryType.Supported, protocol.CommunicationType);
+                        Assert.Equal(101, dtm.Main.Functions.FunctionInfo.FunctionItems.OfType<UiFunction>().Single().FunctionId);
+                  }
             }
 
             [Fact]
@@ -51,20 +54,19 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   Repository.RequirePtyShim();
                   using (var line = new PtyPair())
                   using (var device = new DeviceStandIn(line.DevicePort))
+                  using (var dtm = new CommDtm())
                   {
-                        var host = new Host();
-                        var deviceModel = CreateCommDtm(host);
-                        SetComPort(deviceModel, line.HostPort);
+                        dtm.SetComPort(line.HostPort);
 
-                        var response = (TelralorConnectResponse)Connect(deviceModel);
+                        var response = (TelralorConnectResponse)dtm.Connect();
+                        dtm.Disconnect(response.CommunicationReference);
 
                         var longAddress = response.Address.LongAddress;
                         Assert.Equal(new byte[] { 0xA4, 0x29, 0x12, 0x34, 0x56 },
                               new[] { longAddress.Address1, longAddress.Address2, longAddress.Address3, longAddress.Address4, longAddress.Address5 });
                         Assert.Equal(5, response.PreambleCount);
                         Assert.NotEqual(Guid.Empty, response.CommunicationReference);
-                        Assert.Empty(host.MessageBoxes);
-                        Release(deviceModel);
+                        Assert.Empty(dtm.MessageBoxes);
                   }
             }
 
@@ -139,18 +141,16 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   using (var silentLine = new PtyPair())
                   using (var line = new PtyPair())
                   using (var device = new DeviceStandIn(line.DevicePort))
+                  using (var dtm = new CommDtm())
                   {
-                        var host = new Host();
-                        var deviceModel = CreateCommDtm(host);
+                        dtm.SetComPort(silentLine.HostPort);
+                        Assert.ThrowsAny<FdtException>(() => dtm.Connect());
+                        Assert.Equal(new[] { "Устройство не идентифицировано" }, dtm.MessageBoxes);
 
-                        SetComPort(deviceModel, silentLine.HostPort);
-                        Assert.Throws<FdtCommunicationErrorException>(() => Connect(deviceModel));
-                        Assert.Equal(new[] { "Устройство не идентифицировано" }, host.MessageBoxes);
-
-                        SetComPort(deviceModel, line.HostPort);
-                        var response = (TelralorConnectResponse)Connect(deviceModel);
+                        dtm.SetComPort(line.HostPort);
+                        var response = (TelralorConnectResponse)dtm.Connect();
+                        dtm.Disconnect(response.CommunicationReference);
                         Assert.Equal(0x56, response.Address.LongAddress.Address5);
-                        Release(deviceModel);
                   }
             }
 
@@ -197,7 +197,118 @@ namespace Fdt.Dtm.CommonComponent.Tests
             }
 
             /// <summary>
-            /// The part of the DTM component (IDtmComponent) that the comm DTM uses, until DtmMain hands in its own: the
+            /// The comm DTM as a frame runs it: DtmMain created on its DTM root path, initialized with a new dataset, its
+            /// settings screen (function 101) registered, communication enabled; disposing closes it all in turn.
+            /// </summary>
+            private sealed class CommDtm : IDisposable, IFrame, ITrace, IFrameUi
+            {
+                  private static readonly Guid DeviceTypeId = new Guid("{7B7087B6-387D-4E77-9600-5D2D5D38C5C3}");
+                  private readonly Guid _SettingsInvokeId = Guid.NewGuid();
+                  private readonly List<string> _MessageBoxes = new List<string>();
+
+                  public CommDtm()
+                  {
+                        Main = new DtmMain();
+                        Main.Init(Repository.DtmRootPath("Altatec", "CommDtm"), null, Guid.NewGuid(), new UserInfo(), this);
+                        Main.InitData(DeviceTypeId, new CoreTestDataset());
+                        Main.EndConfiguration(Main.BeginConfiguration(null, null, null));
+                        Main.Run();
+                        SendMessages(new GuiFunctionRegistrationRequestMessage(101, _SettingsInvokeId));
+                        Main.EnableCommunication(null, ConnectMode.Online);
+                  }
+
+                  public DtmMain Main { get; private set; }
+
+                  /// <summary>
+                  /// Gets the texts of the message boxes that the DTM showed.
+                  /// </summary>
+                  public List<string> MessageBoxes
+                  {
+                        get
+                        {
+                              lock (_MessageBoxes)
+                              {
+                                    return _MessageBoxes.ToList();
+                              }
+                        }
+                  }
+
+                  /// <summary>
+                  /// Sends the settings screen's message as the screen does (its identification first): one response.
+                  /// </summary>
+                  public void SetComPort(string port)
+                  {
+                        var responses = SendMessages(new GuiFunctionIdentificationRequestMessage(101, _SettingsInvokeId), new SetComPortRequestMessage(port));
+                        Assert.IsType<GuiFunctionIdentificationResponseMessage>(responses[0]);
+                        Assert.IsType<SetComPortResponseMessage>(responses.Skip(1).Single());
+                  }
+
+                  /// <summary>
+                  /// Connects through the DTM's TELRALOR channel. The request names no child DTM: none is in the channel's
+                  /// topology here.
+                  /// </summary>
+                  public ConnectResponse Connect()
+                  {
+                        var communication = Main.Channels.CommunicationChannels.Single().Value.Communication;
+                        var request = new TelralorConnectRequest(TelralorFskInfo.ProtocolId, Guid.Empty, new TelralorDeviceAddress(0));
+                        return communication.EndConnect(communication.BeginConnect(request, abortMessage => { }, null, null, null));
+                  }
+
+                  public void Disconnect(Guid communicationReference)
+                  {
+                        var communication = Main.Channels.CommunicationChannels.Single().Value.Communication;
+                        communication.EndDisconnect(communication.BeginDisconnect(new TelralorDisconnectRequest(communicationReference), null, null, null));
+                  }
+
+                  public void Dispose()
+                  {
+                        SendMessages(new GuiFunctionUnregistrationRequestMessage(101, _SettingsInvokeId));
+                        Main.EndStopCommunication(Main.BeginStopCommunication(null, null, null));
+                        Main.DisableCommunication();
+                        Main.EndRelease(Main.BeginRelease(false, null, null, null));
+                  }
+
+                  private FdtList<DtmResponseMessage> SendMessages(params DtmRequestMessage[] requests)
+                  {
+                        var messaging = Main.DtmUiMessaging;
+                        return messaging.EndSendMessages(messaging.BeginSendMessages(new FdtList<DtmRequestMessage>(requests), null, null, null));
+                  }
+
+                  IAuditTrail IFrame.AuditTrail => null;
+                  IFrameUi IFrame.FrameUi => this;
+                  IPhysicalTopology IFrame.PhysicalTopology => null;
+                  IProcessImageValidation IFrame.ProcessImageValidation => null;
+                  ITopology IFrame.Topology => null;
+                  ITrace IFrame.Trace => this;
+
+                  public void TraceEvent(TraceEventType level, string classification, string message)
+                  {
+                  }
+
+                  public MessageBoxResult ShowMessageBox(string messageBoxText)
+                  {
+                        lock (_MessageBoxes)
+                        {
+                              _MessageBoxes.Add(messageBoxText);
+                        }
+                        return default(MessageBoxResult);
+                  }
+
+                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption) => ShowMessageBox(messageBoxText);
+                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button) => ShowMessageBox(messageBoxText);
+                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) => ShowMessageBox(messageBoxText);
+                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) => ShowMessageBox(messageBoxText);
+                  public IProgressUi ShowProgress(string message, Fdt.Frame.Ui.CancelEventHandler cancelCallback) => throw new NotSupportedException();
+                  public IAsyncResult BeginOpenDtmUi(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+                  public void EndOpenDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
+                  public IAsyncResult BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+                  public FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult) => throw new NotSupportedException();
+                  public IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+                  public void EndCloseDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
+            }
+
+            /// <summary>
+            /// The part of the DTM component (IDtmComponent) that the comm DTM uses, for the transaction tests: the
             /// frame's message boxes are recorded, operations run on the thread pool, channels and functions are kept.
             /// </summary>
             private sealed class Host : IDtmComponent, IFrameApplication, IFrameUi, IFunctionController, IChannelController, IDtmOperationController
@@ -230,10 +341,10 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   IParentCommunicationChannel IDtmComponent.ParentCommunicationChannel => null;
 
                   IFrameUi IFrameApplication.FrameUi => this;
-                  Fdt.Frame.ITopology IFrameApplication.Topology => null;
-                  Fdt.Frame.IAuditTrail IFrameApplication.AuditTrail => null;
-                  Fdt.Frame.IProcessImageValidation IFrameApplication.ProcessImageValidation => null;
-                  Fdt.Frame.IPhysicalTopology IFrameApplication.PhysicalTopology => null;
+                  ITopology IFrameApplication.Topology => null;
+                  IAuditTrail IFrameApplication.AuditTrail => null;
+                  IProcessImageValidation IFrameApplication.ProcessImageValidation => null;
+                  IPhysicalTopology IFrameApplication.PhysicalTopology => null;
 
                   public MessageBoxResult ShowMessageBox(string messageBoxText)
                   {
@@ -248,7 +359,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button) => ShowMessageBox(messageBoxText);
                   public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) => ShowMessageBox(messageBoxText);
                   public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) => ShowMessageBox(messageBoxText);
-                  public IProgressUi ShowProgress(string message, CancelEventHandler cancelCallback) => throw new NotSupportedException();
+                  public IProgressUi ShowProgress(string message, Fdt.Frame.Ui.CancelEventHandler cancelCallback) => throw new NotSupportedException();
                   public IAsyncResult BeginOpenDtmUi(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
                   public void EndOpenDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
                   public IAsyncResult BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();

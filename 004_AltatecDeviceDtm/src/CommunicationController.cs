@@ -70,7 +70,7 @@ namespace Altatec.Device.Dtm
 			DtmOperation.End(asyncResult);
 		}
 
-		public void StartCommunication(ConnectMode onlineConnectMode)
+		public void StartCommunication(ConnectMode onlineConnectMode, DeviceTypeCheckMode deviceTypeCheckMode)
 		{
 			_ConnectMode = onlineConnectMode;
 			if (_ConnectMode == ConnectMode.Online)

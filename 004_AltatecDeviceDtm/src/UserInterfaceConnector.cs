@@ -7,7 +7,6 @@ using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-using Fdt.Dtm.CommonComponent.ConverterFactory.UserInterface;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Exceptions;
 using Fdt.Frame.Ui;

@@ -1,12 +1,13 @@
 /*
  * Connects the host's user interface function component to a control built by a subclass, and
- * forwards device events to that control. BeginInitialize stores the component and, inside a modal
+ * forwards device events to that control. BeginInitialize stores the component and, inside a sequential
  * DtmOperation, subscribes DtmUiEventOccuredEventHandler; EndInitialize waits for that operation
  * and disposes it. The host then gets the control through the interface's CreateControl, and
  * ControlLoaded runs the control's init through its DispatchCall before marking it loaded, which
  * lets events through. BeginClose tells the control it is closing, waits for other operations and
  * unsubscribes, and EndClose unbinds and drops the control.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,7 +84,7 @@ namespace Altatec.Device.Dtm.UserInterface
                 _UserInterfaceFunctionComponent.DtmUiMessaging.DtmSpecificEventOccured += DtmUiEventOccuredEventHandler;                
             }, callback, asyncState);
 
-            _UserInterfaceFunctionComponent.DtmOperation.Start(localOperation, DtmOperationExecutionType.Modal);
+            _UserInterfaceFunctionComponent.DtmOperation.Start(localOperation, DtmOperationExecutionType.Sequentially);
 
             return localOperation;
         }
@@ -159,7 +160,7 @@ namespace Altatec.Device.Dtm.UserInterface
                 _UserInterfaceFunctionComponent.DtmUiMessaging.DtmSpecificEventOccured -= DtmUiEventOccuredEventHandler;
             }, callback, asyncState);
 
-            _UserInterfaceFunctionComponent.DtmOperation.Start("Release", localOperation, DtmOperationExecutionType.Modal);
+            _UserInterfaceFunctionComponent.DtmOperation.Start("Release", localOperation, DtmOperationExecutionType.Sequentially);
 
             return localOperation;
         }

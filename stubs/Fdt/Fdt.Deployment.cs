@@ -41,12 +41,9 @@ namespace Fdt.Deployment
         }
     }
 
-    // The UI function classes name the WPF control type three ways; all three stand for the same value.
     public enum UiControlType
     {
-        Wpf,
-        WPF = Wpf,
-        WpfControl = Wpf
+        Wpf
     }
 
     public enum HardwarePlatform

@@ -33,6 +33,8 @@ namespace Fdt.Dtm.Channels
         }
     }
 
+    // The framework persists the channel items of a DTM (008 PersistentData, DataContractSerializer).
+    [System.Runtime.Serialization.KnownType(typeof(CommunicationChannelItem))]
     public class ChannelItem
     {
     }

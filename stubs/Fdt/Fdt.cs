@@ -123,6 +123,8 @@ namespace Fdt
         }
     }
 
+    // Persisted by the framework with a DTM's channels (008 PersistentData, DataContractSerializer).
+    [System.Runtime.Serialization.DataContract]
     public class BusCategory
     {
         public enum CategoryType
@@ -142,10 +144,13 @@ namespace Fdt
             ProtocolName = protocolName;
         }
 
+        [System.Runtime.Serialization.DataMember]
         public Guid ProtocolId { get; private set; }
 
+        [System.Runtime.Serialization.DataMember]
         public CategoryType CommunicationType { get; private set; }
 
+        [System.Runtime.Serialization.DataMember]
         public string ProtocolName { get; private set; }
     }
 

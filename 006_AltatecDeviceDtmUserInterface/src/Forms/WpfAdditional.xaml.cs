@@ -8,6 +8,7 @@
  * each value is in: BrushSet marks a value that was entered or changed, and BrushBack marks one
  * the device accepted or that was cleared.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using Altatec.Device.Dtm.Other;
 using Altatec.Device.Dtm.UserInterface.Messages;
 using System;

@@ -3,14 +3,12 @@
  * WpfAdditionalControl when the framework asks for its control. Unlike function 209, it does not
  * set IsModal on its control attribute.
  */
+using Altatec.Comm.Dtm.UserInterface;
 namespace Altatec.Device.Dtm.UserInterface.Forms
 {
     using Fdt.Dtm;
-    using Fdt.Dtm.CommonComponent.Contract.Communication;
     using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.Logging;
     using Fdt.Dtm.CommonComponent.Infrastructure;
-    using Fdt.Dtm.CommonComponent.Infrastructure.DtmObject;
     using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
     using Fdt.Dtm.Functions;
     using Fdt.Dtm.UserInterfaceServices.DtmOperations;

@@ -7,6 +7,7 @@
  * SetFunction must have stored a GuiFunction before sends can reach the device. The visibility of
  * StepBox4 is the shared state that tells OnDtmFunctionClose whether to send a 0 current request.
  */
+using Altatec.Comm.Dtm.UserInterface;
 namespace Altatec.Device.Dtm.UserInterface.Forms
 {
     using Altatec.Device.Dtm.Other;

@@ -4,12 +4,12 @@
  * that control casts its stored function to when it sends messages, sets its modal result and asks
  * to close.
  */
+using Altatec.Comm.Dtm.UserInterface;
 namespace Altatec.Device.Dtm.UserInterface.Forms
 {
     using Fdt.Dtm;
     using Fdt.Dtm.CommonComponent.Contract.Configuration;
     using Fdt.Dtm.CommonComponent.Infrastructure;
-    using Fdt.Dtm.CommonComponent.Infrastructure.DtmObject;
     using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
     using Fdt.Dtm.Functions;
     using Fdt.Dtm.UserInterfaceServices.DtmOperations;

@@ -8,6 +8,7 @@
  * everything again. WpfConfigurationFunction is the framework entry point that creates this
  * control.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using Altatec.Device.Dtm.Other;
 using Altatec.Device.Dtm.UserInterface.Messages;
 using Fdt.Dtm;

@@ -9,13 +9,13 @@
  * toggling a flag calls ColorTextBox or ColorCheckBox with that control's cached value and object,
  * while per-tab loaded flags keep automatic loading to once per tab.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations.UserInterface;
 using Fdt;
 using Fdt.Dtm;
 using Fdt.Dtm.Functions;

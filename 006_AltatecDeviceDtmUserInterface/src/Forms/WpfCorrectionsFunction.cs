@@ -8,10 +8,10 @@ using Fdt.Dtm.CommonComponent.Contract.Configuration;
 namespace Altatec.Device.Dtm.UserInterface.Forms
 {
     [DtmUserInterfaceFunction(206)]
-    [DtmUserInterfaceFunctionControl(Fdt.Deployment.UiControlType.WPF)]
+    [DtmUserInterfaceFunctionControl(Fdt.Deployment.UiControlType.Wpf)]
     public class WpfCorrectionsFunction :GuiFunction
     {
-        protected override Fdt.Dtm.CommonComponent.Contract.UserInterface.IDtmFunctionControl CreateControl()
+        protected override Altatec.Comm.Dtm.UserInterface.IDtmFunctionControl CreateControl()
         {
             return new WpfCorrectionsControl();
         }

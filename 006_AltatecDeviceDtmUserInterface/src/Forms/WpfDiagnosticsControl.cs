@@ -6,6 +6,7 @@
  * colour one summary lamp. DispatchCall lets callers run work on the control's dispatcher thread,
  * and any exception that work throws is swallowed.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using System;
 using Fdt.Dtm;
 using System.Windows.Controls;

@@ -16,7 +16,7 @@ namespace Altatec.Device.Dtm.UserInterface.Forms {
     /// <summary>
     /// WpfDynamicControl
     /// </summary>
-    public partial class WpfDynamicControl : System.Windows.Controls.UserControl, Fdt.Dtm.CommonComponent.Contract.UserInterface.IDtmFunctionControl {
+    public partial class WpfDynamicControl : System.Windows.Controls.UserControl, Altatec.Comm.Dtm.UserInterface.IDtmFunctionControl {
         /// <summary>
         /// Set only by SetFunction; the focus handler casts it to GuiFunction each time it sends a
         /// request.

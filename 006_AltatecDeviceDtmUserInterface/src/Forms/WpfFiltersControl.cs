@@ -7,13 +7,12 @@
  * highlight the control. A Write button sends those objects, and the reply re-colours each control
  * and adopts the returned values as the new baseline.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Altatec.Device.Dtm.CommonComponent;
 using Altatec.Device.Dtm.Other;
-using Altatec.Device.Dtm.CommonComponent.Backup;
 using Altatec.Device.Dtm.UserInterface.Messages;
 using Fdt;
 using Fdt.Dtm;

@@ -5,6 +5,7 @@
  * TextBox.Text directly, so it must run on the control's UI thread, which DispatchCall can
  * provide.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using System;
 
 using System.Windows;

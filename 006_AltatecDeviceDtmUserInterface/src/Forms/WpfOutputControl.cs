@@ -9,6 +9,7 @@
  * device's reply is compared with the previous values to repaint the controls. SetFunction must be
  * called before any tab loads or any button is used.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;

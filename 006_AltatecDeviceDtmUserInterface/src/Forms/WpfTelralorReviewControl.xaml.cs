@@ -5,6 +5,7 @@
  * sent asynchronously. The completion callback takes the first response and formats each field
  * onto the UI thread. Any failure on that path is swallowed and the labels keep their old content.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using System;
 using System.Linq;
 

@@ -1,6 +1,7 @@
 /*
  * Registers the TELRALOR review function as a modal WPF screen and creates its control on request.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using Fdt.Deployment;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
 
@@ -9,8 +10,8 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
     /// <summary>
     /// Of the three screens, only this one sets IsModal.
     /// </summary>
-    [DtmUserInterfaceFunctionControl(UiControlType.WpfControl, IsModal = true)]
-    [DtmUserInterfaceFunction((int)FunctionType.TelralorReview)]
+    [DtmUserInterfaceFunctionControl(UiControlType.Wpf, IsModal = true)]
+    [DtmUserInterfaceFunction((int)Functions.TelralorReview)]
     public class WpfTelralorReviewFunction : GuiFunction
     {
         protected override IDtmFunctionControl CreateControl()

@@ -5,6 +5,7 @@
  * spectrum messages. DispatchCall wraps the given action so any exception it throws is caught and
  * dropped, then queues it on the Dispatcher. The remaining interface callbacks do nothing.
  */
+using Altatec.Comm.Dtm.UserInterface;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -394,7 +394,7 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
 
             /// <summary>
             /// Completes the operation: step one marks it completed and wakes its waiters, step two
-            /// invokes the callback and runs the completion actions.
+            /// runs the completion actions and then invokes the callback.
             /// </summary>
             /// <param name="failure">The failure that <see cref="Wait"/> and <see cref="End"/> rethrow, or null.</param>
             /// <param name="stepTwoAsynchronously">Whether step two runs on a thread pool thread instead of the calling thread.</param>
@@ -457,13 +457,6 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
             {
                   try
                   {
-                        if (_Callback != null)
-                        {
-                              _Callback(this);
-                        }
-                  }
-                  finally
-                  {
                         while (true)
                         {
                               Action<DtmOperation> completionAction;
@@ -480,6 +473,13 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
                               }
 
                               completionAction(this);
+                        }
+                  }
+                  finally
+                  {
+                        if (_Callback != null)
+                        {
+                              _Callback(this);
                         }
                   }
             }
