@@ -26,9 +26,8 @@ namespace Fdt.Dtm.CommonComponent.Tests
       /// DtmMain creates the DTM from its manifest in its DTM root path; a frame stand-in initializes it, chooses the port
       /// with the settings screen's message (SetComPortRequestMessage after the screen's registration), enables
       /// communication and connects through the DTM's TELRALOR channel. Transactions are sent to the device model that
-      /// the framework's CustomCodeLoader creates from the same manifest, initialized by the small host below: the Core's
-      /// online state machine passes a channel's transactions only while its DTM is Connected, and a communication DTM,
-      /// which has no parent to connect to, stays in Standby; once that is mended they go through DtmMain too.
+      /// the framework's CustomCodeLoader creates from the same manifest, initialized by the small host below (the device
+      /// DTM's transactions through DtmMain and the channel: OnlineTests).
       /// </summary>
       public class CommDtmTests
       {

@@ -298,7 +298,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
 
             var parentChannel = new Part(typeof(ICommunicationChannelProxy))
             {
-                { "get_SupportedProtocols", new FdtList<BusCategory> { Bus(BusCategory.CategoryType.Responder) } },
+                { "get_SupportedProtocols", new FdtList<BusCategory> { Bus(BusCategory.CategoryType.Supported) } },
                 { "get_Communication", new Part(typeof(Communication.ICommunication)).Proxy },
             };
             dtm.EnableCommunication(parentChannel.As<ICommunicationChannelProxy>(), ConnectMode.Online);

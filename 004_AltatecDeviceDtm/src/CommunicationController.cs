@@ -61,7 +61,7 @@ namespace Altatec.Device.Dtm
 					_DtmComponent.DtmOperation.WaitAll("SwitchOffline");
 				}, callback, asyncState);
 
-			_DtmComponent.DtmOperation.Start(asyncResult, DtmOperationExecutionType.Synchronous);
+			_DtmComponent.DtmOperation.Start(asyncResult, DtmOperationExecutionType.Sequentially);
             return asyncResult;
 		}
 
@@ -91,12 +91,15 @@ namespace Altatec.Device.Dtm
 
 						var deviceTypeCheck = PerformDeviceTypeCheck (telralorConnectResponse.Address.LongAddress);
 
-                        if (deviceTypeCheck == DeviceTypeCheckResult.Pass)
+                        if (deviceTypeCheck == DeviceTypeCheckResult.OkWithCurrentCommunication)
                         {
                             State = true;
-                            // PreambleCount from the connect response is stored in
-                            // DeviceVariables.
-                            DeviceVariables = telralorConnectResponse.PreambleCount;
+                            // The number of device variables is byte 13 of the device's command 0
+                            // reply (Read Unique Identifier); the connect response carries only the
+                            // preamble count.
+                            var identification = SendRequests(new FdtList<TransactionRequest> { new TelralorTransactionRequest(0) });
+                            if (identification != null)
+                                DeviceVariables = ((TelralorTransactionResponse)identification[0]).CommunicationData[13];
                         }
 						// The check result goes to the channel whether it passed or failed. A
 						// failed check still leaves the connection reference stored.
@@ -107,7 +110,7 @@ namespace Altatec.Device.Dtm
 					}
 				});
 
-				_DtmComponent.DtmOperation.Start(asyncResult, DtmOperationExecutionType.Asynchronous);
+				_DtmComponent.DtmOperation.Start(asyncResult, DtmOperationExecutionType.Parallel);
 			}
 		}
 
@@ -122,9 +125,9 @@ namespace Altatec.Device.Dtm
 			// stays false.
 			if (manufactuerID == 0x24 && deviceType == 0x29)
 			{
-				return DeviceTypeCheckResult.Pass;
+				return DeviceTypeCheckResult.OkWithCurrentCommunication;
 			}
-			else return DeviceTypeCheckResult.Failed;
+			else return DeviceTypeCheckResult.DeviceTypeCheckRejected;
 		}
         
 
@@ -169,7 +172,7 @@ namespace Altatec.Device.Dtm
 				_DtmComponent.ParentCommunicationChannel.Communication.EndDisconnect(disconnectAsyncResult);
 			});
 			// It is registered under "SwitchOffline", the name BeginStopCommunication waits on.
-			_DtmComponent.DtmOperation.Start("SwitchOffline", disconnectAsyncCall, DtmOperationExecutionType.Synchronous);
+			_DtmComponent.DtmOperation.Start("SwitchOffline", disconnectAsyncCall, DtmOperationExecutionType.Sequentially);
 		}
 
 		private void ReadObservedVariables(DtmOperationContext asyncOperationContext, DtmOperationCancellationToken cancellationToken)
@@ -537,7 +540,7 @@ namespace Altatec.Device.Dtm
                 var readAsync = new DtmOperation("ReadObservedVariables", ReadObservedVariables);
                 using (readAsync)
                 {
-                    _DtmComponent.DtmOperation.Start(readAsync, DtmOperationExecutionType.Asynchronous);
+                    _DtmComponent.DtmOperation.Start(readAsync, DtmOperationExecutionType.Parallel);
                     try
                     {
                         readAsync.Wait();
@@ -566,7 +569,7 @@ namespace Altatec.Device.Dtm
                 var readAsync = new DtmOperation("ReadSpectrum", ReadSpectrum);
                 using (readAsync)
                 {
-                    _DtmComponent.DtmOperation.Start(readAsync, DtmOperationExecutionType.Asynchronous);
+                    _DtmComponent.DtmOperation.Start(readAsync, DtmOperationExecutionType.Parallel);
                     try
                     {
                         readAsync.Wait();
@@ -593,7 +596,7 @@ namespace Altatec.Device.Dtm
                 var readAsync = new DtmOperation("ReadDiagnostics", ReadDiagnostics);
                 using (readAsync)
                 {
-                    _DtmComponent.DtmOperation.Start(readAsync, DtmOperationExecutionType.Asynchronous);
+                    _DtmComponent.DtmOperation.Start(readAsync, DtmOperationExecutionType.Parallel);
                     try
                     {
                         readAsync.Wait();
@@ -621,7 +624,7 @@ namespace Altatec.Device.Dtm
                 var readAsync = new DtmOperation("ReadDiagnostics", ReadAll);
                 using (readAsync)
                 {
-                    _DtmComponent.DtmOperation.Start(readAsync, DtmOperationExecutionType.Asynchronous);
+                    _DtmComponent.DtmOperation.Start(readAsync, DtmOperationExecutionType.Parallel);
                     try
                     {
                         readAsync.Wait();
@@ -691,7 +694,7 @@ namespace Altatec.Device.Dtm
 
 				if (_AsyncVariableObserver != null)
 				{
-					_DtmComponent.DtmOperation.Start(_AsyncVariableObserver, DtmOperationExecutionType.Asynchronous);
+					_DtmComponent.DtmOperation.Start(_AsyncVariableObserver, DtmOperationExecutionType.Parallel);
 				}
 			}
 		}

@@ -118,7 +118,7 @@ namespace Altatec.Device.Dtm
 
     public IAsyncResult BeginProcessMessages(IEnumerable<DtmRequestMessage> requestMessages, ProgressCallback<FdtList<DtmResponseMessage>> progressCallback, AsyncCallback callback, Object asyncState)
     {
-      // Runs ProcessMessages on the "Messaging" queue as a freeable operation. The result is
+      // Runs ProcessMessages on the "Messaging" queue as a sequential operation. The result is
       // collected through EndProcessMessages with the same IAsyncResult.
       DtmOperation<IEnumerable<DtmResponseMessage>> dtmOperation = new DtmOperation<IEnumerable<DtmResponseMessage>>(
           name: "DeviceModel.ProcessUiMessages",
@@ -126,7 +126,7 @@ namespace Altatec.Device.Dtm
       _DtmComponent.DtmOperation.Start(
         "Messaging",
         dtmOperation,
-        DtmOperationExecutionType.Freeable);
+        DtmOperationExecutionType.Sequentially);
       return dtmOperation;
     }
 
@@ -229,6 +229,10 @@ namespace Altatec.Device.Dtm
         {
           return ProcessPerformDeviceResetRequestMessage();
         }
+        else if (requestMessage is UserInterface.Messages.StartObserverRequestMessage)
+        {
+          return ProcessStartObserverRequestMessage(((UserInterface.Messages.StartObserverRequestMessage)requestMessage).FunctionId);
+        }
       }
       return responseMessages;
     }
@@ -323,20 +327,19 @@ namespace Altatec.Device.Dtm
             break;
         }//of switch
       }//of foreach
-      // The PV argument receives the variable count read from the command 0 reply, not a reading
-      // from command 9.
+      // The numvars argument receives the variable count read from the command 0 reply.
       UserInterface.Messages.TelralorReviewResponseMessage responseMessage 
-        = new UserInterface.Messages.TelralorReviewResponseMessage(manufacturerId: man_id,
-                                                               deviceType: dev_type,
-                                                               deviceId: dev_id,
-                                                               minimumSpan: min_span,
-                                                               decimalPoint: decimal_point,
-                                                               PV: dev_var_number,
-                                                               SW: dev_sw,
-                                                               HW: dev_hw,
-                                                               operationMode: operation_mode,
-                                                               protection: protection,
-                                                               deviceStatus: device_status);
+        = new UserInterface.Messages.TelralorReviewResponseMessage(manufacturer: man_id,
+                                                               type: dev_type,
+                                                               longAddress: dev_id,
+                                                               crc1: min_span,
+                                                               crc2: decimal_point,
+                                                               numvars: dev_var_number,
+                                                               softwarerev: dev_sw,
+                                                               hardwarerev: dev_hw,
+                                                               day: operation_mode,
+                                                               month: protection,
+                                                               year: device_status);
       responseMessages.Add(responseMessage);
 
       return responseMessages;
@@ -465,8 +468,8 @@ namespace Altatec.Device.Dtm
           qv = response.CommunicationData[3];
         }
       }//of foreach
-      UserInterface.Messages.GetDynamicResponseMessage responseMessage = new UserInterface.Messages.GetDynamicResponseMessage(PV: pv, 
-                                                                                                                              SV: sv, TV: tv, QV: qv);
+      UserInterface.Messages.GetDynamicResponseMessage responseMessage = new UserInterface.Messages.GetDynamicResponseMessage(pv: pv, 
+                                                                                                                              sv: sv, tv: tv, qv: qv);
       responseMessages.Add(responseMessage);
 
       return responseMessages;
@@ -505,8 +508,8 @@ namespace Altatec.Device.Dtm
           qv = response.CommunicationData[3];
         }
       }//of foreach
-      UserInterface.Messages.SetDynamicResponseMessage responseMessage = new UserInterface.Messages.SetDynamicResponseMessage(PV: pv,
-                                                                                                                              SV: sv, TV: tv, QV: qv);
+      UserInterface.Messages.SetDynamicResponseMessage responseMessage = new UserInterface.Messages.SetDynamicResponseMessage(pv: pv,
+                                                                                                                              sv: sv, tv: tv, qv: qv);
       responseMessages.Add(responseMessage);
 
       return responseMessages;
@@ -578,9 +581,8 @@ namespace Altatec.Device.Dtm
             {
               if (!TestResponse(response))
               {
-                // The failure is reported as a SetCurrentResponseMessage even though the request
-                // was SetZero. Only a rejected command 40 gives -1.
-                UserInterface.Messages.SetCurrentResponseMessage responseMessage2 = new UserInterface.Messages.SetCurrentResponseMessage(-1.0f);
+                // Only a rejected command 40 gives -1.
+                UserInterface.Messages.SetZeroResponseMessage responseMessage2 = new UserInterface.Messages.SetZeroResponseMessage(-1.0f);
                 responseMessages.Add(responseMessage2);
                 return responseMessages;
               }
@@ -597,7 +599,7 @@ namespace Altatec.Device.Dtm
             break;
         }
       }//of foreach
-      UserInterface.Messages.SetCurrentResponseMessage responseMessage = new UserInterface.Messages.SetCurrentResponseMessage(dv.GetValueFloat());
+      UserInterface.Messages.SetZeroResponseMessage responseMessage = new UserInterface.Messages.SetZeroResponseMessage(dv.GetValueFloat());
       responseMessages.Add(responseMessage);
 
       return responseMessages;
@@ -630,7 +632,7 @@ namespace Altatec.Device.Dtm
             {
               if (!TestResponse(response))
               {
-                UserInterface.Messages.SetCurrentResponseMessage responseMessage2 = new UserInterface.Messages.SetCurrentResponseMessage(-1.0f);
+                UserInterface.Messages.SetGainResponseMessage responseMessage2 = new UserInterface.Messages.SetGainResponseMessage(-1.0f);
                 responseMessages.Add(responseMessage2);
                 return responseMessages;
               }
@@ -647,7 +649,7 @@ namespace Altatec.Device.Dtm
             break;
         }
       }//of foreach
-      UserInterface.Messages.SetCurrentResponseMessage responseMessage = new UserInterface.Messages.SetCurrentResponseMessage(dv.GetValueFloat());
+      UserInterface.Messages.SetGainResponseMessage responseMessage = new UserInterface.Messages.SetGainResponseMessage(dv.GetValueFloat());
       responseMessages.Add(responseMessage);
 
       return responseMessages;
@@ -707,9 +709,19 @@ namespace Altatec.Device.Dtm
           );
         // Started without waiting. The reset response below is returned while the bar is still
         // running.
-        _DtmComponent.DtmOperation.Start(_FrameProgressOperation, DtmOperationExecutionType.NonFreeable);
+        _DtmComponent.DtmOperation.Start(_FrameProgressOperation, DtmOperationExecutionType.Parallel);
       }
       UserInterface.Messages.PerformDeviceResetResponseMessage responseMessage = new UserInterface.Messages.PerformDeviceResetResponseMessage();
+      return new List<DtmResponseMessage>() { responseMessage };
+    }
+    private List<DtmResponseMessage> ProcessStartObserverRequestMessage(int functionId)
+    {
+      // The request names the function but not its invocation, so the observation is restarted for
+      // the first registered invocation of that function.
+      KeyValuePair<Guid, int> runningFunction = _RunningFunctions.FirstOrDefault(fn => fn.Value == functionId);
+      ((CommunicationController)_DeviceModel.CommunicationController).StartObservation(functionId, runningFunction.Key);
+
+      UserInterface.Messages.StartObserverResponseMessage responseMessage = new UserInterface.Messages.StartObserverResponseMessage();
       return new List<DtmResponseMessage>() { responseMessage };
     }
     //-----------------------------------------------------------------------------

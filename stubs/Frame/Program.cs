@@ -4,9 +4,16 @@
 // Catalog: for each DTM it runs the DtmInfoBuilder on the DTM's root path (the folder that holds the DTM's
 // DtmConfiguration.manifest and assemblies) and prints the DtmInfo, the supported device types and their
 // device ident info, icons and bitmaps.
+//
+// Online (with the serial port path as its argument, FrameTopology.cs): it creates DtmMain for the comm DTM and the
+// device DTM (HostedDtm), adds the device DTM to the comm DTM's channel, gives the port to the comm DTM as its
+// settings screen does (SetComPortRequestMessage), enables communication on both, handing the device DTM the proxy of
+// the comm DTM's channel (the device DTM goes online with its device type check), prints what they report, goes
+// offline and releases both. What a DTM shows (message boxes, progress) is printed (FrameApplication.cs).
 
 using System;
 using System.IO;
+using System.Linq;
 using Fdt;
 using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.InfoBuilder;
@@ -24,20 +31,22 @@ namespace Frame
             "Altatec/DeviceDtm",
         };
 
-        private static int Main()
+        private static int Main(string[] args)
         {
             var exeFolder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             var configuration = Path.GetFileName(exeFolder);
             var repositoryRoot = Path.GetFullPath(Path.Combine(exeFolder, "..", "..", "..", ".."));
 
             int failures = 0;
-            foreach (var dtmFolder in DtmFolders)
+            var types = new FdtList<TypeInfo>[DtmFolders.Length];
+            var dtmRootPaths = new string[DtmFolders.Length];
+            for (int i = 0; i < DtmFolders.Length; i++)
             {
-                var dtmRootPath = Path.Combine(repositoryRoot, "bin", configuration, "FDT", "DTMs", dtmFolder);
-                Console.WriteLine("Catalog of the DTM in {0}", dtmRootPath);
+                dtmRootPaths[i] = Path.Combine(repositoryRoot, "bin", configuration, "FDT", "DTMs", DtmFolders[i]);
+                Console.WriteLine("Catalog of the DTM in {0}", dtmRootPaths[i]);
                 try
                 {
-                    Catalog(dtmRootPath);
+                    types[i] = Catalog(dtmRootPaths[i]);
                 }
                 catch (Exception e)
                 {
@@ -47,13 +56,47 @@ namespace Frame
                 Console.WriteLine();
             }
 
-            return failures == 0 ? 0 : 1;
+            if (args.Length == 0)
+            {
+                Console.WriteLine("No serial port given (Frame.exe PORT): the DTMs are not taken online.");
+                return failures == 0 ? 0 : 1;
+            }
+            if (failures != 0)
+            {
+                return 1;
+            }
+
+            try
+            {
+                return Online(args[0], dtmRootPaths[0], types[0].Single(), dtmRootPaths[1], types[1].Single()) ? 0 : 1;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("The frame failed: {0}", e);
+                return 1;
+            }
         }
 
-        private static void Catalog(string dtmRootPath)
+        private static bool Online(string port, string commDtmRootPath, TypeInfo commDtmType, string deviceDtmRootPath, TypeInfo deviceDtmType)
+        {
+            var topology = new FrameTopology(new FrameApplication(), commDtmRootPath, commDtmType, deviceDtmRootPath, deviceDtmType);
+            try
+            {
+                topology.SetComPort(port);
+                bool online = topology.GoOnline();
+                topology.GoOffline();
+                return online;
+            }
+            finally
+            {
+                topology.Release();
+            }
+        }
+
+        private static FdtList<TypeInfo> Catalog(string dtmRootPath)
         {
             var infoBuilder = new DtmInfoBuilder();
-            infoBuilder.Init(dtmRootPath, null, new FrameTrace());
+            infoBuilder.Init(dtmRootPath, null, new FrameApplication());
 
             // Disposed only after Init has succeeded: the InfoBuilder accepts Dispose in its Initialized state only.
             using (infoBuilder)
@@ -89,6 +132,7 @@ namespace Frame
                 IDtmAssemblyInfo assemblyInfo = ((IDtmInfoBuilder2)infoBuilder).DtmAssemblyInfo;
                 Console.WriteLine("  core assemblies: {0}", Names(assemblyInfo.GetCoreAssemblies()));
                 Console.WriteLine("  user interface assemblies: {0}", Names(assemblyInfo.GetUserInterfaceAssemblies()));
+                return types;
             }
         }
 
@@ -105,18 +149,6 @@ namespace Frame
                 names[i] = assemblies[i].Name + " " + assemblies[i].Version;
             }
             return string.Join(", ", names);
-        }
-
-        // The frame's trace: the DTM's log messages of level Warning and Error are shown.
-        private sealed class FrameTrace : ITrace
-        {
-            public void TraceEvent(TraceEventType level, string classification, string message)
-            {
-                if (level == TraceEventType.Error || level == TraceEventType.Warning)
-                {
-                    Console.WriteLine("  [trace {0}] {1}: {2}", level, classification, message);
-                }
-            }
         }
     }
 }

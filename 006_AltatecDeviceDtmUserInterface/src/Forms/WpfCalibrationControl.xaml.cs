@@ -386,7 +386,7 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
                                                                try
                                                                {
                                                                    var responseMessages = ((GuiFunction)_Function).DtmUiMessaging.EndSendMessages(asyncResult);
-                                                                   var msg = (SetZeroResponseMessage)responseMessages.First();
+                                                                   var msg = (SetGainResponseMessage)responseMessages.First();
 
                                                                    this.Dispatcher.Invoke(new Action(() =>
                                                                    {

@@ -371,7 +371,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 				{
 					if (supportedProtocol.ProtocolId == activeDeviceTypeBusCategory.ProtocolId)
 					{
-						if (activeDeviceTypeBusCategory.CommunicationType == BusCategory.CategoryType.Initiator && supportedProtocol.CommunicationType == BusCategory.CategoryType.Responder)
+						if (activeDeviceTypeBusCategory.CommunicationType == BusCategory.CategoryType.Required && supportedProtocol.CommunicationType == BusCategory.CategoryType.Supported)
 						{
 							supported = true;
 							break;

@@ -286,7 +286,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
             {
                 case DtmCategory.Communication:
                     {
-                        if (!(childTypeInfo is BlockTypeInfo))
+                        if (!(childTypeInfo is DeviceTypeInfo))
                         {
                             return false;
                         }
