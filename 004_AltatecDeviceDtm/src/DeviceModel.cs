@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Altatec.Comm.Dtm.Infrastructure;
 using Altatec.Device.Dtm.UserInterface;
 using Fdt;
 using Fdt.Dtm;

@@ -30,6 +30,7 @@ namespace Device
         {
             DeviceType1 = 0x24;
             DeviceType2 = 0x29;
+            _DiagnosticWord = 0x00040402;           // warnings: bits 1, 10 and 18
             for (int n = 0; n < VariableCount; n++)
             {
                 Variable(n, 251, 0, 0f);

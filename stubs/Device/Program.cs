@@ -3,10 +3,11 @@
 // It opens its end of a serial line (under Mono on a pty it needs the LD_PRELOAD shim of stubs/PtyShim), reads
 // Telralor request frames one at a time and answers each from its own variable table (Ev200.cs).
 //
-//   mono Device.exe PORT [--type HHLL] [--bad-checksum CMD]
+//   mono Device.exe PORT [--type HHLL] [--bad-checksum CMD] [--no-reply CMD]
 //
 // --type HHLL       the two device type bytes of the identification (default 2429, which the device DTM accepts)
 // --bad-checksum N  replies to command N carry a wrong checksum
+// --no-reply N      requests of command N get no reply (the device does not answer them)
 // It prints "EV-200 stand-in on PORT" when the port is open, one line per answered frame, and runs until killed.
 
 using System;
@@ -22,12 +23,13 @@ namespace Device
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: Device.exe PORT [--type HHLL] [--bad-checksum CMD]");
+                Console.Error.WriteLine("usage: Device.exe PORT [--type HHLL] [--bad-checksum CMD] [--no-reply CMD]");
                 return 2;
             }
 
             var device = new Ev200();
             int badChecksumCommand = -1;
+            int noReplyCommand = -1;
             for (int i = 1; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--type")
@@ -39,6 +41,10 @@ namespace Device
                 else if (args[i] == "--bad-checksum")
                 {
                     badChecksumCommand = int.Parse(args[i + 1]);
+                }
+                else if (args[i] == "--no-reply")
+                {
+                    noReplyCommand = int.Parse(args[i + 1]);
                 }
             }
 
@@ -69,6 +75,12 @@ namespace Device
                 byte[] request;
                 while ((request = Frame.Take(received)) != null)
                 {
+                    if (request[Frame.CommandIndex(request)] == noReplyCommand)
+                    {
+                        Console.WriteLine("cmd {0}: {1} -> no reply", noReplyCommand, Frame.ToHex(request));
+                        continue;
+                    }
+
                     byte[] reply = device.Answer(request);
                     if (reply == null)
                     {

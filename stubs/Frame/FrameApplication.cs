@@ -17,6 +17,7 @@ namespace Frame
     public sealed class FrameApplication : IFrame, ITrace, IFrameUi
     {
         private readonly List<string> _MessageBoxes = new List<string>();
+        private readonly List<string> _Progress = new List<string>();
 
         /// <summary>
         /// Gets the texts of the message boxes that the DTMs showed, in order.
@@ -31,6 +32,25 @@ namespace Frame
                 }
             }
         }
+
+        /// <summary>
+        /// Gets the texts of the progress displays that the DTMs showed, in order.
+        /// </summary>
+        public string[] Progress
+        {
+            get
+            {
+                lock (_Progress)
+                {
+                    return _Progress.ToArray();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the cancel callback of the last progress display (what its close button calls).
+        /// </summary>
+        public CancelEventHandler ProgressCancel { get; private set; }
 
         public IAuditTrail AuditTrail { get { return null; } }
         public IFrameUi FrameUi { get { return this; } }
@@ -57,6 +77,11 @@ namespace Frame
         public IProgressUi ShowProgress(string message, CancelEventHandler cancelCallback)
         {
             Console.WriteLine("  [progress] {0}", message);
+            lock (_Progress)
+            {
+                _Progress.Add(message);
+                ProgressCancel = cancelCallback;
+            }
             return new ProgressUi();
         }
 
