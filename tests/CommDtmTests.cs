@@ -209,7 +209,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   {
                         Main = new DtmMain();
                         Main.Init(Repository.DtmRootPath("Altatec", "CommDtm"), null, Guid.NewGuid(), new UserInfo(), this);
-                        Main.InitData(DeviceTypeId, new CoreTestDataset());
+                        Main.InitData(DeviceTypeId, new global::Frame.Dataset());
                         Main.EndConfiguration(Main.BeginConfiguration(null, null, null));
                         Main.Run();
                         SendMessages(new GuiFunctionRegistrationRequestMessage(101, _SettingsInvokeId));

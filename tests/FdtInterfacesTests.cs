@@ -143,7 +143,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
         private static DtmMain Run(Part model, IDataset dataset = null)
         {
             var dtm = Create(model);
-            dtm.InitData(TypeId, dataset ?? new CoreTestDataset());
+            dtm.InitData(TypeId, dataset ?? new global::Frame.Dataset());
             dtm.EndConfiguration(dtm.BeginConfiguration(null, null, null));
             dtm.Run();
             return dtm;
@@ -178,7 +178,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
         [Fact]
         public void DataChangedInATransactionReachesTheFrameOnlyWhenCommittedAndIsLoadedBack()
         {
-            var frame = new CoreTestDataset();
+            var frame = new global::Frame.Dataset();
             List<string> started = null, committed = new List<string>();
             var dataset = new Part(typeof(IDataset), frame)
             {
@@ -269,7 +269,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
             var result = new Comparison.ComparisonResult();
             var part = new Part(typeof(IComparison)) { { "EndDeviceDataCompare", result }, { "EndInstanceDataCompare", result } };
             var dtm = Run(Model("Comparison", part));
-            var other = new CoreTestDataset();
+            var other = new global::Frame.Dataset();
             Assert.Same(result, dtm.Comparison.EndInstanceDataCompare(dtm.Comparison.BeginInstanceDataCompare(other, null, null, null)));
             Assert.Same(other, part["BeginInstanceDataCompare"][0]);
             Assert.Same(result, dtm.Comparison.EndDeviceDataCompare(dtm.Comparison.BeginDeviceDataCompare(null, null, null)));
@@ -384,7 +384,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
             Release(dtm);
 
             dtm = Create(Model("Ports", null));
-            dtm.InitData(TypeId, new CoreTestDataset());
+            dtm.InitData(TypeId, new global::Frame.Dataset());
             Assert.Throws<FdtOperationFailedException>(() => dtm.EndConfiguration(dtm.BeginConfiguration(null, null, null)));
             Release(dtm);
         }
@@ -419,7 +419,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
         public void ACallInAStateThatDoesNotAllowItFailsWithFdtInvalidStateException()
         {
             var dtm = Create(Model());
-            dtm.InitData(TypeId, new CoreTestDataset());
+            dtm.InitData(TypeId, new global::Frame.Dataset());
             Assert.Throws<FdtInvalidStateException>(() => dtm.InstanceData);
             Assert.Throws<FdtInvalidStateException>(() => dtm.GetDtmRoleAccess(Role));
             Release(dtm);

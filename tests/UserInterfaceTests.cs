@@ -275,7 +275,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
 
             _Dtm = new DtmMain();
             _Dtm.Init(_DtmRootPath, null, Guid.NewGuid(), new UserInfo { Level = UserInfo.UserLevel.EngineeringExpert }, _Frame);
-            _Dtm.InitData(CoreTestDtmConfiguration.TypeId, new CoreTestDataset());
+            _Dtm.InitData(CoreTestDtmConfiguration.TypeId, new global::Frame.Dataset());
             _Dtm.EndConfiguration(_Dtm.BeginConfiguration(null, null, null));
             _Dtm.Run();
         }
