@@ -100,7 +100,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
             var type = new DeviceTypeConfiguration(DeviceTypeCategory.Device, new IdentityInfo(TypeId.ToString("B"), "Interfaces test device", "Test"),
                 new DatasetFormatId("{5C0E7E57-0000-4000-8000-000000000012}"), Bus(BusCategory.CategoryType.Required),
                 CommunicationCapability.ActiveDevice, new DeviceClassification(DeviceClassification.ClassificationId.Sensor));
-            foreach (var category in new[] { BusCategory.CategoryType.ElectronicBusCommunication, BusCategory.CategoryType.Parent, BusCategory.CategoryType.Initiator, BusCategory.CategoryType.Supported })
+            foreach (var category in new[] { BusCategory.CategoryType.ElectronicBusCommunication, BusCategory.CategoryType.Parent, BusCategory.CategoryType.Supported })
                 type.AddBusCategory(Bus(category));
             type.AddDeviceRole(new Role { RoleId = Role });
             type.AddDeviceRole(new Role { RoleId = RoleWithoutParts });

@@ -131,8 +131,6 @@ namespace Fdt
         {
             Required,
             Supported,
-            Initiator,
-            Responder,
             Parent,
             ElectronicBusCommunication
         }
