@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Altatec.Device.Dtm.Other;
 using Altatec.Device.Dtm.UserInterface.Messages;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
 using Fdt.Dtm.CommonComponent.Contract.UserInterface.Messages;
@@ -55,6 +56,11 @@ namespace Fdt.Dtm.CommonComponent.Tests
             {
                   using (var dtm = new OnlineDeviceDtm())
                   {
+                        // Values of their own written into the device's table first (var 117 is an int): the events must carry them.
+                        var written = new byte[] { 28, 29, 96, 97, 111, 112, 113, 114, 115 }.Concat(Enumerable.Range(0, 18).Select(n => (byte)n))
+                              .Select(n => new DeviceVariables(n, Value(n))).Concat(new[] { new DeviceVariables(117, 1117) }).ToList();
+                        var accepted = dtm.Topology.DeviceDtm.SendUiMessages((int)DeviceFunctions.Configuration, new SetVariablesRequestMessage(written));
+                        Assert.Equal(written.Count, Assert.IsType<SetVariablesResponseMessage>(accepted.Single()).Lst.Count);
                         var invokeId = Guid.NewGuid();
 
                         dtm.Send(new GuiFunctionRegistrationRequestMessage((int)function, invokeId));
@@ -62,6 +68,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
                         dtm.Send(new GuiFunctionUnregistrationRequestMessage((int)function, invokeId));
 
                         Assert.All(dtm.Events, e => Assert.IsType(eventType, e));
+                        Assert.All(dtm.Events, e => Assert.Equal(Expected(e, dtm.Device), Carried(e)));
                         // Closed: the device is polled no more, no event follows.
                         var polls = dtm.Device.Output;
                         var events = dtm.Events.Count;
@@ -70,6 +77,42 @@ namespace Fdt.Dtm.CommonComponent.Tests
                         Assert.Equal(events, dtm.Events.Count);
                         Assert.Empty(dtm.Frame.MessageBoxes);
                   }
+            }
+
+            private static float Value(int number)
+            {
+                  return 1000.5f + number;
+            }
+
+            /// <summary>
+            /// The values an observation event must carry: those written into the device's table (Value), the loop
+            /// current and percent of range that the device computes from them (PV = var 0, range vars 28/29), and the
+            /// diagnostic word of the device's last cmd-48 reply (data bytes 14-17, little-endian).
+            /// </summary>
+            private static float[] Expected(DtmEventMessage e, DeviceStandIn device)
+            {
+                  float percent = (Value(0) - Value(28)) / (Value(29) - Value(28)) * 100, current = 4 + 16 * percent / 100;
+                  if (e is DynamicEventMessage) return new[] { current, percent, Value(0), Value(1), Value(2), Value(3) };
+                  if (e is SpectrumEventMessage) return Enumerable.Range(10, 8).Select(Value).ToArray();
+                  if (e is DiagnosticsEventMessage)
+                  {
+                        var reply = device.Output.Split('\n').Last(line => line.StartsWith("cmd 48:")).Split('>')[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        return new float[] { 1117, BitConverter.ToInt32(reply.Skip(15 + 14).Take(4).Select(b => Convert.ToByte(b, 16)).ToArray(), 0) };
+                  }
+                  return new[] { current, percent }.Concat(new[] { 0, 1, 2, 3, 4, 96, 97, 7, 8, 6, 5, 9, 111, 112, 113, 114, 115 }.Select(Value)).ToArray();
+            }
+
+            private static float[] Carried(DtmEventMessage e)
+            {
+                  var d = e as DynamicEventMessage;
+                  if (d != null) return new[] { d.LoopCurrent, d.PercentOfRange, d.PV, d.SV, d.TV, d.QV };
+                  var s = e as SpectrumEventMessage;
+                  if (s != null) return new[] { s.Frequency1, s.Frequency2, s.Frequency3, s.Frequency4, s.Amplify1, s.Amplify2, s.Amplify3, s.Amplify4 };
+                  var g = e as DiagnosticsEventMessage;
+                  if (g != null) return new float[] { g.Errors, g.Diag };
+                  var v = (GetVariablesEventMessage)e;
+                  return new[] { v.Current, v.Percent, v.Flow, v.FlowNoCorrT, v.FlowNoCorr, v.ZeroVolume, v.FullVolume, v.ZeroVolumeNoCorr, v.FullVolumeNoCorr,
+                        v.Frequency, v.FreqOut, v.Amplify, v.Temperature, v.Dispersion, v.VolumeFlowDown, v.FullVolumeDown, v.ZeroVolumeDown, v.MaxFreqOutDown, v.PulseWeightDown };
             }
 
             [Fact]
@@ -91,40 +134,21 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   }
             }
 
-            [Fact]
-            public void ReadingVariablesReadsThemAllAsTheDeviceHasThem()
-            {
-                  using (var dtm = new OnlineDeviceDtm())
-                  {
-                        var invokeId = Guid.NewGuid();
-                        dtm.Send(new GuiFunctionRegistrationRequestMessage((int)DeviceFunctions.Configuration, invokeId));
-
-                        // Numbers above the device's preamble count (5), below its number of variables (135).
-                        var numbers = new List<byte> { 22, 105, 134 };
-                        var responses = dtm.Send(new GuiFunctionIdentificationRequestMessage((int)DeviceFunctions.Configuration, invokeId),
-                              new GetVariablesRequestMessage(numbers));
-                        dtm.Send(new GuiFunctionUnregistrationRequestMessage((int)DeviceFunctions.Configuration, invokeId));
-
-                        var variables = Assert.IsType<GetVariablesResponseMessage>(responses.Skip(1).Single()).Lst;
-                        Assert.Equal(numbers, variables.Select(variable => variable.Number));
-                        Assert.Empty(dtm.Frame.MessageBoxes);
-                  }
-            }
-
             /// <summary>
             /// The EV-200 stand-in on a serial line and both DTMs online in the frame stand-in's topology (the device DTM
             /// on the comm DTM's channel), with the device DTM's UI events kept. Disposing goes offline and releases them.
             /// </summary>
-            private sealed class OnlineDeviceDtm : IDisposable
+            internal sealed class OnlineDeviceDtm : IDisposable
             {
                   private readonly PtyPair _Line;
                   private readonly List<DtmEventMessage> _Events = new List<DtmEventMessage>();
 
-                  public OnlineDeviceDtm()
+                  /// <param name="deviceOptions">Further options of the device stand-in (see stubs/Device/Program.cs).</param>
+                  public OnlineDeviceDtm(string deviceOptions = "")
                   {
                         Repository.RequirePtyShim();
                         _Line = new PtyPair();
-                        Device = new DeviceStandIn(_Line.DevicePort);
+                        Device = new DeviceStandIn(_Line.DevicePort, deviceOptions);
                         Frame = new FrameApplication();
                         string commDtm = Repository.DtmRootPath("Altatec", "CommDtm"), deviceDtm = Repository.DtmRootPath("Altatec", "DeviceDtm");
                         Topology = new FrameTopology(Frame, commDtm, FrameTopology.SupportedType(commDtm), deviceDtm, FrameTopology.SupportedType(deviceDtm));

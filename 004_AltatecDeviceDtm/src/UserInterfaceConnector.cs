@@ -185,53 +185,53 @@ namespace Altatec.Device.Dtm
         return null;
       }
       List<DtmResponseMessage> responseMessages = new List<DtmResponseMessage>();
-      // Only the first recognised request in the batch is handled, because each branch returns at
-      // once. Unrecognised requests are skipped, and a batch with none returns the empty list.
+      // Every recognised request of the batch adds its response, in order. Unrecognised requests are
+      // skipped, and a batch with none returns the empty list.
       foreach (DtmRequestMessage requestMessage in requestMessages)
       {
         if (requestMessage is UserInterface.Messages.TelralorReviewRequestMessage)
         {
-          return ProcessTelralorReviewRequestMessage();
+          responseMessages.AddRange(ProcessTelralorReviewRequestMessage());
         }
         else if (requestMessage is UserInterface.Messages.SetVariablesRequestMessage)
         {
-          return ProcessSetVariablesRequestMessage(((UserInterface.Messages.SetVariablesRequestMessage)requestMessage).Lst);
+          responseMessages.AddRange(ProcessSetVariablesRequestMessage(((UserInterface.Messages.SetVariablesRequestMessage)requestMessage).Lst));
         }
         else if (requestMessage is UserInterface.Messages.GetVariablesRequestMessage)
         {
-          return ProcessGetVariablesRequestMessage(((UserInterface.Messages.GetVariablesRequestMessage)requestMessage).Lst);
+          responseMessages.AddRange(ProcessGetVariablesRequestMessage(((UserInterface.Messages.GetVariablesRequestMessage)requestMessage).Lst));
         }
         else if (requestMessage is UserInterface.Messages.GetDynamicRequestMessage)
         {
-          return ProcessGetDynamicRequestMessage();
+          responseMessages.AddRange(ProcessGetDynamicRequestMessage());
         }
         else if (requestMessage is UserInterface.Messages.SetDynamicRequestMessage)
         {
-          return ProcessSetDynamicRequestMessage((UserInterface.Messages.SetDynamicRequestMessage)requestMessage);
+          responseMessages.AddRange(ProcessSetDynamicRequestMessage((UserInterface.Messages.SetDynamicRequestMessage)requestMessage));
         }
         else if (requestMessage is UserInterface.Messages.SetCurrentRequestMessage)
         {
-          return ProcessSetCurrentRequestMessage(((UserInterface.Messages.SetCurrentRequestMessage)requestMessage).Current);
+          responseMessages.AddRange(ProcessSetCurrentRequestMessage(((UserInterface.Messages.SetCurrentRequestMessage)requestMessage).Current));
         }
         else if (requestMessage is UserInterface.Messages.SetZeroRequestMessage)
         {
-          return ProcessSetZeroRequestMessage(((UserInterface.Messages.SetZeroRequestMessage)requestMessage).Current);
+          responseMessages.AddRange(ProcessSetZeroRequestMessage(((UserInterface.Messages.SetZeroRequestMessage)requestMessage).Current));
         }
         else if (requestMessage is UserInterface.Messages.SetGainRequestMessage)
         {
-          return ProcessSetGainRequestMessage(((UserInterface.Messages.SetGainRequestMessage)requestMessage).Current);
+          responseMessages.AddRange(ProcessSetGainRequestMessage(((UserInterface.Messages.SetGainRequestMessage)requestMessage).Current));
         }
         else if (requestMessage is UserInterface.Messages.SendStringRequestMessage)
         {
-          return ProcessSendStringRequestMessage(((UserInterface.Messages.SendStringRequestMessage)requestMessage).Message);
+          responseMessages.AddRange(ProcessSendStringRequestMessage(((UserInterface.Messages.SendStringRequestMessage)requestMessage).Message));
         }
         else if (requestMessage is UserInterface.Messages.PerformDeviceResetRequestMessage)
         {
-          return ProcessPerformDeviceResetRequestMessage();
+          responseMessages.AddRange(ProcessPerformDeviceResetRequestMessage());
         }
         else if (requestMessage is UserInterface.Messages.StartObserverRequestMessage)
         {
-          return ProcessStartObserverRequestMessage(((UserInterface.Messages.StartObserverRequestMessage)requestMessage).FunctionId);
+          responseMessages.AddRange(ProcessStartObserverRequestMessage(((UserInterface.Messages.StartObserverRequestMessage)requestMessage).FunctionId));
         }
       }
       return responseMessages;
@@ -289,8 +289,8 @@ namespace Altatec.Device.Dtm
                 // Three bytes, big-endian. For example, bytes 0x01, 0x02, 0x03 give 0x010203 =
                 // 66051.
                 dev_id = response.CommunicationData[9] * 0x10000 + response.CommunicationData[10] * 0x100 + response.CommunicationData[11];
-                dev_sw = response.CommunicationData[5];
-                dev_hw = response.CommunicationData[6];
+                dev_sw = response.CommunicationData[6];
+                dev_hw = (response.CommunicationData[7] & 0xF8) >> 3;
                 dev_var_number = response.CommunicationData[13];
               }
               else

@@ -156,7 +156,10 @@ namespace Device
                         .ToArray();
                     break;
                 case 9:
-                    reply = new byte[] { 0 }.Concat(data.Take(8).SelectMany(Record)).ToArray();
+                    // Extended status, the records, the time stamp (time of day in 1/32 ms, big-endian).
+                    uint time = (uint)(DateTime.Now.TimeOfDay.TotalMilliseconds * 32);
+                    reply = new byte[] { 0 }.Concat(data.Take(8).SelectMany(Record))
+                        .Concat(new[] { (byte)(time >> 24), (byte)(time >> 16), (byte)(time >> 8), (byte)time }).ToArray();
                     break;
                 case 13:
                     reply = new byte[21];
