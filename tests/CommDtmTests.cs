@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using Altatec.Comm.Dtm.UserInterface.Messages;
 using Fdt.Communication;
 using Fdt.Communication.Telralor;
@@ -199,16 +198,16 @@ namespace Fdt.Dtm.CommonComponent.Tests
             /// The comm DTM as a frame runs it: DtmMain created on its DTM root path, initialized with a new dataset, its
             /// settings screen (function 101) registered, communication enabled; disposing closes it all in turn.
             /// </summary>
-            private sealed class CommDtm : IDisposable, IFrame, ITrace, IFrameUi
+            private sealed class CommDtm : IDisposable
             {
                   private static readonly Guid DeviceTypeId = new Guid("{7B7087B6-387D-4E77-9600-5D2D5D38C5C3}");
                   private readonly Guid _SettingsInvokeId = Guid.NewGuid();
-                  private readonly List<string> _MessageBoxes = new List<string>();
+                  private readonly global::Frame.FrameApplication _Frame = new global::Frame.FrameApplication();
 
                   public CommDtm()
                   {
                         Main = new DtmMain();
-                        Main.Init(Repository.DtmRootPath("Altatec", "CommDtm"), null, Guid.NewGuid(), new UserInfo(), this);
+                        Main.Init(Repository.DtmRootPath("Altatec", "CommDtm"), null, Guid.NewGuid(), new UserInfo(), _Frame);
                         Main.InitData(DeviceTypeId, new global::Frame.Dataset());
                         Main.EndConfiguration(Main.BeginConfiguration(null, null, null));
                         Main.Run();
@@ -221,16 +220,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   /// <summary>
                   /// Gets the texts of the message boxes that the DTM showed.
                   /// </summary>
-                  public List<string> MessageBoxes
-                  {
-                        get
-                        {
-                              lock (_MessageBoxes)
-                              {
-                                    return _MessageBoxes.ToList();
-                              }
-                        }
-                  }
+                  public string[] MessageBoxes => _Frame.MessageBoxes;
 
                   /// <summary>
                   /// Sends the settings screen's message as the screen does (its identification first): one response.
@@ -272,63 +262,22 @@ namespace Fdt.Dtm.CommonComponent.Tests
                         var messaging = Main.DtmUiMessaging;
                         return messaging.EndSendMessages(messaging.BeginSendMessages(new FdtList<DtmRequestMessage>(requests), null, null, null));
                   }
-
-                  IAuditTrail IFrame.AuditTrail => null;
-                  IFrameUi IFrame.FrameUi => this;
-                  IPhysicalTopology IFrame.PhysicalTopology => null;
-                  IProcessImageValidation IFrame.ProcessImageValidation => null;
-                  ITopology IFrame.Topology => null;
-                  ITrace IFrame.Trace => this;
-
-                  public void TraceEvent(TraceEventType level, string classification, string message)
-                  {
-                  }
-
-                  public MessageBoxResult ShowMessageBox(string messageBoxText)
-                  {
-                        lock (_MessageBoxes)
-                        {
-                              _MessageBoxes.Add(messageBoxText);
-                        }
-                        return default(MessageBoxResult);
-                  }
-
-                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption) => ShowMessageBox(messageBoxText);
-                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button) => ShowMessageBox(messageBoxText);
-                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) => ShowMessageBox(messageBoxText);
-                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) => ShowMessageBox(messageBoxText);
-                  public IProgressUi ShowProgress(string message, Fdt.Frame.Ui.CancelEventHandler cancelCallback) => throw new NotSupportedException();
-                  public IAsyncResult BeginOpenDtmUi(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-                  public void EndOpenDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
-                  public IAsyncResult BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-                  public FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult) => throw new NotSupportedException();
-                  public IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-                  public void EndCloseDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
             }
 
             /// <summary>
             /// The part of the DTM component (IDtmComponent) that the comm DTM uses, for the transaction tests: the
             /// frame's message boxes are recorded, operations run on the thread pool, channels and functions are kept.
             /// </summary>
-            private sealed class Host : IDtmComponent, IFrameApplication, IFrameUi, IFunctionController, IChannelController, IDtmOperationController
+            private sealed class Host : IDtmComponent, IFrameApplication, IFunctionController, IChannelController, IDtmOperationController
             {
                   private readonly DtmOperationThreadPoolScheduler _Scheduler = new DtmOperationThreadPoolScheduler();
-                  private readonly List<string> _MessageBoxes = new List<string>();
+                  private readonly global::Frame.FrameApplication _Frame = new global::Frame.FrameApplication();
 
                   public List<CommunicationChannelConfiguration> Channels { get; } = new List<CommunicationChannelConfiguration>();
 
                   public FunctionInfo FunctionInfo { get; private set; }
 
-                  public List<string> MessageBoxes
-                  {
-                        get
-                        {
-                              lock (_MessageBoxes)
-                              {
-                                    return _MessageBoxes.ToList();
-                              }
-                        }
-                  }
+                  public string[] MessageBoxes => _Frame.MessageBoxes;
 
                   IDtmLogger IDtmComponent.Logger => null;
                   IDtmRuntimeInformation IDtmComponent.RuntimeInformation => null;
@@ -339,32 +288,11 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   IChannelController IDtmComponent.Channels => this;
                   IParentCommunicationChannel IDtmComponent.ParentCommunicationChannel => null;
 
-                  IFrameUi IFrameApplication.FrameUi => this;
+                  IFrameUi IFrameApplication.FrameUi => _Frame;
                   ITopology IFrameApplication.Topology => null;
                   IAuditTrail IFrameApplication.AuditTrail => null;
                   IProcessImageValidation IFrameApplication.ProcessImageValidation => null;
                   IPhysicalTopology IFrameApplication.PhysicalTopology => null;
-
-                  public MessageBoxResult ShowMessageBox(string messageBoxText)
-                  {
-                        lock (_MessageBoxes)
-                        {
-                              _MessageBoxes.Add(messageBoxText);
-                        }
-                        return default(MessageBoxResult);
-                  }
-
-                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption) => ShowMessageBox(messageBoxText);
-                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button) => ShowMessageBox(messageBoxText);
-                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) => ShowMessageBox(messageBoxText);
-                  public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) => ShowMessageBox(messageBoxText);
-                  public IProgressUi ShowProgress(string message, Fdt.Frame.Ui.CancelEventHandler cancelCallback) => throw new NotSupportedException();
-                  public IAsyncResult BeginOpenDtmUi(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-                  public void EndOpenDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
-                  public IAsyncResult BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-                  public FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult) => throw new NotSupportedException();
-                  public IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-                  public void EndCloseDtmUi(IAsyncResult asyncResult) => throw new NotSupportedException();
 
                   public void SetFunctions(FunctionInfo functionInfo) => FunctionInfo = functionInfo;
                   public void SetFunctions(FunctionInfo functionInfo, Guid roleId) => throw new NotSupportedException();

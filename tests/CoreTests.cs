@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Threading;
 using Fdt.Deployment;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
@@ -13,9 +12,7 @@ using Fdt.Dtm.CommonComponent.Contract.UserInterface;
 using Fdt.Dtm.CommonComponent.Core;
 using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
 using Fdt.Frame;
-using Fdt.Frame.AuditTrail;
 using Fdt.Frame.Storage;
-using Fdt.Frame.Ui;
 using Xunit;
 
 namespace Fdt.Dtm.CommonComponent.Tests
@@ -40,10 +37,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
         {
             lock (Calls)
                 Calls.Add("BeginRelease");
-            var result = new CompletedAsyncResult(asyncState);
-            if (callback != null)
-                callback(result);
-            return result;
+            return UiTestCompletedResult.Complete(callback, asyncState);
         }
 
         public void EndRelease(IAsyncResult asyncResult)
@@ -96,15 +90,6 @@ namespace Fdt.Dtm.CommonComponent.Tests
         Fdt.Dtm.Reporting.ReportInfo IReporting.Reports { get { throw new NotSupportedException(); } }
         IAsyncResult Fdt.Dtm.Network.IPorts.BeginGetPortInfo(AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
         Fdt.Dtm.Network.PortInfo Fdt.Dtm.Network.IPorts.EndGetPortInfo(IAsyncResult asyncResult) { throw new NotSupportedException(); }
-
-        private sealed class CompletedAsyncResult : IAsyncResult
-        {
-            public CompletedAsyncResult(object asyncState) { AsyncState = asyncState; }
-            public object AsyncState { get; private set; }
-            public WaitHandle AsyncWaitHandle { get { return new ManualResetEvent(true); } }
-            public bool CompletedSynchronously { get { return true; } }
-            public bool IsCompleted { get { return true; } }
-        }
     }
 
     /// <summary>The DTM configuration that the manifest names next to the device model: one device type.</summary>
@@ -146,35 +131,21 @@ namespace Fdt.Dtm.CommonComponent.Tests
         }
     }
 
-    /// <summary>Stand-in for the frame application: the DTM asks it only for its trace here.</summary>
-    internal sealed class CoreTestFrame : IFrame, ITrace
-    {
-        public IAuditTrail AuditTrail { get { return null; } }
-        public IFrameUi FrameUi { get { return null; } }
-        public IPhysicalTopology PhysicalTopology { get { return null; } }
-        public IProcessImageValidation ProcessImageValidation { get { return null; } }
-        public ITopology Topology { get { return null; } }
-        public ITrace Trace { get { return this; } }
-
-        public void TraceEvent(TraceEventType level, string classification, string message)
-        {
-        }
-    }
-
     /// <summary>The DTM lifecycle of DtmMain (008) with a device model that the test supplies.</summary>
     public class CoreTests
     {
-        /// <summary>Writes a DTM root path: the test assembly and a DtmConfiguration.manifest naming the test's device model and configuration.</summary>
-        private static string WriteDtmRootPath()
+        /// <summary>Writes a DTM root path: the test assembly and a DtmConfiguration.manifest naming the test's device model, configuration and UI functions.</summary>
+        internal static string WriteDtmRootPath(string dtmName, Type deviceModel, List<DtmFunctionReference> functions = null)
         {
             var assemblyName = typeof(CoreTests).Assembly.GetName();
-            var dtmRootPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "FDT", "DTMs", "Test", "CoreTestDtm");
+            var dtmRootPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "FDT", "DTMs", "Test", dtmName);
             Directory.CreateDirectory(dtmRootPath);
             File.Copy(typeof(CoreTests).Assembly.Location, Path.Combine(dtmRootPath, assemblyName.Name + ".dll"));
             var manifest = new DtmConfigurationManifest
             {
-                DtmDeviceModel = new DtmClassReference { ClassName = typeof(CoreTestDeviceModel).FullName, AssemblyName = assemblyName.Name },
+                DtmDeviceModel = new DtmClassReference { ClassName = deviceModel.FullName, AssemblyName = assemblyName.Name },
                 DtmConfiguration = new DtmClassReference { ClassName = typeof(CoreTestDtmConfiguration).FullName, AssemblyName = assemblyName.Name },
+                DtmFunctions = functions,
                 DtmAssemblies = new Dictionary<string, AssemblyInfo> { { assemblyName.Name, new AssemblyInfo { Name = assemblyName.Name, Version = assemblyName.Version, PublicKeyToken = "" } } }
             };
             using (var file = File.Create(Path.Combine(dtmRootPath, "DtmConfiguration.manifest")))
@@ -190,7 +161,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
             var dtm = new DtmMain();
             Assert.Equal(DtmState.Created, dtm.CurrentDtmState);
 
-            dtm.Init(WriteDtmRootPath(), null, Guid.NewGuid(), new UserInfo(), new CoreTestFrame());
+            dtm.Init(WriteDtmRootPath("CoreTestDtm", typeof(CoreTestDeviceModel)), null, Guid.NewGuid(), new UserInfo(), new global::Frame.FrameApplication());
             Assert.Equal(DtmState.Initialized, dtm.CurrentDtmState);
 
             dtm.InitData(CoreTestDtmConfiguration.TypeId, new global::Frame.Dataset());

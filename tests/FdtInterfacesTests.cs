@@ -135,7 +135,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
             };
             var dtm = new DtmMain(null, null, model.As<IDeviceModel>(), configuration.As<IDtmConfiguration>(), new Version(1, 0),
                 Part.Of<InfoBuilder.ResourceLoader.IDtmResourceLoader>());
-            dtm.Init(RootPath, null, Guid.NewGuid(), new UserInfo(), new CoreTestFrame());
+            dtm.Init(RootPath, null, Guid.NewGuid(), new UserInfo(), new global::Frame.FrameApplication());
             return dtm;
         }
 
@@ -396,7 +396,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
             var arguments = new FdtList<Functions.FunctionArgument> { new Functions.FunctionArgument() };
             var part = new Part(typeof(IDtmStaticFunction)) { { "EndExecute", result } };
             var provider = new Core.StaticFunctions.StaticFunctionProvider(part.As<IDtmStaticFunction>(), null);
-            provider.Init(Guid.NewGuid(), RootPath, new CoreTestFrame(), TraceEventType.Error);
+            provider.Init(Guid.NewGuid(), RootPath, new global::Frame.FrameApplication(), TraceEventType.Error);
             Assert.Equal(RootPath, part["Initialize"][1]);
             Assert.Same(result, provider.EndExecute(provider.BeginExecute(5, arguments, null, null, null)));
             Assert.Equal(new object[] { 5, arguments }, part["BeginExecute"].Take(2));
@@ -406,7 +406,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
             part = new Part(typeof(IDtmStaticFunction2)) { { "EndExecute", result } };
             IStaticFunction2 provider2 = new Core.StaticFunctions2.StaticFunction2Provider(part.As<IDtmStaticFunction2>(), null);
             var address = new Network.AddressInfo();
-            provider2.Init(Guid.NewGuid(), RootPath, new CoreTestFrame(), TraceEventType.Error, Part.Of<ICommunicationChannelProxy>(), address, null);
+            provider2.Init(Guid.NewGuid(), RootPath, new global::Frame.FrameApplication(), TraceEventType.Error, Part.Of<ICommunicationChannelProxy>(), address, null);
             Assert.Same(address, part["Initialize"][5]);
             Assert.Same(result, provider2.EndExecute(provider2.BeginExecute(5, arguments, null, null, null)));
             Assert.Equal(new object[] { 5, arguments }, part["BeginExecute"].Take(2));

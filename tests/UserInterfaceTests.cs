@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
-using Fdt.Deployment;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.CommonComponent.Contract.Topology;
@@ -269,7 +266,8 @@ namespace Fdt.Dtm.CommonComponent.Tests
         public UserInterfaceTests(UiThread uiThread)
         {
             _UiThread = uiThread;
-            _DtmRootPath = WriteDtm();
+            _DtmRootPath = CoreTests.WriteDtmRootPath("UiTestDtm", typeof(UiTestDeviceModel),
+                new List<DtmFunctionReference> { new DtmFunctionReference { ClassName = typeof(UiTestWinFormsFunction).FullName, AssemblyName = typeof(UiTestWinFormsFunction).Assembly.GetName().Name, Identifiers = new List<int> { 101 } } });
             UiTestWinFormsFunction.ControlToCreate = _UiThread.Control;
             UiTestWinFormsFunction.Created = null;
 
@@ -283,27 +281,6 @@ namespace Fdt.Dtm.CommonComponent.Tests
         public void Dispose()
         {
             _Dtm.EndRelease(_Dtm.BeginRelease(false, null, null, null));
-        }
-
-        /// <summary>Writes a DTM root path: the test assembly and a manifest that names its device model, configuration and UI function 101.</summary>
-        private static string WriteDtm()
-        {
-            var assemblyName = typeof(UserInterfaceTests).Assembly.GetName();
-            var dtmRootPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "FDT", "DTMs", "Test", "UiTestDtm");
-            Directory.CreateDirectory(dtmRootPath);
-            File.Copy(typeof(UserInterfaceTests).Assembly.Location, Path.Combine(dtmRootPath, assemblyName.Name + ".dll"));
-            var manifest = new DtmConfigurationManifest
-            {
-                DtmDeviceModel = new DtmClassReference { ClassName = typeof(UiTestDeviceModel).FullName, AssemblyName = assemblyName.Name },
-                DtmConfiguration = new DtmClassReference { ClassName = typeof(CoreTestDtmConfiguration).FullName, AssemblyName = assemblyName.Name },
-                DtmFunctions = new List<DtmFunctionReference> { new DtmFunctionReference { ClassName = typeof(UiTestWinFormsFunction).FullName, AssemblyName = assemblyName.Name, Identifiers = new List<int> { 101 } } },
-                DtmAssemblies = new Dictionary<string, AssemblyInfo> { { assemblyName.Name, new AssemblyInfo { Name = assemblyName.Name, Version = assemblyName.Version, PublicKeyToken = "" } } }
-            };
-            using (var file = File.Create(Path.Combine(dtmRootPath, "DtmConfiguration.manifest")))
-            {
-                new DataContractSerializer(typeof(DtmConfigurationManifest)).WriteObject(file, manifest);
-            }
-            return dtmRootPath;
         }
 
         /// <summary>What a frame does to open a function of the DTM: it creates UserInterfaceFunction and initializes it with the DTM's messaging.</summary>
