@@ -1,20 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Altatec.Comm.Dtm.UserInterface.Messages;
 using Fdt.Communication;
 using Fdt.Communication.Telralor;
-using Fdt.Dtm.CommonComponent.Contract;
-using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
-using Fdt.Dtm.CommonComponent.Contract.Topology;
 using Fdt.Dtm.CommonComponent.Contract.UserInterface.Messages;
 using Fdt.Dtm.CommonComponent.Core;
-using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
-using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
-using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
 using Fdt.Dtm.Functions;
-using Fdt.Frame;
-using Fdt.Frame.Ui;
 using Fdt.Telralor;
 using Xunit;
 
@@ -24,9 +15,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
       /// The TELRALOR communication DTM (001-003) on a serial line (a pty pair) with the EV-200 stand-in at the other end.
       /// DtmMain creates the DTM from its manifest in its DTM root path; a frame stand-in initializes it, chooses the port
       /// with the settings screen's message (SetComPortRequestMessage after the screen's registration), enables
-      /// communication and connects through the DTM's TELRALOR channel. Transactions are sent to the device model that
-      /// the framework's CustomCodeLoader creates from the same manifest, initialized by the small host below (the device
-      /// DTM's transactions through DtmMain and the channel: OnlineTests).
+      /// communication, connects and sends its transactions through the DTM's TELRALOR channel.
       /// </summary>
       public class CommDtmTests
       {
@@ -74,11 +63,10 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   Repository.RequirePtyShim();
                   using (var line = new PtyPair())
                   using (var device = new DeviceStandIn(line.DevicePort))
+                  using (var dtm = new CommDtm())
                   {
-                        var host = new Host();
-                        var deviceModel = CreateCommDtm(host);
-                        SetComPort(deviceModel, line.HostPort);
-                        var communicationReference = Connect(deviceModel).CommunicationReference;
+                        dtm.SetComPort(line.HostPort);
+                        var communicationReference = dtm.Connect().CommunicationReference;
 
                         // Fix the loop current at 12 mA, read it, an unknown command, a fixed current without its value,
                         // leave the fixed current, read the current computed from the flow (12.5 of 0..50 -> 8 mA).
@@ -91,10 +79,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
                               Request(40, 0, 0, 0, 0),
                               Request(2),
                         };
-                        var communication = deviceModel.ChildCommunicationChannel.Communication;
-                        var responses = communication.EndCommunicationRequest(
-                              communication.BeginCommunicationRequest(ChannelId, requests, communicationReference, null, null, null))
-                              .Cast<TelralorTransactionResponse>().ToList();
+                        var responses = dtm.Send(requests, communicationReference).Cast<TelralorTransactionResponse>().ToList();
 
                         Assert.Equal(new byte[] { 40, 2, 99, 40, 40, 2 }, responses.Select(r => r.CommandNumber));
                         Assert.Equal(requests.Select(r => r.Id), responses.Select(r => r.Id));
@@ -106,8 +91,8 @@ namespace Fdt.Dtm.CommonComponent.Tests
                         Assert.Equal(new byte[] { 0x41, 0x40, 0, 0, 0x42, 0x48, 0, 0 }, responses[1].CommunicationData);
                         Assert.Equal(new byte[] { 0x41, 0, 0, 0, 0x41, 0xC8, 0, 0 }, responses[5].CommunicationData);
                         Assert.Null(responses[2].CommunicationData);
-                        Assert.Empty(host.MessageBoxes);
-                        Release(deviceModel);
+                        Assert.Empty(dtm.MessageBoxes);
+                        dtm.Disconnect(communicationReference);
                   }
             }
 
@@ -117,18 +102,14 @@ namespace Fdt.Dtm.CommonComponent.Tests
                   Repository.RequirePtyShim();
                   using (var line = new PtyPair())
                   using (var device = new DeviceStandIn(line.DevicePort, "--bad-checksum 2"))
+                  using (var dtm = new CommDtm())
                   {
-                        var host = new Host();
-                        var deviceModel = CreateCommDtm(host);
-                        SetComPort(deviceModel, line.HostPort);
-                        var communicationReference = Connect(deviceModel).CommunicationReference;
+                        dtm.SetComPort(line.HostPort);
+                        var communicationReference = dtm.Connect().CommunicationReference;
 
-                        var communication = deviceModel.ChildCommunicationChannel.Communication;
-                        var asyncResult = communication.BeginCommunicationRequest(ChannelId, new FdtList<TransactionRequest> { Request(2) }, communicationReference, null, null, null);
-
-                        Assert.Throws<FdtCommunicationErrorException>(() => communication.EndCommunicationRequest(asyncResult));
-                        Assert.Equal(new[] { "Ошибка CRC" }, host.MessageBoxes);
-                        Release(deviceModel);
+                        Assert.Throws<FdtCommunicationErrorException>(() => dtm.Send(new FdtList<TransactionRequest> { Request(2) }, communicationReference));
+                        Assert.Equal(new[] { "Ошибка CRC" }, dtm.MessageBoxes);
+                        dtm.Disconnect(communicationReference);
                   }
             }
 
@@ -150,43 +131,6 @@ namespace Fdt.Dtm.CommonComponent.Tests
                         dtm.Disconnect(response.CommunicationReference);
                         Assert.Equal(0x56, response.Address.LongAddress.Address5);
                   }
-            }
-
-            /// <summary>
-            /// Creates the comm DTM's device model from the manifest in its DTM root path and initializes it.
-            /// </summary>
-            private static IDeviceModel CreateCommDtm(Host host)
-            {
-                  var loader = new CustomCodeLoader(new DtmLogger(), Repository.DtmRootPath("Altatec", "CommDtm"));
-                  var deviceModel = loader.CreateDeviceModel();
-                  deviceModel.Initialize(host, DatasetState.Initialized, new FdtList<Fdt.Frame.ChangedTopologyNodes>(), null);
-                  return deviceModel;
-            }
-
-            /// <summary>
-            /// Sends the settings screen's message through the UI connector: one request, one response.
-            /// </summary>
-            private static void SetComPort(IDeviceModel deviceModel, string port)
-            {
-                  var connector = deviceModel.UserInterfaceConnector;
-                  var responses = connector.EndProcessMessages(connector.BeginProcessMessages(
-                        new DtmRequestMessage[] { new SetComPortRequestMessage(port) }, null, null, null));
-                  Assert.IsType<SetComPortResponseMessage>(responses.Single());
-            }
-
-            private static ConnectResponse Connect(IDeviceModel deviceModel)
-            {
-                  var communication = deviceModel.ChildCommunicationChannel.Communication;
-                  var request = new TelralorConnectRequest(TelralorFskInfo.ProtocolId, Guid.NewGuid(), new TelralorDeviceAddress(0));
-                  return communication.EndConnect(communication.BeginConnect(ChannelId, request, null, null, null, null));
-            }
-
-            /// <summary>
-            /// Releases the device model, which closes its COM port.
-            /// </summary>
-            private static void Release(IDeviceModel deviceModel)
-            {
-                  deviceModel.EndRelease(deviceModel.BeginRelease(false, null, null, null));
             }
 
             private static TelralorTransactionRequest Request(byte command, params byte[] data)
@@ -243,6 +187,12 @@ namespace Fdt.Dtm.CommonComponent.Tests
                         return communication.EndConnect(communication.BeginConnect(request, abortMessage => { }, null, null, null));
                   }
 
+                  public FdtList<TransactionResponse> Send(FdtList<TransactionRequest> requests, Guid communicationReference)
+                  {
+                        var communication = Main.Channels.CommunicationChannels.Single().Value.Communication;
+                        return communication.EndCommunicationRequest(communication.BeginCommunicationRequest(requests, communicationReference, null, null, null));
+                  }
+
                   public void Disconnect(Guid communicationReference)
                   {
                         var communication = Main.Channels.CommunicationChannels.Single().Value.Communication;
@@ -262,58 +212,6 @@ namespace Fdt.Dtm.CommonComponent.Tests
                         var messaging = Main.DtmUiMessaging;
                         return messaging.EndSendMessages(messaging.BeginSendMessages(new FdtList<DtmRequestMessage>(requests), null, null, null));
                   }
-            }
-
-            /// <summary>
-            /// The part of the DTM component (IDtmComponent) that the comm DTM uses, for the transaction tests: the
-            /// frame's message boxes are recorded, operations run on the thread pool, channels and functions are kept.
-            /// </summary>
-            private sealed class Host : IDtmComponent, IFrameApplication, IFunctionController, IChannelController, IDtmOperationController
-            {
-                  private readonly DtmOperationThreadPoolScheduler _Scheduler = new DtmOperationThreadPoolScheduler();
-                  private readonly global::Frame.FrameApplication _Frame = new global::Frame.FrameApplication();
-
-                  public List<CommunicationChannelConfiguration> Channels { get; } = new List<CommunicationChannelConfiguration>();
-
-                  public FunctionInfo FunctionInfo { get; private set; }
-
-                  public string[] MessageBoxes => _Frame.MessageBoxes;
-
-                  IDtmLogger IDtmComponent.Logger => null;
-                  IDtmRuntimeInformation IDtmComponent.RuntimeInformation => null;
-                  IFrameApplication IDtmComponent.FrameApplication => this;
-                  Fdt.Frame.Storage.IDataset IDtmComponent.Dataset => null;
-                  IFunctionController IDtmComponent.Functions => this;
-                  IDtmOperationController IDtmComponent.DtmOperation => this;
-                  IChannelController IDtmComponent.Channels => this;
-                  IParentCommunicationChannel IDtmComponent.ParentCommunicationChannel => null;
-
-                  IFrameUi IFrameApplication.FrameUi => _Frame;
-                  ITopology IFrameApplication.Topology => null;
-                  IAuditTrail IFrameApplication.AuditTrail => null;
-                  IProcessImageValidation IFrameApplication.ProcessImageValidation => null;
-                  IPhysicalTopology IFrameApplication.PhysicalTopology => null;
-
-                  public void SetFunctions(FunctionInfo functionInfo) => FunctionInfo = functionInfo;
-                  public void SetFunctions(FunctionInfo functionInfo, Guid roleId) => throw new NotSupportedException();
-                  public void SendUiFunctionEvent(DtmEventMessage eventMessage) => throw new NotSupportedException();
-
-                  public void SetCommunicationChannels(IEnumerable<CommunicationChannelConfiguration> channelConfigurations) => Channels.AddRange(channelConfigurations);
-                  public void SetSupportedProtocols(string channelId, IEnumerable<BusCategory> supportedProtocols) => throw new NotSupportedException();
-
-                  public string DefaultExecutionGroupName => "Default";
-                  public void Start(DtmOperation operation, DtmOperationExecutionType schedulerType) => operation.Start(_Scheduler);
-                  public void Start(IEnumerable<DtmOperation> operations, DtmOperationExecutionType schedulerType) => throw new NotSupportedException();
-                  public void Start(DtmOperation operation, DtmOperationExecutionType schedulerType, DtmOperationThreadType threadType) => operation.Start(_Scheduler);
-                  public void Start(string executionGroupName, DtmOperation operation, DtmOperationExecutionType schedulerType) => operation.Start(_Scheduler);
-                  public void Start(string executionGroupName, IEnumerable<DtmOperation> operations, DtmOperationExecutionType schedulerType) => throw new NotSupportedException();
-                  public void Start(string executionGroupName, DtmOperation operation, DtmOperationExecutionType schedulerType, DtmOperationThreadType threadType) => operation.Start(_Scheduler);
-                  public void WaitAll() => _Scheduler.WaitAll();
-                  public void WaitAll(string executionGroupName) => _Scheduler.WaitAll();
-                  public void WaitAll(Func<string, bool> executionGroupFilter) => _Scheduler.WaitAll();
-                  public void CancelAll() => throw new NotSupportedException();
-                  public void CancelAll(string executionGroupName) => throw new NotSupportedException();
-                  public void CancelAll(Func<string, bool> executionGroupFilter) => throw new NotSupportedException();
             }
       }
 }
