@@ -116,21 +116,28 @@ namespace Fdt.Dtm.CommonComponent.Tests
             }
 
             [Fact]
-            public void StartObserverRequestGetsItsResponseAndTheObservationGoesOn()
+            public void StartObserverRequestGivesThePollingBackToTheFunctionThatSendsIt()
             {
                   using (var dtm = new OnlineDeviceDtm())
                   {
-                        var invokeId = Guid.NewGuid();
-                        dtm.Send(new GuiFunctionRegistrationRequestMessage((int)DeviceFunctions.DynamicObserver, invokeId));
+                        Guid dynamicId = Guid.NewGuid(), observeId = Guid.NewGuid();
+                        dtm.Send(new GuiFunctionRegistrationRequestMessage((int)DeviceFunctions.DynamicObserver, dynamicId));
+                        Assert.True(dtm.WaitForEvents(1), "No events of the dynamic observer: " + dtm.Device.Output);
+                        // Another observer function opened takes the polling over.
+                        dtm.Send(new GuiFunctionRegistrationRequestMessage((int)DeviceFunctions.VariablesObserver, observeId));
+                        Assert.True(dtm.WaitForEvents(dtm.Events.Count + 3), "No events of the observe-all function: " + dtm.Device.Output);
+                        Assert.IsType<GetVariablesEventMessage>(dtm.Events.Last());
 
-                        var responses = dtm.Send(new GuiFunctionIdentificationRequestMessage((int)DeviceFunctions.DynamicObserver, invokeId),
+                        // The dynamic screen gets the focus back and asks for its observation.
+                        var responses = dtm.Send(new GuiFunctionIdentificationRequestMessage((int)DeviceFunctions.DynamicObserver, dynamicId),
                               new StartObserverRequestMessage((int)DeviceFunctions.DynamicObserver));
-                        var events = dtm.Events.Count;
-
                         Assert.IsType<StartObserverResponseMessage>(responses.Skip(1).Single());
-                        Assert.True(dtm.WaitForEvents(events + 2), "No events after the restart: " + dtm.Device.Output);
-                        dtm.Send(new GuiFunctionUnregistrationRequestMessage((int)DeviceFunctions.DynamicObserver, invokeId));
-                        Assert.All(dtm.Events, e => Assert.IsType<DynamicEventMessage>(e));
+                        Assert.True(dtm.WaitForEvents(dtm.Events.Count + 3), "No events after the request: " + dtm.Device.Output);
+                        var last = dtm.Events.Last();
+
+                        dtm.Send(new GuiFunctionUnregistrationRequestMessage((int)DeviceFunctions.VariablesObserver, observeId));
+                        dtm.Send(new GuiFunctionUnregistrationRequestMessage((int)DeviceFunctions.DynamicObserver, dynamicId));
+                        Assert.IsType<DynamicEventMessage>(last);
                   }
             }
 

@@ -121,7 +121,7 @@ namespace Altatec.Device.Dtm
 			var manufactuerID = addr.Address1 & 0x3f;
 			var deviceType = addr.Address2;
 
-			// Only this one pairing passes. Every other device is reported as Failed, and State
+			// Only this one pairing passes. Every other device is reported as DeviceTypeCheckRejected, and State
 			// stays false.
 			if (manufactuerID == 0x24 && deviceType == 0x29)
 			{

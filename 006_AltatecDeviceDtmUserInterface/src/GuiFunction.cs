@@ -4,8 +4,8 @@
  * DtmOperation, subscribes DtmUiEventOccuredEventHandler; EndInitialize waits for that operation
  * and disposes it. The host then gets the control through the interface's CreateControl, and
  * ControlLoaded runs the control's init through its DispatchCall before marking it loaded, which
- * lets events through. BeginClose tells the control it is closing, waits for other operations and
- * unsubscribes, and EndClose unbinds and drops the control.
+ * lets events through. BeginClose tells the control it is closing, on the control's thread, waits
+ * for other operations and unsubscribes, and EndClose unbinds and drops the control.
  */
 using Altatec.Comm.Dtm.UserInterface;
 using System;
@@ -149,10 +149,12 @@ namespace Altatec.Device.Dtm.UserInterface
             DtmOperation localOperation = new DtmOperation("GuiFunction.Close", op =>
             {
                 // Copied to a local so the null check and the call use the same reference even if
-                // EndClose clears _Control in the meantime.
+                // EndClose clears _Control in the meantime. The control reads its own WPF state, so
+                // its close runs on its own thread; this operation waits for it there and keeps
+                // WaitAll below off that thread.
                 var control = _Control;
                 if (control != null)
-                    control.OnDtmFunctionClose(progress, asyncState);
+                    control.DispatchCall(() => control.OnDtmFunctionClose(progress, asyncState), true);
 				
                 // Waits for every operation outside the Release group; this operation itself runs
                 // in Release, so including that group would make it wait on itself.

@@ -1,5 +1,6 @@
 // Stand-in for the EV-200 sensor (the device that the EV-200 device DTM talks to through the comm DTM), written from
-// the frames that the code in this repository sends and the way it reads the replies (notes/altatec.md section 3).
+// the frames that the code in this repository sends and the way it reads the replies (TelralorParser and the device
+// DTM's CommunicationController and UserInterfaceConnector).
 // It opens its end of a serial line (under Mono on a pty it needs the LD_PRELOAD shim of stubs/PtyShim), reads
 // Telralor request frames one at a time and answers each from its own variable table (Ev200.cs).
 //
