@@ -63,8 +63,7 @@ namespace Altatec.Comm.Dtm.UserInterface
             _Control = CreateControl();
             _Control.SetFunction(this);
 
-            // The field is only ever assigned null here, so this notification is not raised from
-            // the shown code.
+            // Notifies the new control of a label that was set before it was created.
             if (_DtmSystemGuiLabel != null)
             {
                 _Control.OnDtmSystemGuiLabelChanged();
@@ -114,9 +113,21 @@ namespace Altatec.Comm.Dtm.UserInterface
         }
 
         /// <summary>
-        /// Auto-property independent of the _DtmSystemGuiLabel field checked in CreateControl.
+        /// Backed by the _DtmSystemGuiLabel field checked in CreateControl.
         /// </summary>
-        public string DtmSystemGuiLabel { get; set; }
+        public string DtmSystemGuiLabel
+        {
+            get { return _DtmSystemGuiLabel; }
+            set
+            {
+                _DtmSystemGuiLabel = value;
+                IDtmFunctionControl control = _Control;
+                if (control != null)
+                {
+                    control.OnDtmSystemGuiLabelChanged();
+                }
+            }
+        }
 
         public virtual UiOperationMode OperationMode { get { return UiOperationMode.FreeEditable; } }
 
