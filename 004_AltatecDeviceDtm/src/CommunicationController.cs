@@ -54,6 +54,7 @@ namespace Altatec.Device.Dtm
 
 			var asyncResult = new DtmOperation("BeginStopCommunication", (currentOperation) =>
 				{
+					State = false;
 					SwitchToOfflineAsynchronusly();
 
 					// This blocks until the operation started under the name "SwitchOffline" has
@@ -73,6 +74,7 @@ namespace Altatec.Device.Dtm
 		public void StartCommunication(ConnectMode onlineConnectMode, DeviceTypeCheckMode deviceTypeCheckMode)
 		{
 			_ConnectMode = onlineConnectMode;
+			State = false;
 			if (_ConnectMode == ConnectMode.Online)
 			{
 				var asyncResult = new DtmOperation("ParentChannel.Connect", (context) =>
@@ -107,6 +109,7 @@ namespace Altatec.Device.Dtm
 					}
 					catch
 					{
+						State = false;
 					}
 				});
 
