@@ -47,18 +47,18 @@ namespace Altatec.Device.Dtm.Other
 
         private void Set16(byte[] bytes, int startIndex)
         {
-            ss.byte1 = 0;
-            ss.byte2 = 0;
-            ss.byte3 = bytes[startIndex];
-            ss.byte4 = bytes[startIndex + 1];
+            ss.byte1 = bytes[startIndex + 1];
+            ss.byte2 = bytes[startIndex];
+            ss.byte3 = 0;
+            ss.byte4 = 0;
         }
 
         private void Set24(byte[] bytes, int startIndex)
         {
-            ss.byte1 = 0;
-            ss.byte2 = bytes[startIndex];
-            ss.byte3 = bytes[startIndex + 1]; 
-            ss.byte4 = bytes[startIndex + 2];
+            ss.byte1 = bytes[startIndex + 2];
+            ss.byte2 = bytes[startIndex + 1];
+            ss.byte3 = bytes[startIndex];
+            ss.byte4 = 0;
         }
 
         private void Set(int value)
