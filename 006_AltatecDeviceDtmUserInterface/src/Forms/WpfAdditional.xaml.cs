@@ -808,6 +808,7 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
                 // Runs on every fresh entry even if the request failed, replacing any unsent edit
                 // with the last confirmed current, such as "0.000" at start.
                 FixedCurrentBox.Text = FixedCurrent.ToString("0.000");
+                FixedCurrentToSet = FixedCurrent;
             }
         }
 
