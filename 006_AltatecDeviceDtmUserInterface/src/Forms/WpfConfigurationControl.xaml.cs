@@ -418,7 +418,7 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
                 // and picking index 7 stores 100 and highlights the box.
                 oldVar = GetDiameterSelection(Diameter);
                 // With no selection, the index is -1 and SetDiameterSelection returns 0.
-                TELRALORDiameter.Set(SetDiameterSelection(fl));
+                TELRALORDiameter.Set(fl != oldVar ? SetDiameterSelection(fl) : Diameter);
             }
             else if (sender == MeasuringAreaBox)
             {
@@ -426,9 +426,9 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
                 // The old index is 1 for any positive stored value, matching how SendRequest chose
                 // the selection.
                 oldVar = MeasuringArea > 0 ? 1 : 0;
-                // Index 1 writes 6 and any other index writes 0, so a device value such as 3 reads
-                // as index 1 but is written back as 6 if the user reselects it.
-                TELRALORMeasuringArea.Set(fl == 1 ? 6 : 0);
+                // A changed index writes 6 for index 1 and 0 otherwise; the old index keeps the
+                // value last read, so a device value such as 3 is written back as 3.
+                TELRALORMeasuringArea.Set(fl != oldVar ? (fl == 1 ? 6 : 0) : MeasuringArea);
             }
 
             // The highlight compares only indices, so choosing a different item and then back to
