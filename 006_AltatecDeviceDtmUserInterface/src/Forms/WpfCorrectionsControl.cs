@@ -38,12 +38,12 @@ namespace Altatec.Device.Dtm.UserInterface.Forms {
         /// <summary>
         /// Set once RenewMain's request has been started; Got_Focus skips reloading the main tab
         /// while it is true. SendRequest returns true as soon as the send begins, before the reply,
-        /// so the flag is set even if the reply later fails to be applied.
+        /// so the flag is set before the reply and cleared again if the reply fails to be applied.
         /// </summary>
         private bool MainCorrLoaded;
         /// <summary>
-        /// Same rule as MainCorrLoaded for the liquid tab; only RenewLiq sets it and nothing in
-        /// this class clears it, so only the Renew button reloads the tab afterwards.
+        /// Same rule as MainCorrLoaded for the liquid tab; only RenewLiq sets it and only a failed
+        /// read reply clears it, so otherwise only the Renew button reloads the tab afterwards.
         /// </summary>
         private bool LiqCorrLoaded;
         /// <summary>
@@ -1384,7 +1384,13 @@ namespace Altatec.Device.Dtm.UserInterface.Forms {
                             }
                             return;
                         }),null);
-                    } catch {}
+                    } catch {
+                        DispatchCall(delegate {
+                            if (lst.Contains((byte)23)) MainCorrLoaded = false;
+                            if (lst.Contains((byte)56)) LiqCorrLoaded = false;
+                            if (lst.Contains((byte)76)) GazCorrLoaded = false;
+                        });
+                    }
                 }, null);
                 // Returned before the reply arrives; true only means the request was handed over.
                 return true;
