@@ -1076,7 +1076,7 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
 										int rsV = GetMedianaSelection(dv_tmp.GetValueInt());
 										dv_tmp.CheckColor(MedianaFilterConfBox, TELRALORMedianaFilterConf.GetValueInt(), rsV);
 										TELRALORMedianaFilterConf = dv_tmp;
-										MedianaFilterConf = dv_tmp.GetValueInt();
+										MedianaFilterConf = rsV;
 										break;
 									case 118:       // ZFilterAverageTime
 										dv_tmp.CheckColor(AverageTimeBox, (int)TELRALORAverageTime.GetValueFloat(), 0);
