@@ -804,8 +804,8 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
 
 							// All field and control updates run through Dispatcher.Invoke, so they
 							// happen on this control's thread whichever thread completes the send.
-							// Any failure while reading the reply is caught and ignored, which
-							// leaves the controls as they were.
+							// Any failure while reading the reply leaves the controls as they were
+							// and clears the tab's loaded flag, so the next focus reads it again.
 							Dispatcher.Invoke(new Action(() =>
 								{
 									foreach (DeviceVariables DV in msg.Lst)
@@ -1021,6 +1021,15 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
 						}
 						catch
 						{
+							Dispatcher.BeginInvoke(new Action(() =>
+								{
+									if (lst.Contains(28))
+										TabCurrentLoaded = false;
+									if (lst.Contains(116))
+										TabPulseLoaded = false;
+									if (lst.Contains(119))
+										TabLcdLoaded = false;
+								}));
 						}
 					}, null);
 				// Reached as soon as BeginSendMessages returns; whether the reply later succeeds
@@ -1383,7 +1392,7 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
 												// as on read. The background is BrushBack only when
 												// the previous and returned floats are exactly
 												// equal.
-												int sh = (int)(TELRALORMinPulseLength.GetValueFloat() * 1e7f);
+												int sh = (int)(DV.GetValueFloat() * 1e7f);
 
 												if (sh % 10 >= 5)
 													sh += 10;
