@@ -43,8 +43,8 @@ namespace Altatec.Device.Dtm.UserInterface
         /// </summary>
         private volatile bool _ControlLoaded;
         /// <summary>
-        /// Every received batch is appended here under the lock, both before and after the control
-        /// is loaded; nothing in this class removes entries.
+        /// Batches received before the control is loaded are appended here under the lock; the
+        /// dispatched init in ControlLoaded takes them out and passes them to the control.
         /// </summary>
         private FdtList<DtmEventMessage> _EventMessages;
         private readonly object _EventMessagesSyncObject;
@@ -128,13 +128,21 @@ namespace Altatec.Device.Dtm.UserInterface
 
         public void ControlLoaded()
         {
-            // _ControlLoaded is set last, after the label and init callbacks, so the event handler
+            // _ControlLoaded is set after the label and init callbacks, so the event handler
             // never forwards to a control that has not yet run OnDtmFunctionInit.
             _Control.DispatchCall(() =>
             {
                 _Control.OnDtmSystemGuiLabelChanged();
                 _Control.OnDtmFunctionInit();
-                _ControlLoaded = true;
+                FdtList<DtmEventMessage> pending;
+                lock (_EventMessagesSyncObject)
+                {
+                    _ControlLoaded = true;
+                    pending = _EventMessages;
+                    _EventMessages = new FdtList<DtmEventMessage>();
+                }
+                foreach (var eventMessage in pending)
+                    _Control.OnDtmSpecificEventOccurred(eventMessage);
             }, false);
         }
         /// <summary>
@@ -177,7 +185,8 @@ namespace Altatec.Device.Dtm.UserInterface
 
             // Clears the link that CreateControl set with SetFunction(this) and drops the
             // reference.
-            _Control.SetFunction(null);
+            if (_Control != null)
+                _Control.SetFunction(null);
             _Control = null;
         }
 
@@ -204,9 +213,22 @@ namespace Altatec.Device.Dtm.UserInterface
         }
 
         /// <summary>
-        /// Gets or sets the system GUI label for the device.
+        /// Gets or sets the system GUI label for the device, backed by the _DtmSystemGuiLabel field
+        /// checked in CreateControl.
         /// </summary>
-        public string DtmSystemGuiLabel { get; set; }
+        public string DtmSystemGuiLabel
+        {
+            get { return _DtmSystemGuiLabel; }
+            set
+            {
+                _DtmSystemGuiLabel = value;
+                IDtmFunctionControl control = _Control;
+                if (control != null)
+                {
+                    control.DispatchCall(() => control.OnDtmSystemGuiLabelChanged(), false);
+                }
+            }
+        }
 
         /// <summary>
         /// Gets the mode ​​in which the application is running (for example, as a task bar application or fading out).
@@ -243,20 +265,24 @@ namespace Altatec.Device.Dtm.UserInterface
         /// <param name="eventMessages">A list of device-specific events.</param>
         public void DtmUiEventOccuredEventHandler(FdtList<DtmEventMessage> eventMessages)
         {
-            // A null batch throws ArgumentNullException. An empty batch passes this check and is
-            // buffered, and if the control is loaded, First() then throws
-            // InvalidOperationException inside the dispatched call.
+            // A null batch throws ArgumentNullException. An empty batch passes this check and
+            // forwards nothing.
             if (eventMessages == null)
                 throw new ArgumentNullException("eventMessages");
 
             // To prevent loss of device notifies maintains a buffer available without GUI control.
             lock (_EventMessagesSyncObject)
-                _EventMessages.AddRange(eventMessages);
+            {
+                if (!_ControlLoaded)
+                {
+                    _EventMessages.AddRange(eventMessages);
+                    return;
+                }
+            }
 
-            // Only the first message of each batch reaches the control. Batches that arrive before
-            // ControlLoaded stay in the buffer and are not passed on later by this class.
-            if (_ControlLoaded)
-                _Control.DispatchCall(() => { _Control.OnDtmSpecificEventOccurred(eventMessages.First()); }, false);
+            // Every message of each batch reaches the control. Batches that arrive before
+            // ControlLoaded stay in the buffer until the dispatched init passes them on.
+            _Control.DispatchCall(() => { foreach (var eventMessage in eventMessages) _Control.OnDtmSpecificEventOccurred(eventMessage); }, false);
         }
 
         public void TransactionStarted()
