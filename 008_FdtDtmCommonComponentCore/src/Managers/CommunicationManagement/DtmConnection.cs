@@ -527,7 +527,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
          {
             lock (SyncObject)
             {
-               if (!HasPendingCommunicationRequests && _CanDisconnectParentConnection(this))
+               if (_PendingDisconnectRequest == disconnectRequest && _ExecutePendingDisconnectRequest == executeDisconnectRequest
+                   && !HasPendingCommunicationRequests && _CanDisconnectParentConnection(this))
                {
                   _PendingDisconnectRequest = null;
                   _ExecutePendingDisconnectRequest = null;
@@ -555,7 +556,9 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
          {
             lock (SyncObject)
             {
-               if (!HasPendingCommunicationRequests && _CanDisconnectParentConnection(this))
+               if (_PendingDisconnectRequest == disconnectRequest && _ExecutePendingDisconnectRequestCallback == executeDisconnectRequestCallback
+                   && _PendingDisconnectRequestHandle == disconnectRequestHandle
+                   && !HasPendingCommunicationRequests && _CanDisconnectParentConnection(this))
                {
                   _PendingDisconnectRequest = null;
                   _ExecutePendingDisconnectRequestCallback = null;
