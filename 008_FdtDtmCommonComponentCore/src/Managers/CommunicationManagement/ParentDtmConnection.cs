@@ -190,7 +190,12 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
             if(tryExecuteDisconnect)
             {
                 // Versuchen alle ParentConnections zu trennen
-                foreach (var parentConnection in this._parentConnections)
+                List<DtmConnection> parentConnections;
+                lock (this._syncObject)
+                {
+                    parentConnections = new List<DtmConnection>(this._parentConnections);
+                }
+                foreach (var parentConnection in parentConnections)
                 {
                     // Pause Verbindung wenn möglich trennen
                     parentConnection.TryExecutePendingDisconnects();
