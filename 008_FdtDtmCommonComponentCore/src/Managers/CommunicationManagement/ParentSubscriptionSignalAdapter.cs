@@ -31,7 +31,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
                                                             SubscriptionCallback subscriptionCallback,
                                                             AsyncCallback callback, object asyncState)
         {
-            ProgressCallback<SubscribeResponse> progressAdapter = (progressInfo, state) => progress((ProgressInfo)progressInfo, state);
+            ProgressCallback<SubscribeResponse> progressAdapter = (progressInfo, state) => { if (progress != null) progress((ProgressInfo)progressInfo, state); };
 
             var parameter = new ChannelSignals.ISubscription.BeginSubscriptionInitializationParameters(request, subscriptionCallback);
 
@@ -47,7 +47,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement
         public IAsyncResult BeginSubscriptionTermination(UnsubscribeRequest request, ProgressCallback progress,
                                                          AsyncCallback callback, object asyncState)
         {
-            ProgressCallback<UnsubscribeResponse> progressAdapter = (progressInfo, state) => progress((ProgressInfo)progressInfo, state);
+            ProgressCallback<UnsubscribeResponse> progressAdapter = (progressInfo, state) => { if (progress != null) progress((ProgressInfo)progressInfo, state); };
 
             var parameter = new ChannelSignals.ISubscription.BeginSubscriptionTerminationParameters(request);
 
