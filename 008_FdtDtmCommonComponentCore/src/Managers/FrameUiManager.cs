@@ -122,7 +122,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
             {
                 lock (_ProgressUiSignalAdapters)
                 {
-                    foreach (ProgressUiSignalAdapter signalAdapter in _ProgressUiSignalAdapters)
+                    foreach (ProgressUiSignalAdapter signalAdapter in _ProgressUiSignalAdapters.ToArray())
                     {
                         signalAdapter.Dispose();
                     }
@@ -525,16 +525,18 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                         return frameUiInterface.ShowProgress(progressMessage, cancelCallback);
                     }, Logger, ExecutionEngine.OutgoingSignalConnector);
 
-            if (_ProgressUiSignalAdapters == null)
+            List<ProgressUiSignalAdapter> progressUiSignalAdapters = _ProgressUiSignalAdapters;
+            if (progressUiSignalAdapters == null)
             {
-                Interlocked.CompareExchange(ref _ProgressUiSignalAdapters, new List<ProgressUiSignalAdapter>(), null);
+                List<ProgressUiSignalAdapter> newAdapters = new List<ProgressUiSignalAdapter>();
+                progressUiSignalAdapters = Interlocked.CompareExchange(ref _ProgressUiSignalAdapters, newAdapters, null) ?? newAdapters;
             }
 
             Action<ProgressUiSignalAdapter> removeAdapterCallback = (signalAdapter) =>
             {
-                lock (_ProgressUiSignalAdapters)
+                lock (progressUiSignalAdapters)
                 {
-                    _ProgressUiSignalAdapters.Remove(signalAdapter);
+                    progressUiSignalAdapters.Remove(signalAdapter);
                 }
             };
 
@@ -544,9 +546,9 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                                                                   ThrowIfCalledOnGuiThread = ThrowIfCalledOnGuiThread
                                                               };
 
-            lock (_ProgressUiSignalAdapters)
+            lock (progressUiSignalAdapters)
             {
-                _ProgressUiSignalAdapters.Add(progressUiSignalAdapter);
+                progressUiSignalAdapters.Add(progressUiSignalAdapter);
             }
 
             signal.SetExecutionResult(progressUiSignalAdapter);
