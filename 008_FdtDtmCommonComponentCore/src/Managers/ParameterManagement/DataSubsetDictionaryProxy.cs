@@ -167,6 +167,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
 
         internal void SynchronizeData(DataSubsetInfo dataSubsetInfo)
         {
+            lock (_DataSubsetsSyncObject)
+            {
             switch (dataSubsetInfo.ModificationAction)
             {
                 case DataSubsetModificationAction.Changed:
@@ -221,6 +223,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
                     throw ExceptionFactory.FdtOperationFailedException(this, _Logger,
                                                                        "The 'subsetsChanged' argument of received transaction committed event contains a DataSubsetInfo with unknown ModificationAction property value: {0}.",
                                                                        dataSubsetInfo.ModificationAction);
+            }
             }
         }
 
@@ -289,7 +292,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
         {
             lock (_DataSubsetsSyncObject)
             {
-                return _DataSubsets.GetEnumerator();
+                return _DataSubsets.ToList().GetEnumerator();
             }
         }
         #endregion
