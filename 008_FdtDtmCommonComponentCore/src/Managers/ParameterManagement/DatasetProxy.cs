@@ -302,7 +302,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
 
         public void SetFormaIdReadOnly()
         {
-            _IsFormatIdReadonly = false;
+            _IsFormatIdReadonly = true;
         }
 
         public Signals.FdtSignalAdapters.OutgoingEventInvoker OutgoingEventInvoker { get; set; }
