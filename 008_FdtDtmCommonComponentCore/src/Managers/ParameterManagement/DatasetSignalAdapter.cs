@@ -87,7 +87,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.ParameterManagement
         {
             get
             {
-                return CommonComponentSignals.IDataset.InstanceData.Get.Execute<CommonComponentSignals.IDataset, IDataSubsetDictionary>(() =>
+                return CommonComponentSignals.IDataset.BulkData.Get.Execute<CommonComponentSignals.IDataset, IDataSubsetDictionary>(() =>
                 {
                     if (_BulkDataSignalAdapter == null)
                     {
