@@ -127,7 +127,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers.TopologyManagement
         public void Dispose()
         {
             var originalDtmProxy = _OriginalDtmProxy;
-            Interlocked.CompareExchange(ref _OriginalDtmProxy, null, originalDtmProxy);
+            if (!ReferenceEquals(Interlocked.CompareExchange(ref _OriginalDtmProxy, null, originalDtmProxy), originalDtmProxy))
+                return;
             if (null == originalDtmProxy)
                 return;
 
