@@ -224,6 +224,8 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                             "Invalid value of parameter \"sourceChannel\": ChannelReference.Id can not be null."
                         );
 
+                    lock (_SyncObject)
+                    {
                     if (!_CommunicationChannelInstances.ContainsKey(sourceChannel.ChannelId))
                         throw ExceptionFactory.FdtInvalidDataObjectException(
                             this, _Logger,
@@ -247,6 +249,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
                             this, _Logger,
                             "The child DTM with the DtmSystemTag {0} cannot be removed: The DTM is currently online.",
                             dtmSystemTag.ToString());
+                    }
 
                     #endregion
                 },
