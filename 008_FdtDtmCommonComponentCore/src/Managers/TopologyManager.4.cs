@@ -182,6 +182,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 		private void ApplyChannelsConfiguration(Dictionary<string, CommunicationChannelInstance> newChannels)
 		{
 			Dictionary<string, CommunicationChannelInstance> newConfiguration = new Dictionary<string, CommunicationChannelInstance>();
+			List<KeyValuePair<FdtList<BusCategory>, FdtList<BusCategory>>> pendingProtocols = new List<KeyValuePair<FdtList<BusCategory>, FdtList<BusCategory>>>();
 			foreach (KeyValuePair<string, CommunicationChannelInstance> channel in _CommunicationChannelInstances)
 			{
 				if (!newChannels.ContainsKey(channel.Key))
@@ -217,12 +218,17 @@ namespace Fdt.Dtm.CommonComponent.Core.Managers
 
 					if (protocols.Count > 0)
 					{
-						_CommunicationChannelInstances[channel.Key].SupportedProtocols.AddRange(protocols);
+						pendingProtocols.Add(new KeyValuePair<FdtList<BusCategory>, FdtList<BusCategory>>(_CommunicationChannelInstances[channel.Key].SupportedProtocols, protocols));
 					}
 
 					newConfiguration.Add(channel.Key, _CommunicationChannelInstances[channel.Key]);
 					newChannels.Remove(channel.Key);
 				}
+			}
+
+			foreach (KeyValuePair<FdtList<BusCategory>, FdtList<BusCategory>> pending in pendingProtocols)
+			{
+				pending.Key.AddRange(pending.Value);
 			}
 
 			foreach (var channel in newChannels)
