@@ -168,7 +168,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
          var syncObj = _DeadlockTimerSyncObject;
          lock (syncObj)
          {
-            if (_DeadlockDetectedCallbackActive == false)
+            if (_DeadlockDetectedCallbackActive == false && !_IsDisposed)
             {
                _DeadlockDetectedCallbackActive = true;
                callbackActive = true;
@@ -193,8 +193,12 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
                if (!hasChanges)
                {
                   _Logger.LogVerbose(this, "Deadlock detection: Call to device model");
-                  Debug.Assert(_DeadlockDetectedAction != null, "_DeadlockDetectedAction != null");
-                  _DeadlockDetectedAction();
+                  var deadlockDetectedAction = _DeadlockDetectedAction;
+                  Debug.Assert(_IsDisposed || deadlockDetectedAction != null, "_DeadlockDetectedAction != null");
+                  if (deadlockDetectedAction != null)
+                  {
+                     deadlockDetectedAction();
+                  }
                }
 
                RestartDeadlockTimer();
