@@ -592,7 +592,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
             {
                 if (processingSignalContainer.BeginExecuted == false)
                 {
-                    BeginProcessSignal(signalProcessingId);
+                    BeginProcessSignal(signalProcessingId, false);
                 }
 
                 _Logger.LogError(this, ex, "{0}: Error during signal processing. Signal identifier: {1}, Signal name: {2}", _Name, container.Signal.Identifier, container.Signal.FullName);
@@ -607,7 +607,7 @@ namespace Fdt.Dtm.CommonComponent.Core.SignalExecution
             {
                 if (processingSignalContainer.BeginExecuted == false)
                 {
-                    BeginProcessSignal(signalProcessingId);
+                    BeginProcessSignal(signalProcessingId, false);
                 }
 
                 _Logger.LogError(this, ex, "{0}: Error during signal processing. Signal identifier: {1}, Signal name: {2}", _Name, container.Signal.Identifier, container.Signal.FullName);
