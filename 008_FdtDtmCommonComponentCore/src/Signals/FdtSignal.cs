@@ -50,7 +50,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                             {
                                 var signal = CancelGetProcessImageInfo.Cast(processingSignal);
                                 return
-                                    Logging.ExceptionFactory.FdtOperationFailedException(innerException,
+                                    Logging.ExceptionFactory.FdtCancelFailedException(innerException,
                                                                                          "The device model has raised an exception during the {0} call.",
                                                                                          signal.FullName);
                             };
@@ -89,7 +89,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                     SetIOSignalInfo.CreateDefaultException =
                         (processingSignal, innerException) =>
                         {
-                            var signal = BeginSetProcessImageInfo.Cast(processingSignal);
+                            var signal = SetIOSignalInfo.Cast(processingSignal);
                             return
                                 Logging.ExceptionFactory.FdtOperationFailedException(innerException,
                                                                                      "The device model has raised an exception during the {0} call.",
