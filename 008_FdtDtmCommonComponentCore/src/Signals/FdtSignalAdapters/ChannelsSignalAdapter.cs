@@ -28,7 +28,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
             get
             {
                 var lNewChannelIds = FdtSignal.Dtm.IChannels.CommunicationChannels.Get.Execute(Logger, IncomingSignalConnector, true);
-                lock(_CommunicationChannelIds)
+                lock(_CommunicationChannelsLock)
                 {
                     if (!_CommunicationChannelIds.SequenceEqual(lNewChannelIds))
                     {
@@ -73,5 +73,6 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals.FdtSignalAdapters
         // Fields ------------------------------------------------------------
         private IEnumerable<string> _CommunicationChannelIds; 
         private IEnumerable<KeyValuePair<string, ICommunicationChannel>> _CommunicationChannels;
+        private readonly object _CommunicationChannelsLock = new object();
     }
 }
