@@ -227,6 +227,10 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
 				}
 				if (this._Result.UnhandledException != null)
 				{
+					if (this._Result.UnhandledException.GetType().GetConstructor(new Type[] { typeof(string), typeof(Exception) }) == null)
+					{
+						throw this._Result.UnhandledException;
+					}
 					throw (Exception)Activator.CreateInstance(this._Result.UnhandledException.GetType(), new object[]
 					{
 						this._Result.UnhandledException.Message,
