@@ -39,8 +39,11 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder
             // Configures the Initialized state.
             _StateMachine.Configure(DtmInfoBuilderState.Initialized)
                 .Allow(DtmInfoBuilderSignal.Dispose, DtmInfoBuilderState.Disposed)
-                .OnEntry((state, signal) => ReleaseDtmResources())
                 .AllowParallel(DtmInfoBuilderSignal.AccessInformation);
+
+            // Configures the Disposed state.
+            _StateMachine.Configure(DtmInfoBuilderState.Disposed)
+                .OnEntry((state, signal) => ReleaseDtmResources());
 
             // Start the state machine.
             _StateMachine.Start(DtmInfoBuilderState.Created);

@@ -768,7 +768,7 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder
         }
 
         /// <summary>
-        /// Registered as an entry action in the Initialized configuration in CreateStateMachine. It
+        /// Registered as an entry action in the Disposed configuration in CreateStateMachine. It
         /// disposes the information provider first and then calls WaitAll on the operation
         /// scheduler.
         /// </summary>
