@@ -22,6 +22,8 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
         private readonly Dictionary<string, ResourceItem> _Bitmaps;
         private readonly Dictionary<Guid, List<ResourceItem>> _DeviceTypeIcons;
         private readonly Dictionary<Guid, List<ResourceItem>> _DeviceTypeBitmaps;
+        private readonly List<ResourceItem> _GenericIcons;
+        private readonly List<ResourceItem> _GenericBitmaps;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DtmResourceLoader" /> class.
@@ -56,6 +58,8 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
 
             this._DeviceTypeIcons = new Dictionary<Guid, List<ResourceItem>>();
             this._DeviceTypeBitmaps = new Dictionary<Guid, List<ResourceItem>>();
+            this._GenericIcons = new List<ResourceItem>();
+            this._GenericBitmaps = new List<ResourceItem>();
 
             this._AssemblyResourceReader = null;
             if (null != configurationAssembly)
@@ -106,6 +110,11 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
                 }
             }
 
+            if (!HasEmbededResources)
+            {
+                return;
+            }
+
             var resourceStructureValidator = new ResourceStructureValidator(
                 _Logger,
                 _DtmRootPath,
@@ -120,6 +129,7 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
             catch (ResourceValidationException validationException)
             {
                 this._DeviceTypeIcons.Clear();
+                this._GenericIcons.Clear();
                 throw ExceptionFactory.FdtOperationFailedException(this, _Logger, validationException, "Validation for DTM icon definitions failed.");
             }
 
@@ -130,6 +140,7 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
             catch (ResourceValidationException validationException)
             {
                 this._DeviceTypeBitmaps.Clear();
+                this._GenericBitmaps.Clear();
                 throw ExceptionFactory.FdtOperationFailedException(this, _Logger, validationException, "Validation for DTM bitmap definitions failed.");
             }
         }
@@ -167,9 +178,15 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
         {
             List<FdtIconInfo> fdtIconInfos = new List<FdtIconInfo>();
 
-            if (this.HasEmbededResources && this._DeviceTypeIcons.ContainsKey(deviceTypeId))
+            List<ResourceItem> deviceTypeIcons;
+            if (!this._DeviceTypeIcons.TryGetValue(deviceTypeId, out deviceTypeIcons))
             {
-                foreach (ResourceItem resource in this._DeviceTypeIcons[deviceTypeId])
+                deviceTypeIcons = this._GenericIcons;
+            }
+
+            if (this.HasEmbededResources)
+            {
+                foreach (ResourceItem resource in deviceTypeIcons)
                 {
                     FdtIconInfo fdtIconInfo = new FdtIconInfo(resource.FdtIdentifier);
                     if (null != resource.Semantic)
@@ -207,9 +224,15 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
         {
             List<FdtBitmapInfo> fdtBitmapInfos = new List<FdtBitmapInfo>();
 
-            if (this.HasEmbededResources && this._DeviceTypeBitmaps.ContainsKey(deviceTypeId))
+            List<ResourceItem> deviceTypeBitmaps;
+            if (!this._DeviceTypeBitmaps.TryGetValue(deviceTypeId, out deviceTypeBitmaps))
             {
-                foreach (ResourceItem resource in this._DeviceTypeBitmaps[deviceTypeId])
+                deviceTypeBitmaps = this._GenericBitmaps;
+            }
+
+            if (this.HasEmbededResources)
+            {
+                foreach (ResourceItem resource in deviceTypeBitmaps)
                 {
                     SemanticInfo semanticInfo;
                     if (null != resource.Semantic)
@@ -338,6 +361,7 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
                 {
                     keyValuePair.Value.AddRange(allIconsResources);
                 }
+                this._GenericIcons.AddRange(allIconsResources);
             }
 
             List<ResourceItem> allBitmapsResources = new List<ResourceItem>();
@@ -371,6 +395,7 @@ namespace Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader
                 {
                     keyValuePair.Value.AddRange(allBitmapsResources);
                 }
+                this._GenericBitmaps.AddRange(allBitmapsResources);
             }
         }
 
