@@ -227,6 +227,10 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.Logging
               _CallLogger.Logger.FrameTrace.LogError(callContext, exception, _DynamicProperties, messageText);
             }
           }
+          else if (logExceptionAsInfo)
+          {
+            _CallLogger.Logger.LogInfo(callContext, _DynamicProperties, messageText);
+          }
           else
           {
             _CallLogger.Logger.LogError(callContext, exception, _DynamicProperties, messageText);
