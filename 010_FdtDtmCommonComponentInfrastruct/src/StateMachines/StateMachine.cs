@@ -473,7 +473,7 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.StateMachines
                             {
                                 _Engine.EndDispatchTransition(targetState, cancelTransition: true); // simply resets the state machine to not pending.
 
-                                _StateFlags &= ~State.TransitionRunning; // cannot use AtomicStateUpdate, flags may be modified by another thread. 
+                                AtomicStateClear(State.TransitionRunning); // flags may be modified by another thread. 
 
                                 string declineReason = FormatDeclineReason(signal, currentState);
                                 LogVerbose("Decline transition for Signal={0}, CurrentState={1}, DeclineReason={2}.", FormatSignal(signal), currentState, declineReason);
@@ -519,12 +519,13 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.StateMachines
 
         private Transition<TState, TSignal> BeginParallelTransition(TSignal signal, TState currentState)
         {
-            if (!HasParallelTransitions)
+            var parallelTransitions = _ParallelTransitions;
+            if (parallelTransitions == null || !parallelTransitions.Any())
                 return null;
 
             while (true)
             {
-                ParallelTransitionState parallelTransitionState = _ParallelTransitions.GetTransition(currentState, signal);
+                ParallelTransitionState parallelTransitionState = parallelTransitions.GetTransition(currentState, signal);
                 switch (parallelTransitionState)
                 {
                     case ParallelTransitionState.Allowed:
@@ -604,7 +605,7 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.StateMachines
             {
                 _Engine.EndDispatchTransition(_RunningTransition.TargetState, cancelTransition);
                 _RunningTransition = null; // to prevent running the EndParallelTransition method once again; 
-                _StateFlags &= ~(State.TransitionRunning | State.WaitParallelTransitions); // in any case reset state flags; at the time no concurrency is possible; probably cancel transition.
+                AtomicStateClear(State.TransitionRunning | State.WaitParallelTransitions); // in any case reset state flags; Release may modify flags concurrently; probably cancel transition.
             }
             finally
             {
@@ -677,6 +678,17 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.StateMachines
                     return false;
                 if (Interlocked.CompareExchange(ref _StateFlags, value: oldFlags | newFlags, comparand: oldFlags) == oldFlags)
                     return true;
+                Thread.Sleep(0);
+            }
+        }
+
+        private void AtomicStateClear(int flags)
+        {
+            while (true)
+            {
+                int oldFlags = _StateFlags; // local copy from volatile (_StateFlags);
+                if (Interlocked.CompareExchange(ref _StateFlags, value: oldFlags & ~flags, comparand: oldFlags) == oldFlags)
+                    return;
                 Thread.Sleep(0);
             }
         }
