@@ -662,6 +662,10 @@ namespace Fdt.Dtm.CommonComponent.UserInterface.Container
                                     }
                                     #endregion
 
+                                    DtmUiMessaging.DtmSpecificEventOccured -= m_DtmUiMessagingSignalAdapter.OnDtmSpecificEventOccurred;
+                                    DtmUiMessaging.TransactionClosed -= m_DtmUiMessagingSignalAdapter.OnTransactionClosed;
+                                    DtmUiMessaging.TransactionCommitted -= m_DtmUiMessagingSignalAdapter.OnTransactionCommitted;
+                                    DtmUiMessaging.TransactionStarted -= m_DtmUiMessagingSignalAdapter.OnTransactionStarted;
 
                                     signal.SetExecutionResult(catchedException); //signal the assigned exception => see logmessage above
                                     m_DeadlockDetectedAction = null;
@@ -690,6 +694,10 @@ namespace Fdt.Dtm.CommonComponent.UserInterface.Container
                     FdtList<DtmResponseMessage> responseMessages = DtmUiMessaging.EndSendMessages(asyncResult);
                     if (responseMessages == null || !responseMessages.OfType<GuiFunctionRegistrationResponseMessage>().Any())
                     {
+                        DtmUiMessaging.DtmSpecificEventOccured -= m_DtmUiMessagingSignalAdapter.OnDtmSpecificEventOccurred;
+                        DtmUiMessaging.TransactionClosed -= m_DtmUiMessagingSignalAdapter.OnTransactionClosed;
+                        DtmUiMessaging.TransactionCommitted -= m_DtmUiMessagingSignalAdapter.OnTransactionCommitted;
+                        DtmUiMessaging.TransactionStarted -= m_DtmUiMessagingSignalAdapter.OnTransactionStarted;
                         throw ExceptionFactory.InvalidOperationException(this, m_Logger, "Failed to register UI function on DeviceModel. No response messages are received. FunctionId={0}, InvokeId={1}", m_FunctionInitParameters.FunctionId, m_FunctionInitParameters.InvokeId);
                     }
                     #endregion
