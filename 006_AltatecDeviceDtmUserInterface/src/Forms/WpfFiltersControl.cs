@@ -39,8 +39,9 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
 		/// </summary>
 		private IUserInterfaceFunction _Function;
 		/// <summary>
-		/// One flag per tab. Each is set once that tab's read request has been started, so
-		/// refocusing the tab does not read again; only its Read button does.
+		/// One flag per tab. Each is set once that tab's read request has been started and cleared
+		/// again if its reply fails, so refocusing a read tab does not read again; only its Read
+		/// button does.
 		/// </summary>
 		private bool AdaptiveLoaded;
 		private bool RowLoaded;
@@ -588,9 +589,21 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
 						}
 						);
 					}
-					catch { }
+					catch
+					{
+						DispatchCall(delegate
+						{
+							if (lst.Contains(46))
+								AdaptiveLoaded = false;
+							if (lst.Contains(34))
+								RowLoaded = false;
+							if (lst.Contains(20))
+								ThresholdLoaded = false;
+						});
+					}
 				}, null);
-				// True means only that the request was started; the reply may still fail silently.
+				// True means only that the request was started; a failed reply clears the tab's
+				// Loaded flag again, so the next focus on that tab reads it again.
 				return true;
 			}
 			catch
