@@ -70,7 +70,7 @@ namespace Fdt.Dtm.CommonComponent.Core.Signals
                     };
                     CancelSendMessages.CreateDefaultException =
                         (processingSignal, innerException)
-                        => ExceptionFactory.FdtOperationFailedException(innerException, "The device model has raised an exception during the {0} call.", CancelSendMessages.Cast(processingSignal).FullName);
+                        => ExceptionFactory.FdtCancelFailedException(innerException, "The device model has raised an exception during the {0} call.", CancelSendMessages.Cast(processingSignal).FullName);
 
                     DtmSpecificEventOccurred.ExpectedExceptions = new List<System.Type>
                     {
