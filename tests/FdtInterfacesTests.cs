@@ -86,6 +86,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
 
         private static readonly Guid TypeId = new Guid("{5C0E7E57-0000-4000-8000-000000000011}");
         private static readonly Guid Protocol = Fdt.Telralor.TelralorFskInfo.ProtocolId;
+        private static readonly Guid Second = new Guid("{5C0E7E57-0000-4000-8000-0000000000AA}");
         private static readonly Guid Role = Guid.NewGuid(), RoleWithoutParts = Guid.NewGuid();
         private static readonly TypeConfiguration DeviceType = CreateDeviceType();
 
@@ -102,6 +103,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
                 CommunicationCapability.ActiveDevice, new DeviceClassification(DeviceClassification.ClassificationId.Sensor));
             foreach (var category in new[] { BusCategory.CategoryType.ElectronicBusCommunication, BusCategory.CategoryType.Parent, BusCategory.CategoryType.Supported })
                 type.AddBusCategory(Bus(category));
+            type.AddBusCategory(new BusCategory(Second, BusCategory.CategoryType.Supported, "SECOND"));
             type.AddDeviceRole(new Role { RoleId = Role });
             type.AddDeviceRole(new Role { RoleId = RoleWithoutParts });
             return type;
@@ -345,6 +347,23 @@ namespace Fdt.Dtm.CommonComponent.Tests
             Assert.Equal(new object[] { "Channel", child, childTag }, subTopology["BeginValidateAddChild"].Take(3));
             dtm.ChildDtmEvents.AddressInfoChanged(childTag, Protocol);
             Assert.Equal(new object[] { childTag, Protocol }, events["AddressInfoChanged"]);
+            Release(dtm);
+        }
+
+        /// <summary>A channel configuration that is refused leaves every channel as it was, the protocols of the kept ones too.</summary>
+        [Fact]
+        public void ARefusedChannelConfigurationLeavesTheChannelsAsTheyWere()
+        {
+            var model = Model("ChildCommunicationChannel", new ChildCommunicationChannel(Part.Of<IChildCommunication>(), Part.Of<IChildSubTopology>()),
+                "ChildDtmEvents", new Part(typeof(IChildDtmEvents)));
+            var dtm = Run(model);
+            var channels = ((IDtmComponent)model["Initialize"][0]).Channels;
+            BusCategory first = Bus(BusCategory.CategoryType.Supported), second = new BusCategory(Second, BusCategory.CategoryType.Supported, "SECOND");
+            channels.SetCommunicationChannels(new[] { new CommunicationChannelConfiguration("A", "A", new[] { first }), new CommunicationChannelConfiguration("B", "B", new[] { first }) });
+            // A gains a protocol, but B may not lose its one, so the whole configuration is refused.
+            Assert.ThrowsAny<FdtException>(() => channels.SetCommunicationChannels(new[]
+                { new CommunicationChannelConfiguration("A", "A", new[] { first, second }), new CommunicationChannelConfiguration("B", "B", new[] { second }) }));
+            Assert.Single(dtm.Channels.CommunicationChannels.Single(channel => channel.Key == "A").Value.SupportedProtocols);
             Release(dtm);
         }
 
