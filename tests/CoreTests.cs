@@ -10,6 +10,9 @@ using Fdt.Dtm.CommonComponent.Contract.Configuration;
 using Fdt.Dtm.CommonComponent.Contract.Topology;
 using Fdt.Dtm.CommonComponent.Contract.UserInterface;
 using Fdt.Dtm.CommonComponent.Core;
+using Fdt.Dtm.CommonComponent.Core.Managers.CommunicationManagement;
+using Fdt.Dtm.CommonComponent.Core.Signals;
+using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Dtm.CommonComponent.Infrastructure.Runtime;
 using Fdt.Frame;
 using Fdt.Frame.Storage;
@@ -210,6 +213,41 @@ namespace Fdt.Dtm.CommonComponent.Tests
             Assert.Equal(DtmState.Running, dtm.CurrentDtmState);
 
             Release(dtm);
+        }
+
+        /// <summary>
+        /// A parent connection's disconnect waits for the request an aborted child connection still runs; when that
+        /// request ends, the pending disconnect runs and, as the communication manager's does, removes the finished
+        /// parent connection.
+        /// </summary>
+        [Fact]
+        public void ThePendingParentDisconnectRunsWhenTheAbortedChildsLastRequestEnds()
+        {
+            ParentDtmConnection parents = null;
+            parents = new ParentDtmConnection(connection => parents.UnregisterChildConnection(connection), inProgress => { }, new DtmLogger());
+            var parent = new DtmConnection(Guid.NewGuid(), true, parents.CanDisconnectParentConnection);
+            parents.AddNewParentConnection(parent);
+            parent.BeginConnect();
+            parent.EndConnectSuccess(Guid.NewGuid());
+            var child = new DtmConnection("Channel", Guid.NewGuid(), abort => { }, true, ConnectionType.ChildDtm, parents.AutoUnregisterFromParentConnection, parents.CanDisconnectParentConnection);
+            parents.RegisterChildConnection(child);
+            child.BeginConnect();
+            child.EndConnectSuccess(Guid.NewGuid());
+            var request = new SignalType<CoreTests, VoidSignalResult>("Request").Create();
+            child.EnqueueCommunicationRequest(request);
+            child.StartNextCommunicationRequest();
+            child.AbortConnection();
+
+            parent.BeginDisconnect(false);
+            parent.SetPendingDisconnect(new SignalType<CoreTests, VoidSignalResult>("Disconnect").Create(), (connection, signal) =>
+            {
+                connection.EndDisconnectSuccess();
+                parents.CleanupFinishedParentConnections();
+            });
+            Assert.Equal(1, parents.Count());
+
+            child.InternalFinishCommunicationRequest(request.Identifier);
+            Assert.Equal(0, parents.Count());
         }
     }
 }
