@@ -5,6 +5,7 @@ using System.Linq;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
 using Fdt.Dtm.CommonComponent.InfoBuilder;
+using Fdt.Dtm.CommonComponent.InfoBuilder.ResourceLoader;
 using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
 using Fdt.Frame;
 using Xunit;
@@ -97,6 +98,33 @@ namespace Fdt.Dtm.CommonComponent.Tests
 
             var exception = Assert.Throws<FdtOperationFailedException>(() => cache.GetDeviceTypes((progress, state) => { }));
             Assert.Contains("for Communication DeviceType implementation", exception.Message);
+        }
+
+        /// <summary>A resource loader that counts how often it is released.</summary>
+        private sealed class ReleaseCountingResourceLoader : IDtmResourceLoader
+        {
+            public int Released;
+
+            public void ValidateDtmResources(IEnumerable<Fdt.TypeInfo> typeInfos) { }
+            public System.Drawing.Bitmap GetBitmap(string bitmapIdentifier) { return null; }
+            public System.Drawing.Icon GetIcon(string iconIdentifier) { return null; }
+            public IEnumerable<FdtIconInfo> GetFdtIconInfos(Guid deviceTypeId) { return new FdtIconInfo[0]; }
+            public IEnumerable<FdtBitmapInfo> GetFdtBitmapInfos(Guid deviceTypeId) { return new FdtBitmapInfo[0]; }
+            public void Dispose() { Released++; }
+        }
+
+        /// <summary>The builder releases the resources it loaded for the frame when it is disposed, not when it is initialized.</summary>
+        [Fact]
+        public void DisposingTheBuilderReleasesTheResourcesItLoadedAndInitializingItDoesNot()
+        {
+            var resources = new ReleaseCountingResourceLoader();
+            var infoBuilder = new DtmInfoBuilder(null, null, new CommunicationTypeWithoutSupportedBus(), new Version(1, 0, 0, 0), resources);
+            infoBuilder.Init(DtmRootPath("DeviceDtm"), null, new NoTrace());
+            infoBuilder.GetFdtBitmap("Bitmap");
+            Assert.Equal(0, resources.Released);
+
+            infoBuilder.Dispose();
+            Assert.Equal(1, resources.Released);
         }
     }
 }
