@@ -12,7 +12,7 @@ using Xunit;
 namespace Fdt.Dtm.CommonComponent.Tests
 {
       /// <summary>
-      /// The TELRALOR communication DTM (001-003) on a serial line (a pty pair) with the EV-200 stand-in at the other end.
+      /// The TELRALOR communication DTM (Altatec.Comm.Dtm.*) on a serial line (a pty pair) with the EV-200 stand-in at the other end.
       /// DtmMain creates the DTM from its manifest in its DTM root path; a frame stand-in initializes it, chooses the port
       /// with the settings screen's message (SetComPortRequestMessage after the screen's registration), enables
       /// communication, connects and sends its transactions through the DTM's TELRALOR channel.

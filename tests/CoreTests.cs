@@ -134,7 +134,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
         }
     }
 
-    /// <summary>The DTM lifecycle of DtmMain (008) with a device model that the test supplies.</summary>
+    /// <summary>The DTM lifecycle of DtmMain (Core) with a device model that the test supplies.</summary>
     public class CoreTests
     {
         /// <summary>Writes a DTM root path: the test assembly and a DtmConfiguration.manifest naming the test's device model, configuration and UI functions.</summary>

@@ -16,7 +16,7 @@ using DeviceFunctions = Altatec.Device.Dtm.UserInterface.Functions;
 namespace Fdt.Dtm.CommonComponent.Tests
 {
       /// <summary>
-      /// The EV-200 device DTM (004-006) as the frame stand-in (stubs/Frame) hosts it: DtmMain creates it from the manifest
+      /// The EV-200 device DTM (Altatec.Device.Dtm*) as the frame stand-in (stubs/Frame) hosts it: DtmMain creates it from the manifest
       /// in its DTM root path; for the online jobs it is a child of the comm DTM's TELRALOR channel, whose serial line (a
       /// pty pair) ends at the EV-200 stand-in. The WPF screens are not created (no WPF under Mono): a test opens and
       /// closes a function the way GuiFunctionManager does, by its registration and unregistration messages, and sends

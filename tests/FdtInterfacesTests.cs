@@ -76,7 +76,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
     }
 
     /// <summary>
-    /// The FDT sub-interfaces that DtmMain (008) and the static-function providers offer a frame, called as a frame calls
+    /// The FDT sub-interfaces that DtmMain (Core) and the static-function providers offer a frame, called as a frame calls
     /// them; the parts a DTM hands in are the test's.
     /// </summary>
     public class FdtInterfacesTests

@@ -20,7 +20,7 @@ namespace Fdt.Dtm.CommonComponent.Tests
 {
     public enum LinkState { CommunicationNotAllowed, CommunicationAllowed, NotConnected, Standby, Disturbed, Connecting, Connected, CheckingDevice, Online }
 
-    /// <summary>Configured the way 008's OnlineStateMachine configures itself.</summary>
+    /// <summary>Configured the way Core's OnlineStateMachine configures itself.</summary>
     internal sealed class LinkStateMachine : FdtStateMachine<LinkState, string>
     {
         public bool ConnectionEstablished;

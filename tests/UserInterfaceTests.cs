@@ -253,8 +253,8 @@ namespace Fdt.Dtm.CommonComponent.Tests
     }
 
     /// <summary>
-    /// A frame opens and closes a DTM's UI function: UserInterfaceFunction (011) hosts the function class that the DTM's
-    /// manifest names, registers it with the DTM (DtmMain, 008) and carries its messages and the DTM's events.
+    /// A frame opens and closes a DTM's UI function: UserInterfaceFunction (UserInterface) hosts the function class that the DTM's
+    /// manifest names, registers it with the DTM (DtmMain, Core) and carries its messages and the DTM's events.
     /// </summary>
     public class UserInterfaceTests : IClassFixture<UserInterfaceTests.UiThread>, IDisposable
     {

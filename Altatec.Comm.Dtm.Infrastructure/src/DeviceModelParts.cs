@@ -10,7 +10,7 @@ using Fdt.Dtm.Network;
 // The parts that the framework requires of every device model (DeviceModelInterfaces' checks: instance data,
 // reporting, ports, hardware information of an active device, child DTM events with a child channel) and that
 // the two Altatec DTMs have no use for: each in its plainest working form, without data of its own. The device DTM
-// (004) compiles this file too.
+// (Altatec.Device.Dtm) compiles this file too.
 namespace Altatec.Comm.Dtm.Infrastructure
 {
     /// <summary>

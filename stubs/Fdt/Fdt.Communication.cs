@@ -1,5 +1,5 @@
 // Stand-in for the FDT standard types of the namespace Fdt.Communication, written from their callers in this
-// repository (the framework's channel adapters in 007/008 and the device DTM's CommunicationController in 004).
+// repository (the framework's channel adapters in Contract/Core and the device DTM's CommunicationController in Altatec.Device.Dtm).
 // Only the members that the code calls or implements are here; the data classes just hold their values.
 
 using System;

@@ -1,7 +1,7 @@
 // Stand-in for the FDT standard types of the namespace Fdt.Deployment, written from their callers in this repository
-// (AssemblyInfo: 010 Runtime/DtmConfigurationManifest.cs and CustomCodeLoader.cs, 009 DtmInformationProvider.cs and
-// DtmAssemblyInformationProvider.cs; UiControlType and HardwarePlatform: the attributes in 007 Configuration and their
-// uses on the UI function classes in 003/006).
+// (AssemblyInfo: Infrastructure Runtime/DtmConfigurationManifest.cs and CustomCodeLoader.cs, InfoBuilder DtmInformationProvider.cs and
+// DtmAssemblyInformationProvider.cs; UiControlType and HardwarePlatform: the attributes in Contract Configuration and their
+// uses on the UI function classes of both DTMs' UserInterface).
 
 using System;
 using System.Runtime.Serialization;

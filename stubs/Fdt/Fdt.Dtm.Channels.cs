@@ -33,7 +33,7 @@ namespace Fdt.Dtm.Channels
         }
     }
 
-    // The framework persists the channel items of a DTM (008 PersistentData, DataContractSerializer).
+    // The framework persists the channel items of a DTM (Core PersistentData, DataContractSerializer).
     [System.Runtime.Serialization.KnownType(typeof(CommunicationChannelItem))]
     public class ChannelItem
     {

@@ -1,5 +1,5 @@
 // Stand-in for the FDT standard types of the namespace Fdt.Frame.AuditTrail, written from their callers in this
-// repository (008 Managers/LifetimeManager.cs, which checks the notifications before it passes them to the frame).
+// repository (Core Managers/LifetimeManager.cs, which checks the notifications before it passes them to the frame).
 
 namespace Fdt.Frame.AuditTrail
 {

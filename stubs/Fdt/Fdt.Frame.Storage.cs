@@ -1,5 +1,5 @@
 // Stand-in for the FDT standard types of the namespace Fdt.Frame.Storage (the frame's dataset), written from their
-// callers in this repository (the framework's dataset proxies and signal adapters in 008 Managers/ParameterManagement).
+// callers in this repository (the framework's dataset proxies and signal adapters in Core Managers/ParameterManagement).
 // Only the members that the code calls or implements are here; the data classes just hold their values.
 
 using System;

@@ -1,6 +1,6 @@
 // Stand-in for the FDT standard types of the namespace Fdt.Frame.Ui (the frame's message boxes, progress display and
-// DTM UI windows), written from their callers in this repository (008 FrameApplicationSignalAdapter, FrameUiManager
-// and ProgressUiSignalAdapter; 001 TelralorParser and 004 UserInterfaceConnector, which show message boxes and a
+// DTM UI windows), written from their callers in this repository (Core FrameApplicationSignalAdapter, FrameUiManager
+// and ProgressUiSignalAdapter; the comm DTM's TelralorParser and the device DTM's UserInterfaceConnector, which show message boxes and a
 // progress bar). The message boxes use WPF's MessageBoxButton/MessageBoxImage/MessageBoxResult, as the callers do.
 
 using System;

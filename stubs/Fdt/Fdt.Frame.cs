@@ -1,6 +1,6 @@
 // Stand-in for the FDT standard types of the namespace Fdt.Frame (the interfaces a frame application offers to a
 // DTM), written from their callers in this repository (mainly the framework's FrameApplicationSignalAdapter,
-// TopologyManager, LifetimeManager and the DtmProxy signal adapters in 008, and DtmLogger in 010).
+// TopologyManager, LifetimeManager and the DtmProxy signal adapters in Core, and DtmLogger in Infrastructure).
 // Only the members that the code calls or implements are here; the data classes just hold their values.
 
 using System;
@@ -204,7 +204,7 @@ namespace Fdt.Frame
     {
     }
 
-    // Only the target of a file alias (008 Managers/TopologyManager.12.cs:2).
+    // Only the target of a file alias (Core Managers/TopologyManager.12.cs:2).
     public class ErrorEventArgs : EventArgs
     {
     }

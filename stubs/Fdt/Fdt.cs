@@ -123,7 +123,7 @@ namespace Fdt
         }
     }
 
-    // Persisted by the framework with a DTM's channels (008 PersistentData, DataContractSerializer).
+    // Persisted by the framework with a DTM's channels (Core PersistentData, DataContractSerializer).
     [System.Runtime.Serialization.DataContract]
     public class BusCategory
     {

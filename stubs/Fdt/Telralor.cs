@@ -1,7 +1,7 @@
 // Stand-in for the FDT standard types of the Telralor protocol namespaces (Fdt.Communication.Telralor, Fdt.Telralor,
 // FDT.Datatypes.Telralor.Dtm and the Telralor namespaces that the code only imports), written from their callers in
-// this repository (the comm DTM's TelralorParser in 001, the DTM configurations in 002/005 and the device DTM's
-// CommunicationController and UserInterfaceConnector in 004). The data classes just hold the values callers set and read.
+// this repository (the comm DTM's TelralorParser, the DTM configurations of both DTMs and the device DTM's
+// CommunicationController and UserInterfaceConnector). The data classes just hold the values callers set and read.
 
 using System;
 using Fdt.Communication;
@@ -170,8 +170,8 @@ namespace FDT.Datatypes.Telralor.Dtm
     }
 }
 
-// Namespaces that the code imports without using a type from them (001 TelralorParser.cs, 004
-// CommunicationController.cs, 004 UserInterfaceConnector.cs); each needs one type to exist.
+// Namespaces that the code imports without using a type from them (the comm DTM's TelralorParser.cs, the device
+// DTM's CommunicationController.cs and UserInterfaceConnector.cs); each needs one type to exist.
 namespace Fdt.Dtm.Telralor
 {
     internal static class NamespacePlaceholder
