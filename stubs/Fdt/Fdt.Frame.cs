@@ -204,7 +204,7 @@ namespace Fdt.Frame
     {
     }
 
-    // Only the target of a file alias (Core Managers/TopologyManager.12.cs:2).
+    // Only the target of a file alias (Core Managers/TopologyManager.TopologyService.cs:2).
     public class ErrorEventArgs : EventArgs
     {
     }

@@ -1,5 +1,5 @@
 // Stand-in for the FDT standard types of the namespace Fdt.Postmaster, written from their callers in this repository:
-// both are only the targets of file aliases (Core Managers/TopologyManager.12.cs:18-19) and no member of them is used.
+// both are only the targets of file aliases (Core Managers/TopologyManager.TopologyService.cs:18-19) and no member of them is used.
 
 namespace Fdt.Postmaster
 {
