@@ -4,8 +4,8 @@
 //
 // Left out on purpose, because creating them would capture partly qualified names of the project's own code
 // (C# looks in the enclosing namespaces Fdt.Dtm and Fdt before it looks at the using directives and aliases at the top of a file):
-//   Fdt.Dtm.Communication  (using at Core Signals/FdtSignal.3.cs:9)             would capture Communication.X, e.g. Core Managers/CommunicationManager.cs:300
-//   Fdt.Dtm.Logging        (using at Core Signals/CustomCodeSignal.2.cs:12)     would capture Logging.X in Core Signals/FdtSignal.cs:37
+//   Fdt.Dtm.Communication  (using at Core Signals/FdtSignal.Frame.DtmProxy.cs:9)             would capture Communication.X, e.g. Core Managers/CommunicationManager.cs:300
+//   Fdt.Dtm.Logging        (using at Core Signals/CustomCodeSignal.DtmProxy.cs:12)     would capture Logging.X in Core Signals/FdtSignal.cs:37
 //   Fdt.Logging            (using at Core Managers/TopologyManager.ChildManagement.cs:16)    the same
 //   Fdt.Context            (using at Core Managers/TopologyManager.ProxyDeviceData.cs:14)     would capture the alias Context in Infrastructure Logging/LogMessageProperties.cs:13
 
