@@ -669,23 +669,23 @@ namespace Altatec.Device.Dtm
 				{
 					// The warning appears only for known observe IDs. Other IDs return without any
 					// message.
-					if(functionId == 202 || functionId == 203 || functionId == 208 || functionId == 210)
+					if(functionId == (int)Functions.DynamicObserver || functionId == (int)Functions.HarmonicsSpectrumObserver || functionId == (int)Functions.DeviceObserver || functionId == (int)Functions.VariablesObserver)
 					_DtmComponent.FrameApplication.FrameUi.ShowMessageBox("Нет подключения к устройству");
 					return;
 				}
 
 				switch (functionId)
 				{
-					case 202:
+					case (int)Functions.DynamicObserver:
 						_AsyncVariableObserver = new DtmOperation("TObserveVariables", ObserveVariables);
 						break;
-					case 203:
+					case (int)Functions.HarmonicsSpectrumObserver:
 						_AsyncVariableObserver = new DtmOperation("TObserveSpectrum", ObserveSpectrum);
 						break;
-					case 208:
+					case (int)Functions.DeviceObserver:
 						_AsyncVariableObserver = new DtmOperation("TObserveDiagnostics", ObserveDiagnostics);
 						break;
-					case 210:
+					case (int)Functions.VariablesObserver:
 						_AsyncVariableObserver = new DtmOperation("TObserveAll", ObserveAll);
 						break;
 					// An unknown ID leaves no observer. The previous one has already been

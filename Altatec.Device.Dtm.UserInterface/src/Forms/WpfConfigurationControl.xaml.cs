@@ -646,7 +646,7 @@ namespace Altatec.Device.Dtm.UserInterface.Forms
     /// Registers this function with the framework under the identifier given in the attribute,
     /// marked as a WPF control type.
     /// </summary>
-    [DtmUserInterfaceFunction(204)]
+    [DtmUserInterfaceFunction((int)Functions.Configuration)]
     [DtmUserInterfaceFunctionControl(Fdt.Deployment.UiControlType.Wpf)]
     public class WpfConfigurationFunction : GuiFunction
     {

@@ -7,7 +7,7 @@ using Fdt.Dtm.CommonComponent.Contract.Configuration;
 
 namespace Altatec.Device.Dtm.UserInterface.Forms
 {
-    [DtmUserInterfaceFunction(206)]
+    [DtmUserInterfaceFunction((int)Functions.Corrections)]
     [DtmUserInterfaceFunctionControl(Fdt.Deployment.UiControlType.Wpf)]
     public class WpfCorrectionsFunction :GuiFunction
     {

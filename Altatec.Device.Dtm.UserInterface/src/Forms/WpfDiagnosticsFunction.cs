@@ -7,7 +7,7 @@ using Fdt.Dtm.CommonComponent.Contract.Configuration;
 
 namespace Altatec.Device.Dtm.UserInterface.Forms
 {
-    [DtmUserInterfaceFunction(208)]
+    [DtmUserInterfaceFunction((int)Functions.DeviceObserver)]
     [DtmUserInterfaceFunctionControl(Fdt.Deployment.UiControlType.Wpf)]
     public class WpfDiagnosticsFunction : GuiFunction
     {

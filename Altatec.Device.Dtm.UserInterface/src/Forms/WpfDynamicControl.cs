@@ -105,7 +105,7 @@ namespace Altatec.Device.Dtm.UserInterface.Forms {
         private void UserControl_GotFocus(object sender, RoutedEventArgs e)
         {
             var req = new Fdt.FdtList<Fdt.Dtm.DtmRequestMessage>() {
-                new Altatec.Device.Dtm.UserInterface.Messages.StartObserverRequestMessage(202)
+                new Altatec.Device.Dtm.UserInterface.Messages.StartObserverRequestMessage((int)Functions.DynamicObserver)
             };
             Altatec.Device.Dtm.UserInterface.Messages.StartObserverResponseMessage msg = null;
             // BeginSendMessages returns at once; the callback runs later with the result handle

@@ -7,7 +7,7 @@ using Fdt.Dtm.CommonComponent.Contract.Configuration;
 
 namespace Altatec.Device.Dtm.UserInterface.Forms
 {
-    [DtmUserInterfaceFunction(202)]
+    [DtmUserInterfaceFunction((int)Functions.DynamicObserver)]
     [DtmUserInterfaceFunctionControl(Fdt.Deployment.UiControlType.Wpf)]
     public class WpfDynamicControlFunction : GuiFunction
     {

@@ -7,7 +7,7 @@ using Fdt.Dtm.CommonComponent.Contract.Configuration;
 
 namespace Altatec.Device.Dtm.UserInterface.Forms
 {
-    [DtmUserInterfaceFunction(205)]
+    [DtmUserInterfaceFunction((int)Functions.Output)]
     [DtmUserInterfaceFunctionControl(Fdt.Deployment.UiControlType.Wpf)]
     public class WpfOutputFunction : GuiFunction
     {

@@ -7,7 +7,7 @@ using Fdt.Dtm.CommonComponent.Contract.Configuration;
 
 namespace Altatec.Device.Dtm.UserInterface.Forms
 {
-    [DtmUserInterfaceFunction(203)]
+    [DtmUserInterfaceFunction((int)Functions.HarmonicsSpectrumObserver)]
     [DtmUserInterfaceFunctionControl(Fdt.Deployment.UiControlType.Wpf)]
     public class WpfSpectrumFunction : GuiFunction
     {
