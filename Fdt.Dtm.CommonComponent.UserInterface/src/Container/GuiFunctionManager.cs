@@ -662,10 +662,7 @@ namespace Fdt.Dtm.CommonComponent.UserInterface.Container
                                     }
                                     #endregion
 
-                                    DtmUiMessaging.DtmSpecificEventOccured -= m_DtmUiMessagingSignalAdapter.OnDtmSpecificEventOccurred;
-                                    DtmUiMessaging.TransactionClosed -= m_DtmUiMessagingSignalAdapter.OnTransactionClosed;
-                                    DtmUiMessaging.TransactionCommitted -= m_DtmUiMessagingSignalAdapter.OnTransactionCommitted;
-                                    DtmUiMessaging.TransactionStarted -= m_DtmUiMessagingSignalAdapter.OnTransactionStarted;
+                                    DetachDtmUiMessagingHandlers();
 
                                     signal.SetExecutionResult(catchedException); //signal the assigned exception => see logmessage above
                                     m_DeadlockDetectedAction = null;
@@ -694,10 +691,7 @@ namespace Fdt.Dtm.CommonComponent.UserInterface.Container
                     FdtList<DtmResponseMessage> responseMessages = DtmUiMessaging.EndSendMessages(asyncResult);
                     if (responseMessages == null || !responseMessages.OfType<GuiFunctionRegistrationResponseMessage>().Any())
                     {
-                        DtmUiMessaging.DtmSpecificEventOccured -= m_DtmUiMessagingSignalAdapter.OnDtmSpecificEventOccurred;
-                        DtmUiMessaging.TransactionClosed -= m_DtmUiMessagingSignalAdapter.OnTransactionClosed;
-                        DtmUiMessaging.TransactionCommitted -= m_DtmUiMessagingSignalAdapter.OnTransactionCommitted;
-                        DtmUiMessaging.TransactionStarted -= m_DtmUiMessagingSignalAdapter.OnTransactionStarted;
+                        DetachDtmUiMessagingHandlers();
                         throw ExceptionFactory.InvalidOperationException(this, m_Logger, "Failed to register UI function on DeviceModel. No response messages are received. FunctionId={0}, InvokeId={1}", m_FunctionInitParameters.FunctionId, m_FunctionInitParameters.InvokeId);
                     }
                     #endregion
@@ -834,10 +828,7 @@ namespace Fdt.Dtm.CommonComponent.UserInterface.Container
                             }
                             #endregion
                             
-                            DtmUiMessaging.DtmSpecificEventOccured -= m_DtmUiMessagingSignalAdapter.OnDtmSpecificEventOccurred;
-                            DtmUiMessaging.TransactionClosed -= m_DtmUiMessagingSignalAdapter.OnTransactionClosed;
-                            DtmUiMessaging.TransactionCommitted -= m_DtmUiMessagingSignalAdapter.OnTransactionCommitted;
-                            DtmUiMessaging.TransactionStarted -= m_DtmUiMessagingSignalAdapter.OnTransactionStarted;
+                            DetachDtmUiMessagingHandlers();
 
                             signal.SetExecutionResult(m_ModalFunctionResult); // Returmn m_ModalFunctionResult to frame, to inform about planed next step 
                         },
@@ -1816,6 +1807,17 @@ namespace Fdt.Dtm.CommonComponent.UserInterface.Container
             }
         }
         #endregion
+
+        /// <summary>
+        /// Detaches the handlers that the init attached to the frame's DtmUiMessaging events.
+        /// </summary>
+        private void DetachDtmUiMessagingHandlers()
+        {
+            DtmUiMessaging.DtmSpecificEventOccured -= m_DtmUiMessagingSignalAdapter.OnDtmSpecificEventOccurred;
+            DtmUiMessaging.TransactionClosed -= m_DtmUiMessagingSignalAdapter.OnTransactionClosed;
+            DtmUiMessaging.TransactionCommitted -= m_DtmUiMessagingSignalAdapter.OnTransactionCommitted;
+            DtmUiMessaging.TransactionStarted -= m_DtmUiMessagingSignalAdapter.OnTransactionStarted;
+        }
 
         /// <summary>
         /// Utility method to reduce the code for creating asynchronous signals.
