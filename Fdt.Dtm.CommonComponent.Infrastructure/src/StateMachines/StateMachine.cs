@@ -225,11 +225,6 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.StateMachines
 
         #region Helper Properties
 
-        private bool HasParallelTransitions
-        {
-            get { return _ParallelTransitions != null && _ParallelTransitions.Any(); }
-        }
-
         private ParallelTransitionDictionary ParallelTransitions
         {
             get { return _ParallelTransitions ?? (_ParallelTransitions = new ParallelTransitionDictionary()); }
